@@ -1,0 +1,79 @@
+// Stand-in for NIST's daytime server (time.nist.gov:13): a TCP listener on 127.0.0.1 that answers each connection with
+// the current UTC time in NIST's daytime format ("\nJJJJJ YR-MO-DA HH:MM:SS TT L H msADV UTC(NIST) *\n") and closes it.
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+public static class NistDaytimeServer
+{
+    private static readonly object gate = new object();
+    private static TcpListener listener;
+
+    public static void Start(int port = 13)
+    {
+        lock (gate)
+        {
+            if (listener != null)
+            {
+                return;
+            }
+            try
+            {
+                listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+            }
+            catch (SocketException e)
+            {
+                listener = null;
+                Console.WriteLine("[nist] cannot listen on 127.0.0.1:" + port + ": " + e.Message);
+                return;
+            }
+        }
+        Thread thread = new Thread(Serve) { IsBackground = true, Name = "NIST daytime" };
+        thread.Start(listener);
+    }
+
+    private static void Serve(object state)
+    {
+        TcpListener server = (TcpListener)state;
+        while (true)
+        {
+            try
+            {
+                using (TcpClient client = server.AcceptTcpClient())
+                {
+                    byte[] answer = Encoding.ASCII.GetBytes(Daytime(DateTime.UtcNow));
+                    client.GetStream().Write(answer, 0, answer.Length);
+                }
+            }
+            catch (SocketException)
+            {
+            }
+            catch (System.IO.IOException)
+            {
+            }
+        }
+    }
+
+    // e.g. "\n61019 26-12-10 13:04:21 00 0 0   0.0 UTC(NIST) *\n"
+    private static string Daytime(DateTime utc)
+    {
+        int mjd = (int)(utc.Date - new DateTime(1858, 11, 17)).TotalDays;
+        return "\n" + mjd.ToString("D5") + " " + utc.ToString("yy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
+            + " " + DaylightCode(utc.Date).ToString("D2") + " 0 0   0.0 UTC(NIST) *\n";
+    }
+
+    // TT: 50 while the United States keep daylight saving time (second Sunday of March to first Sunday of November), 00 otherwise.
+    private static int DaylightCode(DateTime date)
+    {
+        return date >= NthSunday(date.Year, 3, 2) && date < NthSunday(date.Year, 11, 1) ? 50 : 0;
+    }
+
+    private static DateTime NthSunday(int year, int month, int n)
+    {
+        DateTime first = new DateTime(year, month, 1);
+        return first.AddDays(((7 - (int)first.DayOfWeek) % 7) + 7 * (n - 1));
+    }
+}

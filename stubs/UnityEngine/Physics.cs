@@ -1,0 +1,343 @@
+// Stand-in for Unity's physics: rigidbodies integrated each fixed step, box and sphere colliders with world bounds, trigger enter messages, overlap and ray queries.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+
+    public class Rigidbody : Component
+    {
+        internal Vector3 acceleration;
+        internal Vector3 velocityChange;
+
+        public Vector3 velocity { get; set; }
+
+        /// <summary>Radians per second around each world axis.</summary>
+        public Vector3 angularVelocity { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public float mass { get; set; } = 1f;
+
+        /// <summary>Applied at the next fixed step.</summary>
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            float m = mass > 0f ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: acceleration += force * (1f / m); break;
+                case ForceMode.Acceleration: acceleration += force; break;
+                case ForceMode.Impulse: velocityChange += force * (1f / m); break;
+                case ForceMode.VelocityChange: velocityChange += force; break;
+            }
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+
+        /// <summary>The rigidbody this collider moves with (on its object or a parent).</summary>
+        internal Rigidbody Body
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parentTransform)
+                {
+                    Rigidbody body = t.go.GetComponent<Rigidbody>();
+                    if (body != null)
+                    {
+                        return body;
+                    }
+                }
+                return null;
+            }
+        }
+
+        internal virtual Shape WorldShape() => new Shape { min = transform.position, max = transform.position, center = transform.position };
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+
+        /// <summary>The world axis-aligned box around the eight transformed corners.</summary>
+        internal override Shape WorldShape()
+        {
+            Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+            Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 corner = new Vector3(
+                    center.x + size.x * ((i & 1) == 0 ? -0.5f : 0.5f),
+                    center.y + size.y * ((i & 2) == 0 ? -0.5f : 0.5f),
+                    center.z + size.z * ((i & 4) == 0 ? -0.5f : 0.5f));
+                Vector3 p = transform.LocalToWorld(corner);
+                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
+                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
+            }
+            return new Shape { min = min, max = max, center = (min + max) * 0.5f };
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+
+        internal override Shape WorldShape()
+        {
+            Vector3 scale = transform.lossyScale;
+            float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+            Vector3 c = transform.LocalToWorld(center);
+            return new Shape { sphere = true, radius = r, center = c, min = c - new Vector3(r, r, r), max = c + new Vector3(r, r, r) };
+        }
+    }
+
+    /// <summary>A collider's world shape: a sphere, or an axis-aligned box (min/max also bound the sphere).</summary>
+    internal struct Shape
+    {
+        public bool sphere;
+        public float radius;
+        public Vector3 center, min, max;
+
+        public bool Overlaps(Shape other)
+        {
+            if (sphere && other.sphere)
+            {
+                Vector3 d = center - other.center;
+                float r = radius + other.radius;
+                return d.x * d.x + d.y * d.y + d.z * d.z <= r * r;
+            }
+            if (sphere)
+            {
+                return other.DistanceSquared(center) <= radius * radius;
+            }
+            if (other.sphere)
+            {
+                return DistanceSquared(other.center) <= other.radius * other.radius;
+            }
+            return min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
+        }
+
+        /// <summary>Squared distance from a point to the box.</summary>
+        public float DistanceSquared(Vector3 p)
+        {
+            float dx = Math.Max(Math.Max(min.x - p.x, 0f), p.x - max.x);
+            float dy = Math.Max(Math.Max(min.y - p.y, 0f), p.y - max.y);
+            float dz = Math.Max(Math.Max(min.z - p.z, 0f), p.z - max.z);
+            return dx * dx + dy * dy + dz * dz;
+        }
+
+        /// <summary>Distance along the ray to the shape, or -1.</summary>
+        public float Raycast(Ray ray)
+        {
+            Vector3 o = ray.origin, d = ray.direction;
+            if (sphere)
+            {
+                Vector3 oc = o - center;
+                float b = oc.x * d.x + oc.y * d.y + oc.z * d.z;
+                float c = oc.x * oc.x + oc.y * oc.y + oc.z * oc.z - radius * radius;
+                float disc = b * b - c;
+                if (disc < 0f)
+                {
+                    return -1f;
+                }
+                float t = -b - (float)Math.Sqrt(disc);
+                return t >= 0f ? t : (c <= 0f ? 0f : -1f);
+            }
+            float near = 0f, far = float.MaxValue;
+            float[] origin = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(dir[i]) < 1e-8f)
+                {
+                    if (origin[i] < lo[i] || origin[i] > hi[i])
+                    {
+                        return -1f;
+                    }
+                    continue;
+                }
+                float t1 = (lo[i] - origin[i]) / dir[i], t2 = (hi[i] - origin[i]) / dir[i];
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+                if (near > far)
+                {
+                    return -1f;
+                }
+            }
+            return near;
+        }
+    }
+
+    internal struct LiveCollider
+    {
+        public Collider collider;
+        public Shape shape;
+        public Rigidbody body;
+    }
+
+    public static class Physics
+    {
+        private static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+        private static readonly List<Collider> colliders = new List<Collider>();
+        private static HashSet<long> touching = new HashSet<long>();
+
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        /// <summary>The enabled colliders on active objects that overlap the sphere (triggers included).</summary>
+        public static Collider[] OverlapSphere(Vector3 position, float radius)
+        {
+            Shape query = new Shape { sphere = true, radius = radius, center = position };
+            List<Collider> hits = new List<Collider>();
+            foreach (Collider c in colliders)
+            {
+                if (IsLive(c) && c.WorldShape().Overlaps(query))
+                {
+                    hits.Add(c);
+                }
+            }
+            return hits.ToArray();
+        }
+
+        /// <summary>The nearest enabled collider on an active object that the ray hits.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = default(RaycastHit);
+            float best = float.MaxValue;
+            foreach (Collider c in colliders)
+            {
+                if (!IsLive(c))
+                {
+                    continue;
+                }
+                float t = c.WorldShape().Raycast(ray);
+                if (t >= 0f && t < best)
+                {
+                    best = t;
+                    hitInfo = new RaycastHit { collider = c, distance = t, point = ray.origin + ray.direction * t };
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        private static bool IsLive(Collider c)
+        {
+            return !c.destroyed && c.enabled && c.go.activeInHierarchy;
+        }
+
+        internal static void Track(Component c)
+        {
+            if (c is Rigidbody body)
+            {
+                bodies.Add(body);
+            }
+            else if (c is Collider collider)
+            {
+                colliders.Add(collider);
+            }
+        }
+
+        internal static void Compact()
+        {
+            bodies.RemoveAll(b => b.destroyed);
+            colliders.RemoveAll(c => c.destroyed);
+        }
+
+        internal static void Reset()
+        {
+            bodies.Clear();
+            colliders.Clear();
+            touching.Clear();
+            gravity = new Vector3(0f, -9.81f, 0f);
+        }
+
+        /// <summary>One fixed step: move the non-kinematic bodies, then send OnTriggerEnter for trigger pairs that start to overlap.</summary>
+        internal static void Step(float dt)
+        {
+            foreach (Rigidbody body in bodies.ToArray())
+            {
+                if (body.destroyed || !body.go.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (!body.isKinematic)
+                {
+                    Vector3 a = body.acceleration + (body.useGravity ? gravity : new Vector3(0f, 0f, 0f));
+                    body.velocity = body.velocity + a * dt + body.velocityChange;
+                    body.transform.position = body.transform.position + body.velocity * dt;
+                    Vector3 w = body.angularVelocity;
+                    if (w.x != 0f || w.y != 0f || w.z != 0f)
+                    {
+                        body.transform.rotation = Quaternion.Euler(w * (dt * 57.29578f)) * body.transform.rotation;
+                    }
+                }
+                body.acceleration = new Vector3(0f, 0f, 0f);
+                body.velocityChange = new Vector3(0f, 0f, 0f);
+            }
+
+            List<LiveCollider> live = new List<LiveCollider>();
+            foreach (Collider c in colliders)
+            {
+                if (IsLive(c))
+                {
+                    live.Add(new LiveCollider { collider = c, shape = c.WorldShape(), body = c.Body });
+                }
+            }
+            live.Sort((a, b) => a.shape.min.x.CompareTo(b.shape.min.x));
+            HashSet<long> now = new HashSet<long>();
+            List<KeyValuePair<Collider, Collider>> entered = new List<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                LiveCollider a = live[i];
+                for (int j = i + 1; j < live.Count && live[j].shape.min.x <= a.shape.max.x; j++)
+                {
+                    LiveCollider b = live[j];
+                    if ((!a.collider.isTrigger && !b.collider.isTrigger) || a.collider.go == b.collider.go
+                        || (a.body != null && ReferenceEquals(a.body, b.body)) || !a.shape.Overlaps(b.shape))
+                    {
+                        continue;
+                    }
+                    int idA = a.collider.id, idB = b.collider.id;
+                    long key = idA < idB ? ((long)idA << 32) | (uint)idB : ((long)idB << 32) | (uint)idA;
+                    now.Add(key);
+                    if (!touching.Contains(key))
+                    {
+                        entered.Add(new KeyValuePair<Collider, Collider>(a.collider, b.collider));
+                    }
+                }
+            }
+            touching = now;
+            foreach (KeyValuePair<Collider, Collider> pair in entered)
+            {
+                SendTriggerEnter(pair.Key, pair.Value);
+                SendTriggerEnter(pair.Value, pair.Key);
+            }
+        }
+
+        /// <summary>OnTriggerEnter(other) to the scripts of the collider's object and of its rigidbody's object.</summary>
+        private static void SendTriggerEnter(Collider self, Collider other)
+        {
+            if (!IsLive(self) || !IsLive(other))
+            {
+                return;
+            }
+            object[] args = { other };
+            GameObject owner = self.go;
+            Runtime.SendToObject(owner, m => m.OnTriggerEnter, args);
+            Rigidbody body = self.Body;
+            if (body != null && body.go != owner && !body.destroyed)
+            {
+                Runtime.SendToObject(body.go, m => m.OnTriggerEnter, args);
+            }
+        }
+    }
+}
