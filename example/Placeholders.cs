@@ -63,7 +63,7 @@ public static class Placeholders
             {
                 field.SetValue(target, Activator.CreateInstance(type));
             }
-            else if (value == null && type.IsClass && type.IsSerializable && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+            else if (value == null && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
             {
                 value = Activator.CreateInstance(type);
                 field.SetValue(target, value);
@@ -130,7 +130,7 @@ public static class Placeholders
         {
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (field.IsInitOnly || field.IsNotSerialized || field.Name.Contains("k__BackingField") || typeof(Delegate).IsAssignableFrom(field.FieldType))
+                if (field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0 || field.Name.Contains("k__BackingField") || typeof(Delegate).IsAssignableFrom(field.FieldType))
                 {
                     continue;
                 }

@@ -64,8 +64,21 @@ public static class Program
         }
     }
 
-    /// <summary>Runs one command; false on quit.</summary>
+    /// <summary>Runs one command; false on quit. An exception in a script prints like Unity's console and the loop goes on.</summary>
     public static bool Run(string line)
+    {
+        try
+        {
+            return Execute(line);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
+            return true;
+        }
+    }
+
+    private static bool Execute(string line)
     {
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0)

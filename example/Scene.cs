@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -20,6 +22,7 @@ public static class Scene
     public static GameObject Canvas { get; private set; }
 
     private static readonly Assembly game = typeof(PanelBase).Assembly;
+    private static Camera uiCamera;
 
     public static void Build()
     {
@@ -39,7 +42,22 @@ public static class Scene
 
         Placeholders.Fill(Prefabs);
         Placeholders.Fill(Root);
+        SetTexts();
         Root.SetActive(true);
+    }
+
+    /// <summary>The labels whose text the prefabs hold (the code never sets it), in English from the strings file.</summary>
+    private static void SetTexts()
+    {
+        JObject strings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", LocalisationManager.STRINGS_FILE)));
+        StartPanel start = Prefabs.GetComponentInChildren<StartPanel>(true);
+        Get<TextMeshProUGUI>(start, "TapToFlyLabel").text = (string)strings["ui.screen.taptostart.taptostart"];
+    }
+
+    /// <summary>Reads a serialized field by name.</summary>
+    public static T Get<T>(object target, string field)
+    {
+        return (T)Field(target, field).GetValue(target);
     }
 
     /// <summary>A new child object of the parent.</summary>
@@ -58,16 +76,21 @@ public static class Scene
         return child;
     }
 
-    /// <summary>Sets a serialized field by name (private fields of base classes included).</summary>
+    /// <summary>Sets a serialized field by name.</summary>
     public static void Set(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    /// <summary>A field by name, private fields of base classes included.</summary>
+    private static FieldInfo Field(object target, string field)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
             if (info != null)
             {
-                info.SetValue(target, value);
-                return;
+                return info;
             }
         }
         throw new MissingFieldException(target.GetType().Name, field);
@@ -91,7 +114,7 @@ public static class Scene
         GameObject world = Child(Root, "Main Camera", typeof(Camera));
         world.tag = "MainCamera";
         world.AddComponent<CameraController>();
-        Child(Root, "UI Camera", typeof(Camera));
+        uiCamera = Child(Root, "UI Camera", typeof(Camera)).GetComponent<Camera>();
         GameObject render = Child(Root, "RenderCamera", typeof(Camera));
         render.tag = "RenderCamera";
         GameObject photo = Child(Root, "PhotoCall");
@@ -108,7 +131,7 @@ public static class Scene
     {
         Canvas = Child(Root, "Canvas");
         Canvas.AddComponent<RectTransform>();
-        Canvas.AddComponent<Canvas>();
+        Canvas.AddComponent<Canvas>().worldCamera = uiCamera;
         GameObject active = Child(Canvas, "ActivePanels");
         GameObject inactive = Child(Canvas, "InactivePanels");
         Child(Root, "EventSystem", typeof(EventSystem));

@@ -4,11 +4,13 @@ using Xunit;
 public class BootTests
 {
     [Fact]
-    public void SceneBootsToStartScreen()
+    public void BootShowsStartScreenWithHoveringCharacter()
     {
-        Host.Reset();
-        Program.Boot(null);
-        Program.Wait(1f);
-        Assert.Equal(GameState.TapToStart, SingletonMonoBehaviour<GameManager>.Instance.CurrentGameState);
+        Play.Boot();
+        Assert.Equal(GameState.TapToStart, Play.State);
+        string screen = Play.Run("screen");
+        Assert.Contains("[StartPanel(Clone)]", screen);
+        Assert.Contains("[CoinsPanel(Clone)]", screen);
+        Assert.Contains("character ", Play.Run("world"));
     }
 }

@@ -809,6 +809,14 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // unloading the scene: OnDisable and OnDestroy for every live script first
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (go.transform.parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             foreach (GameObject go in objects)
             {
                 go.destroyed = true;

@@ -51,7 +51,10 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     #region Fields
 
-    private GameState currentGameState = GameState.TapToStart;
+    /// <summary>
+    /// The scene loads paused until Start opens the start screen
+    /// </summary>
+    private GameState currentGameState = GameState.Pause;
 
     private TutorialManager tutorial;
 

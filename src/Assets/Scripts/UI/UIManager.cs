@@ -170,9 +170,9 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
         }
 
         T instance = (T)Instantiate(prefab, inactivePanels);
-        instance.gameObject.SetActive(false);
         panels[typeof(T)] = instance;
         instance.Initialize(activePanels, inactivePanels);
+        instance.gameObject.SetActive(false);
         return instance;
     }
 

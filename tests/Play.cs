@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Boots the game through the host, as `dotnet run --project example` does, and types its commands.</summary>
+public static class Play
+{
+    /// <summary>A new install (fresh data folder) with the given prefs stored ("key=value"), booted to the start screen.</summary>
+    public static void Boot(params string[] prefs)
+    {
+        Host.Reset();
+        string data = Path.Combine(Path.GetTempPath(), "jellycopter-test-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = data;
+        foreach (string pref in prefs)
+        {
+            string[] pair = pref.Split('=', 2);
+            Program.Run("prefs set " + pair[0] + " " + pair[1]);
+        }
+        Host.Reset();
+        Program.Boot(data);
+        Program.Wait(2f);
+    }
+
+    /// <summary>Runs the commands and returns what they printed.</summary>
+    public static string Run(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            foreach (string command in commands)
+            {
+                Program.Run(command);
+            }
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    public static GameState State
+    {
+        get { return SingletonMonoBehaviour<GameManager>.Instance.CurrentGameState; }
+    }
+
+    public static StatisticsManager Stats
+    {
+        get { return SingletonMonoBehaviour<StatisticsManager>.Instance; }
+    }
+}
