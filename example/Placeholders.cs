@@ -15,6 +15,13 @@ using Object = UnityEngine.Object;
 public static class Placeholders
 {
     private static readonly Assembly game = typeof(PanelBase).Assembly;
+    private static readonly HashSet<(object, string)> leftEmpty = new HashSet<(object, string)>();
+
+    /// <summary>Leaves a reference unset that the game itself fills at run time (looked up when null).</summary>
+    public static void LeaveEmpty(object target, string field)
+    {
+        leftEmpty.Add((target, field));
+    }
 
     /// <summary>Fills every game component under the object, and the placeholders made for them.</summary>
     public static void Fill(GameObject root)
@@ -34,6 +41,10 @@ public static class Placeholders
         Transform holder = (target as Component)?.transform;
         foreach (FieldInfo field in SerializedFields(target.GetType()))
         {
+            if (leftEmpty.Contains((target, field.Name)))
+            {
+                continue;
+            }
             object value = field.GetValue(target);
             Type type = field.FieldType;
             if (typeof(Object).IsAssignableFrom(type))
@@ -63,7 +74,7 @@ public static class Placeholders
             {
                 field.SetValue(target, Activator.CreateInstance(type));
             }
-            else if (value == null && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+            else if (value == null && type.Assembly == game && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
             {
                 value = Activator.CreateInstance(type);
                 field.SetValue(target, value);

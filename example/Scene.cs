@@ -117,6 +117,7 @@ public static class Scene
         uiCamera = Child(Root, "UI Camera", typeof(Camera)).GetComponent<Camera>();
         GameObject render = Child(Root, "RenderCamera", typeof(Camera));
         render.tag = "RenderCamera";
+        render.GetComponent<Camera>().targetTexture = new RenderTexture(512, 512, 24);
         GameObject photo = Child(Root, "PhotoCall");
         photo.tag = "PhotoCall";
         photo.AddComponent<RectTransform>();
@@ -147,5 +148,6 @@ public static class Scene
         Set(ui, "panelPrefabs", prefabs);
         Set(ui, "activePanels", active.transform);
         Set(ui, "inactivePanels", inactive.transform);
+        ScenePanels.Build(panels);
     }
 }

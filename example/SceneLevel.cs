@@ -323,10 +323,10 @@ public static class SceneLevel
         bounce.enabled = false;
 
         Set(character, "characterRigidbody", body.GetComponent<Rigidbody>());
-        Set(character, "moveUpFactor", 45f);
+        Set(character, "moveUpFactor", 40f);
         Set(character, "moveDownFactor", 20f);
-        Set(character, "moveUpVelocityLimit", 6f);
-        Set(character, "moveDownVelocityLimit", -8f);
+        Set(character, "moveUpVelocityLimit", 7f);
+        Set(character, "moveDownVelocityLimit", -7f);
         Set(character, "lineRenderTurnOnDelay", 0.3f);
         Set(character, "appearTweener", appear);
         Set(character, "moveTweener", hover);
@@ -336,6 +336,7 @@ public static class SceneLevel
         Set(character, "bouncingCollider", bounce);
         Set(character, "headStartParticles", Particles(body, "HeadstartParticles"));
         Set(character, "speedFactorMultiplier", 1.5f);
+        Placeholders.LeaveEmpty(character, "skinComponent"); // found in the skin the character gets at run time
         return character;
     }
 

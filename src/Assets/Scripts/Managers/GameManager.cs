@@ -180,8 +180,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     private IEnumerator Start()
     {
-        // every manager has started: open the start screen
+        // every manager has started and the settings are known: the COPPA threshold, then the start screen
         yield return null;
+        SingletonMonoBehaviour<COPPAManager>.Instance.BuildCoppaDictionary();
         CurrentGameState = GameState.TapToStart;
     }
 

@@ -52,6 +52,12 @@ public class PanelBase : MonoBehaviour
 
     public virtual void Init()
     {
+        // On screen before Show runs: a Show may build content first (the roulette's slots) and look it up among active children.
+        if (activeParent != null)
+        {
+            transform.SetParent(activeParent, false);
+        }
+        gameObject.SetActive(true);
         Show();
     }
 

@@ -191,7 +191,7 @@ public class LeaderBoardPanel : PanelPopup
         int min = (sec - hours * 60 * 60) / 60;
         int seconds = sec - hours * 60 * 60 - min * 60;
         var t = new System.TimeSpan(hours, min, seconds);
-        timerLabel.text = string.Format("{0:HH:mm:ss}", t);
+        timerLabel.text = string.Format("{0:hh\\:mm\\:ss}", t);
     }
 
     private void SetChest()
