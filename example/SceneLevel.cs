@@ -79,7 +79,9 @@ public static class SceneLevel
         Set(levelManager, "characterPrefab", BuildCharacter());
         CharacterSkinData[] skins = BuildSkins();
         Set(levelManager.gameObject.AddComponent<SkinSwitcher>(), "characterSkinData", skins);
-        Manager<ShopManager>().allCharacters = BuildShopCharacters();
+        ShopManager shop = Manager<ShopManager>();
+        shop.allCharacters = BuildShopCharacters();
+        Placeholders.LeaveEmpty(shop, "newItem"); // set when a new character comes; NewCharacterUnlockedPopUp checks it for null
 
         BuildCamera(root.transform.Find("Main Camera").GetComponent<CameraController>());
     }
@@ -257,14 +259,16 @@ public static class SceneLevel
         Set(data, "pickupLevelComponents", PickupNames.Select((name, i) => (LevelComponent)MakePickup(pickups, name, LevelComponentType.Pickup_score1 + i)).ToList());
     }
 
-    /// <summary>A block: a model and a trigger box (square in x and z, as ChunkPrefabLink turns blocks around y).</summary>
+    /// <summary>
+    /// A block: a model and a solid box (square in x and z, as ChunkPrefabLink turns blocks around y). The
+    /// character's trigger meets it; the shield's bouncing collider collides with it.
+    /// </summary>
     private static LevelComponent MakeBlock<T>(GameObject parent, string name, LevelComponentType type, Vector3 size) where T : LevelComponent
     {
         GameObject block = Child(parent, name, typeof(T), typeof(BoxCollider));
         Child(block, "Model", typeof(MeshRenderer));
         BoxCollider box = block.GetComponent<BoxCollider>();
         box.size = size;
-        box.isTrigger = true;
         T component = block.GetComponent<T>();
         component.ComponentType = type;
         return component;
@@ -323,7 +327,7 @@ public static class SceneLevel
         bounce.enabled = false;
 
         Set(character, "characterRigidbody", body.GetComponent<Rigidbody>());
-        Set(character, "moveUpFactor", 40f);
+        Set(character, "moveUpFactor", 60f);
         Set(character, "moveDownFactor", 20f);
         Set(character, "moveUpVelocityLimit", 7f);
         Set(character, "moveDownVelocityLimit", -7f);
@@ -335,6 +339,7 @@ public static class SceneLevel
         Set(character, "deathCollider", death);
         Set(character, "bouncingCollider", bounce);
         Set(character, "headStartParticles", Particles(body, "HeadstartParticles"));
+        Set(character, "doubleCandy", Child(folder, "DoubleCandy", typeof(MeshRenderer)));
         Set(character, "speedFactorMultiplier", 1.5f);
         Placeholders.LeaveEmpty(character, "skinComponent"); // found in the skin the character gets at run time
         return character;

@@ -151,18 +151,40 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
+    // The speaker: a clip that starts playing unmuted prints "[sound] name"; muting or unmuting a looping clip while it plays prints too.
     public class AudioSource : Behaviour
     {
         private bool playing;
+        private bool muted;
 
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         public float volume = 1f;
 
         public bool isPlaying => playing;
 
-        public void Play() => playing = clip != null;
+        public bool mute
+        {
+            get => muted;
+            set
+            {
+                if (value != muted && playing && loop)
+                {
+                    Console.WriteLine("[sound] " + clip.name + (value ? " muted" : " unmuted"));
+                }
+                muted = value;
+            }
+        }
+
+        public void Play()
+        {
+            playing = clip != null;
+            if (playing && !muted)
+            {
+                Console.WriteLine("[sound] " + clip.name);
+            }
+        }
+
         public void Stop() => playing = false;
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }

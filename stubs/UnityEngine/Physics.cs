@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: rigidbodies integrated each fixed step, box and sphere colliders with world bounds, trigger enter messages, overlap and ray queries.
+// Stand-in for Unity's physics: rigidbodies integrated each fixed step, box and sphere colliders with world bounds, trigger enter messages, solid contacts (pushed out, no bounce), overlap and ray queries.
 using System;
 using System.Collections.Generic;
 
@@ -284,6 +284,8 @@ namespace UnityEngine
                 body.velocityChange = new Vector3(0f, 0f, 0f);
             }
 
+            ResolveContacts();
+
             List<LiveCollider> live = new List<LiveCollider>();
             foreach (Collider c in colliders)
             {
@@ -321,6 +323,83 @@ namespace UnityEngine
                 SendTriggerEnter(pair.Key, pair.Value);
                 SendTriggerEnter(pair.Value, pair.Key);
             }
+        }
+
+        /// <summary>
+        /// Solid contacts, without bounce (Unity's default material): a solid collider of a moving body that
+        /// overlaps a solid collider of something else is pushed out along the shortest way, and the body
+        /// loses its speed into the surface.
+        /// </summary>
+        private static void ResolveContacts()
+        {
+            foreach (Collider a in colliders.ToArray())
+            {
+                Rigidbody body = a.isTrigger || !IsLive(a) ? null : a.Body;
+                if (body == null || body.isKinematic || body.destroyed)
+                {
+                    continue;
+                }
+                foreach (Collider b in colliders.ToArray())
+                {
+                    if (b.isTrigger || !IsLive(b) || b.go == a.go || ReferenceEquals(b.Body, body))
+                    {
+                        continue;
+                    }
+                    Shape mine = a.WorldShape(), other = b.WorldShape();
+                    if (!mine.Overlaps(other))
+                    {
+                        continue;
+                    }
+                    Vector3 push = PushOut(mine, other);
+                    float length = (float)Math.Sqrt(push.x * push.x + push.y * push.y + push.z * push.z);
+                    if (length <= 0f)
+                    {
+                        continue;
+                    }
+                    body.transform.position = body.transform.position + push;
+                    Vector3 normal = push * (1f / length);
+                    Vector3 v = body.velocity;
+                    float into = v.x * normal.x + v.y * normal.y + v.z * normal.z;
+                    if (into < 0f)
+                    {
+                        body.velocity = v - normal * into;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The smallest move of shape a that ends its overlap with b (spheres and axis-aligned boxes).</summary>
+        private static Vector3 PushOut(Shape a, Shape b)
+        {
+            if (a.sphere && b.sphere)
+            {
+                Vector3 d = a.center - b.center;
+                float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+                return distance > 0f ? d * ((a.radius + b.radius - distance) / distance) : new Vector3(0f, a.radius + b.radius, 0f);
+            }
+            if (a.sphere)
+            {
+                Vector3 c = a.center;
+                Vector3 closest = new Vector3(Math.Max(b.min.x, Math.Min(c.x, b.max.x)), Math.Max(b.min.y, Math.Min(c.y, b.max.y)), Math.Max(b.min.z, Math.Min(c.z, b.max.z)));
+                Vector3 d = c - closest;
+                float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+                if (distance > 0f)
+                {
+                    return d * ((a.radius - distance) / distance);
+                }
+            }
+            // boxes, or a sphere whose centre is inside the box: out through the nearest face
+            float[] moves = { b.max.x - a.min.x, b.min.x - a.max.x, b.max.y - a.min.y, b.min.y - a.max.y, b.max.z - a.min.z, b.min.z - a.max.z };
+            int best = 0;
+            for (int i = 1; i < moves.Length; i++)
+            {
+                if (Math.Abs(moves[i]) < Math.Abs(moves[best]))
+                {
+                    best = i;
+                }
+            }
+            float m = moves[best];
+            return best < 2 ? new Vector3(m, 0f, 0f) : best < 4 ? new Vector3(0f, m, 0f) : new Vector3(0f, 0f, m);
         }
 
         /// <summary>OnTriggerEnter(other) to the scripts of the collider's object and of its rigidbody's object.</summary>

@@ -987,7 +987,7 @@ public class Character : MonoBehaviour
     private void ObstacleShieldInteraction(ChunkPrefabLink block)
     {
         BulletTime();
-        Collider[] hitColliders = Physics.OverlapSphere(cachedTransform.position, explosionRadius);
+        Collider[] hitColliders = Physics.OverlapSphere(CachedTransform.position, explosionRadius);
         this.SkinComponent.ShieldExplosion.Play();
         AudioManager.PlayAudioWithKey("death2");
         block.Clone.SetActive(false);
@@ -1021,7 +1021,7 @@ public class Character : MonoBehaviour
     private void TopAndBottomShieldInteraction()
     {
         BulletTime();
-        Collider[] hitColliders = Physics.OverlapSphere(cachedTransform.position, explosionRadius);
+        Collider[] hitColliders = Physics.OverlapSphere(CachedTransform.position, explosionRadius);
         for (int i = 0; i < hitColliders.Length; i++)
         {
             var chunkPrefabLink = hitColliders[i].GetComponentInParent<ChunkPrefabLink>();

@@ -183,6 +183,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // every manager has started and the settings are known: the COPPA threshold, then the start screen
         yield return null;
         SingletonMonoBehaviour<COPPAManager>.Instance.BuildCoppaDictionary();
+        // the reward toast listens to the statistics from the start
+        SingletonMonoBehaviour<UIManager>.Instance.GetOverlay<RewardPanel>();
         CurrentGameState = GameState.TapToStart;
     }
 

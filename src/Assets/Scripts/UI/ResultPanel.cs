@@ -217,6 +217,7 @@ public class ResultPanel : PanelBase {
     GetProposal(ProposalMenuType.BuyTriedCharacter).Button.onClick.AddListener(new UnityEngine.Events.UnityAction(BuyCharacter_OnClick));
     GetProposal(ProposalMenuType.TryForFree).CloseButton.onClick.AddListener(new UnityEngine.Events.UnityAction(StartPanel_OnClick));
     GetProposal(ProposalMenuType.BuyTriedCharacter).CloseButton.onClick.AddListener(new UnityEngine.Events.UnityAction(StartPanel_OnClick));
+    GetProposal(ProposalMenuType.FaceBook).Button.onClick.AddListener(new UnityEngine.Events.UnityAction(FacebookLeaderBoard));
 
 
     FreeGiftTimerLabel = GetProposal(ProposalMenuType.FreeGiftTimer).Label;

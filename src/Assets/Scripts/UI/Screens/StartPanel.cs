@@ -170,6 +170,7 @@ public class StartPanel : PanelBase {
 
     private void DisplayNewCharacter() {
         if (SingletonMonoBehaviour<ShopManager>.Instance.ShowNewCharacter) {
+            SingletonMonoBehaviour<UIManager>.Instance.OpenModal<NewCharacterUnlockedPopUp>();
             SingletonMonoBehaviour<ShopManager>.Instance.ShowNewCharacter = false;
         }
     }

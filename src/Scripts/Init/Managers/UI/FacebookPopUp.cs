@@ -93,6 +93,7 @@ public class FacebookPopUp : PanelPopup
 		}
 		else
 		{
+			SingletonMonoBehaviour<GameManager>.Instance.CurrentGameState = GameState.Result;
 			SingletonMonoBehaviour<MissionManager>.Instance.Evaluate();
 		}
 		if (!FB.IsLoggedIn)
