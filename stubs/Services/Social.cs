@@ -52,7 +52,16 @@ namespace UnityEngine.SocialPlatforms
     // Unity's own platform, active until a plug-in activates itself.
     public class Local : ISocialPlatform
     {
-        private readonly SignedOutUser user = new SignedOutUser("local");
+        private readonly SignedOutUser user;
+
+        public Local() : this("local")
+        {
+        }
+
+        protected Local(string service)
+        {
+            user = new SignedOutUser(service);
+        }
 
         public ILocalUser localUser
         {
@@ -132,14 +141,13 @@ namespace GooglePlayGames
 {
     using GooglePlayGames.BasicApi;
 
-    public class PlayGamesPlatform : ISocialPlatform
+    public class PlayGamesPlatform : Local
     {
         private static PlayGamesPlatform instance;
 
-        private readonly SignedOutUser user = new SignedOutUser("Google Play Games");
         private readonly PlayGamesClientConfiguration configuration;
 
-        private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        private PlayGamesPlatform(PlayGamesClientConfiguration configuration) : base("Google Play Games")
         {
             this.configuration = configuration;
         }
@@ -158,26 +166,6 @@ namespace GooglePlayGames
         {
             Social.Active = Instance;
             return Instance;
-        }
-
-        public ILocalUser localUser
-        {
-            get { return user; }
-        }
-
-        public void ShowLeaderboardUI()
-        {
-            user.Refuse("leaderboard", null);
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            user.Refuse("score " + score + " to " + board, callback);
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            user.Refuse("achievement " + achievementID, callback);
         }
     }
 }
