@@ -43,7 +43,11 @@ public static class Output
         if (words.Length > 3 && words[1] == "set")
         {
             string value = string.Join(" ", words.Skip(3));
-            if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
+            if (value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\""))
+            {
+                PlayerPrefs.SetString(words[2], value.Substring(1, value.Length - 2));   // quoted as the listing prints strings
+            }
+            else if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
             {
                 PlayerPrefs.SetInt(words[2], i);
             }

@@ -62,6 +62,9 @@ public static class SceneLevel
         // EnvironmentSkinManager.Awake turns on the level's sky.
         ChunkSpawner spawner = Manager<ChunkSpawner>();
         spawner.transform.SetAsFirstSibling();
+        // StatisticsManager hears a state change before ChunkSpawner, which clears GameManager.IsFromSaveMe
+        // when the run goes on after a revive; the statistics count that revive (RevivesUsed, the Save Me price).
+        Manager<StatisticsManager>().transform.SetAsFirstSibling();
         Level level = spawner.gameObject.AddComponent<Level>();
         BuildLevel(level, Manager<RandomStuffManager>());
         BuildChunks(spawner);

@@ -31,6 +31,7 @@ public static class ScenePanels
             build?.Invoke(null, new object[] { panel });
         }
         RouletteModels();
+        Proposals();
     }
 
     #region Panels
@@ -314,6 +315,15 @@ public static class ScenePanels
         {
             Scene.Set(roulette, "prefabsForRoulette", new[] { RouletteManager.ROULETTE_MANAGER_HEADSTART_NAME, RouletteManager.ROULETTE_MANAGER_REVIVE_NAME }.Select(n => Scene.Child(holder, n)).ToArray());
         }
+    }
+
+    /// <summary>The result screen's try-for-free offer as the inspector sets it: offered in 30 % of the results from the third game on, at most every 10 minutes.</summary>
+    private static void Proposals()
+    {
+        ProposalManager proposals = Scene.Root.GetComponentInChildren<ProposalManager>(true);
+        Scene.Set(proposals, "tryCharacterProbability", 30f);
+        Scene.Set(proposals, "minMatchesForTryForFree", 3);
+        Scene.Set(proposals, "minutesBetweenTryForFree", 10);
     }
 
     /// <summary>A leaderboard row prefab: name, score and picture, with a picture for every character.</summary>

@@ -227,11 +227,11 @@ public class RoulettePanelPopup : PanelPopup
 	public void ShowFree()
 	{
 		free = true;
+		GameManager.Instance.CurrentGameState = GameState.Roulette;
 		InitializeSpinAnimation();
 
 		ReSpinFree(startSpinDelay);
 
-		GameManager.Instance.CurrentGameState = GameState.Roulette;
 		base.Show();
 		free = false;
     }

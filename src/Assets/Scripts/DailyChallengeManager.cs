@@ -102,7 +102,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
         {
             CurrentMission = OnlineSettingsManager.Settings.DailyMissions[mission];
             CurrentMission.HasBeenShowed = true;
-            CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? SingletonMonoBehaviour<GameManager>.Instance.Date : SingletonMonoBehaviour<GameManager>.Instance.Date.AddSeconds(SecondsLeftToCompleteChallengeSavedMission);
+            CurrentMission.DateToActivate = SingletonMonoBehaviour<GameManager>.Instance.Date;
             SavedMission = CurrentMission;
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;

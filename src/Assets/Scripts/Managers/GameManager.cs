@@ -80,6 +80,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     private bool isVideoPlaying;
 
+    /// <summary>
+    /// A run has ended whose daily challenge progress is checked when its result shows
+    /// </summary>
+    private bool isDailyChallengeToCheck;
+
     #endregion Fields
 
     #region Properties
@@ -170,12 +175,14 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         StartPanel.OnScreenTapped += StartPanel_OnScreenTapped;
         Character.OnTriggerBlock += Character_OnTriggerBlock;
+        StatisticsManager.OnLevelChanged += StatisticsManager_OnLevelChanged;
     }
 
     private void OnDisable()
     {
         StartPanel.OnScreenTapped -= StartPanel_OnScreenTapped;
         Character.OnTriggerBlock -= Character_OnTriggerBlock;
+        StatisticsManager.OnLevelChanged -= StatisticsManager_OnLevelChanged;
     }
 
     private IEnumerator Start()
@@ -183,6 +190,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // every manager has started and the settings are known: the COPPA threshold, then the start screen
         yield return null;
         SingletonMonoBehaviour<COPPAManager>.Instance.BuildCoppaDictionary();
+        // the daily challenge: the saved one, or a new one drawn when none is saved or the saved one is over a day old
+        SingletonMonoBehaviour<DailyChallengeManager>.Instance.Initialize();
         // the reward toast listens to the statistics from the start
         SingletonMonoBehaviour<UIManager>.Instance.GetOverlay<RewardPanel>();
         CurrentGameState = GameState.TapToStart;
@@ -380,6 +389,15 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         }
 
         UpdateFirstFlowCompleted();
+        if (newState == GameState.TapToStart || (newState == GameState.Pause && previousState == GameState.Popup))
+        {
+            // ChunkSpawner resets its generation on these states
+            StartCoroutine(CleanChunksAfterReset());
+        }
+        if (newState == GameState.Result && isDailyChallengeToCheck)
+        {
+            CheckDailyChallenge();
+        }
         OpenStateScreen(newState);
 
         if (OnGameStateChanged != null)
@@ -405,6 +423,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             case GameState.TapToStart:
                 uiManager.OpenMenu<StartPanel>();
                 uiManager.OpenOverlay<CoinsPanel>();
+                RefreshDistancePanel(false);
                 break;
             case GameState.Game:
                 uiManager.OpenMenu<PausePanel>();
@@ -415,6 +434,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 uiManager.OpenMenu<PausePanel>();
                 break;
             case GameState.Popup:
+                // the run's pause panel goes (nothing to pause in Save Me; its back key would pause the result)
+                uiManager.CloseMenu();
                 uiManager.OpenModal<SaveMePanelPopup>();
                 break;
             case GameState.Result:
@@ -468,6 +489,18 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     }
 
     /// <summary>
+    /// After ChunkSpawner.ResetGeneration the spawner still points at the chunk it destroyed (it goes at the end
+    /// of the frame) and spawns one more chunk after it; two frames later the spawner has started again from
+    /// its start position, and that left-over chunk (tracked by nothing but the ChunkCleaner) is removed.
+    /// </summary>
+    private IEnumerator CleanChunksAfterReset()
+    {
+        yield return null;
+        yield return null;
+        SingletonMonoBehaviour<ChunkCleaner>.Instance.Clean();
+    }
+
+    /// <summary>
     /// Clears the level of the finished run before a new run starts from the result screen.
     /// </summary>
     private void ResetLevelForRun()
@@ -477,6 +510,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         ChunkSpawner chunkSpawner = SingletonMonoBehaviour<LevelManager>.Instance.Level.CurrentChunkSpawner;
         chunkSpawner.ResetGeneration(true);
         chunkSpawner.isCandyChunk = true;
+        StartCoroutine(CleanChunksAfterReset());
         SingletonMonoBehaviour<EnvironmentSkinManager>.Instance.ResetSkinChange();
         SingletonMonoBehaviour<LevelManager>.Instance.CreateCharacter();
     }
@@ -604,8 +638,31 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         MissionManager missionManager = SingletonMonoBehaviour<MissionManager>.Instance;
         if (missionManager.CurrentMission != null)
         {
+            // the last pickup was counted when it was taken
+            statisticsManager.lastPickupTaken = new int[9];
             missionManager.Evaluate();
         }
+
+        isDailyChallengeToCheck = true;
+    }
+
+    /// <summary>
+    /// Checks the daily challenge's conditions once per run, with what the whole run (revives included) gathered,
+    /// and keeps its progress.
+    /// </summary>
+    private void CheckDailyChallenge()
+    {
+        isDailyChallengeToCheck = false;
+
+        DailyChallengeManager dailyChallengeManager = SingletonMonoBehaviour<DailyChallengeManager>.Instance;
+        Mission challenge = dailyChallengeManager.CurrentMission;
+        if (challenge == null || !challenge.IsActive)
+        {
+            return;
+        }
+
+        challenge.CheckObjectivesChallenge();
+        dailyChallengeManager.SavedMission = challenge;
     }
 
     #endregion Private Methods
@@ -633,6 +690,27 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         isCharacterAlive = false;
         RegisterRunEnd();
         SetGameStateTask(() => CurrentGameState = GameState.Popup, saveMeDelay);
+    }
+
+    /// <summary>
+    /// FBManager makes the daily leaderboard's bots at start from level 3 on; a player who reaches level 3 during
+    /// the session gets them now (the leaderboard and Save Me pick a rival among them), playing under the same row.
+    /// </summary>
+    private void StatisticsManager_OnLevelChanged(int level)
+    {
+        FBManager fbManager = SingletonMonoBehaviour<FBManager>.Instance;
+        if (level <= 2 || fbManager.fakeFBUsers.Count > 0)
+        {
+            return;
+        }
+
+        FacebookUser player = fbManager.myOfflineUser;
+        fbManager.FakeListCreator();
+        fbManager.FakeConstructor();
+        if (player != null)
+        {
+            fbManager.myOfflineUser = player;
+        }
     }
 
     private void Tutorial_OnShownChanged(bool isShown)

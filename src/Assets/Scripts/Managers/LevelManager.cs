@@ -126,10 +126,12 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
     }
 
     /// <summary>
-    /// Makes the character of the given type the active one: the level's character is replaced by one with that skin.
+    /// Makes the character of the given type the active one: it is stored as the player's character and
+    /// the level's character is replaced by one with that skin.
     /// </summary>
     public void ChangeActiveSkin(CharacterType type)
     {
+        SingletonMonoBehaviour<StatisticsManager>.Instance.LastCharacterID = (int)type;
         CreateCharacter(type);
     }
 

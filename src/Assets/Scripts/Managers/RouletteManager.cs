@@ -209,7 +209,7 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
     {
         get
         {
-            float charWheelIndex = UnityEngine.Random.Range(0f, totalCharWeights);
+            float charWheelIndex = UnityEngine.Random.Range(0f, 100f);
             float indexChar = 0f;
             float charIndexComparation = 0f;
 

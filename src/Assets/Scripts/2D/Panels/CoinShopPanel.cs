@@ -49,6 +49,7 @@ public class CoinShopPanel : PanelBase
     {
         base.Init();
         waitScreen.SetActive(false);
+        adToCoins.interactable = StatisticsManager.Instance.AdToCoinsVideoInterval.TotalSeconds <= 0;
         AnimateBars();
         CoinsLeftToSpin();
         CoinsAmountText();
@@ -213,6 +214,7 @@ public class CoinShopPanel : PanelBase
         StatisticsManager.Instance.IsPopUpActive = 2;
         AnalyticsManager.Instance.LogFlowEvent("UI_Screen_AdToCoins");
         StatisticsManager.Instance.RewardAdToCoin();
+        adToCoins.interactable = false;
     }
 
     private System.Collections.IEnumerator WaitForPurchase()

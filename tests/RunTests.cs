@@ -1,0 +1,445 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A run through the host: start, fly, pick up, die, Save Me, result, play again, pause, headstart, tutorial.
+/// "games_count=1" skips the first run's tutorial hints; the copter is steered by reading its position.
+/// </summary>
+public class RunTests
+{
+    #region Jobs
+
+    [Fact]
+    public void RunCountsTheScoreWhileChunksStreamBy()
+    {
+        Play.Boot("games_count=1");
+        Play.Run("tap");
+        Chunk chunk = Chunks().Last();
+        float chunkX = chunk.transform.position.x;
+
+        Fly(4f);
+
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.NotNull(Copter);
+        Assert.True(Play.Stats.Distance >= 30, "distance " + Play.Stats.Distance);
+        Assert.Contains("distanceLabel: " + Play.Stats.Score, Play.Run("screen"));
+        Assert.Contains("obstacles Obstacle_", Play.Run("world"));
+        Assert.True(chunk.transform.position.x < chunkX - 20f);
+        Assert.True(Chunks().Length > 2);
+    }
+
+    [Fact]
+    public void PickedCandyRaisesTheCoinsLabelAndStoredCoins()
+    {
+        Play.Boot("games_count=1");
+        Play.Run("tap");
+
+        Fly(15f, () => Play.Stats.Coins > 0);
+
+        int coins = Play.Stats.Coins;
+        Assert.True(coins > 0);
+        Assert.Contains("coins = " + coins, Play.Run("prefs coins"));
+        Assert.Contains("[RewardPanel(Clone)]\n  amountLabel: " + coins, Play.Run("screen").Replace("\r", ""));
+    }
+
+    [Fact]
+    public void FallingToTheFloorOpensSaveMeWithPriceAndTokens()
+    {
+        Play.Boot("games_count=1", "revive_tokens=3");
+
+        Die();
+
+        Assert.Equal(GameState.Popup, Play.State);
+        string screen = Play.Run("screen");
+        Assert.Contains("[SaveMePanelPopup(Clone)]", screen);
+        Assert.Contains("priceLabel: 1", screen);
+        Assert.Contains("reviveTokenLabel: 3", screen);
+        Assert.Equal(2, Play.Stats.GamesCount);
+    }
+
+    [Fact]
+    public void ReviveWithTokensCountsDownTakesTheTokensAndFliesOnWithShield()
+    {
+        Play.Boot("games_count=1", "revive_tokens=3");
+        Die();
+
+        Assert.Contains("reviveCountDownlabel: ", Play.Run("click reviveButton", "wait 0.3", "screen"));
+        Play.Run("wait 3");
+
+        Assert.Equal(GameState.Pause, Play.State);
+        Assert.True(SingletonMonoBehaviour<GameManager>.Instance.IsFromSaveMe);
+        Assert.Contains("revive_tokens = 2", Play.Run("prefs revive_tokens"));
+        Assert.True(Play.Stats.IsShieldActive);
+        Play.Run("tap");
+        Assert.Equal(GameState.Game, Play.State);
+        Fly(1f);
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.NotNull(Copter);
+    }
+
+    [Fact]
+    public void ReviveByVideoWhenTokensAreShort()
+    {
+        Play.Boot("games_count=1", "revive_tokens=0", "highscore=1000");
+        Die();
+        Play.Run("click closeButton", "wait 1", "click PlayButton", "wait 0.5");
+        Die();
+
+        string printed = Play.Run("click watchAndReviveButton", "wait 3.5");
+
+        Assert.Contains("[ads]", printed);
+        Assert.Equal(GameState.Pause, Play.State);
+        Assert.Equal(0, Play.Stats.ReviveTokens);
+    }
+
+    [Fact]
+    public void SkipOnANewBestShowsTheHighscorePopupThenTheResult()
+    {
+        Play.Boot("games_count=1");
+        Die();
+        int score = Play.Stats.Score;
+
+        string screen = Play.Run("click closeButton", "wait 1", "screen");
+
+        Assert.Contains("NEW HIGH SCORE!", screen);
+        Assert.Contains("highScoreLabel: " + score, screen);
+        Assert.Equal(score, Play.Stats.HighScore);
+        Assert.Contains("ScoreLabel: HIGH SCORE: " + score, Play.Run("click closeButton", "wait 1", "screen"));
+        Assert.Equal(GameState.Result, Play.State);
+    }
+
+    [Fact]
+    public void PlayAgainAndBackToStart()
+    {
+        Play.Boot("games_count=1", "highscore=1000");
+        Die();
+        Play.Run("click closeButton", "wait 1");
+
+        Play.Run("click PlayButton", "wait 0.5");
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.Equal(0, OverlappingChunks());
+        Die();
+        Assert.Equal(3, Play.Stats.GamesCount);
+        Play.Run("click closeButton", "wait 1");
+
+        string screen = Play.Run("click StartPanelButton", "wait 0.5", "screen");
+        Assert.Equal(GameState.TapToStart, Play.State);
+        Assert.Contains("TAP TO FLY", screen);
+        Play.Run("tap");
+        Assert.Equal(GameState.Game, Play.State);
+    }
+
+    [Fact]
+    public void PauseAndResumeFreezeTheLevel()
+    {
+        Play.Boot("games_count=1");
+        Play.Run("tap");
+        Fly(1f);
+
+        Play.Run("pause", "resume");
+        Assert.Equal(GameState.Pause, Play.State);
+        Chunk chunk = Chunks().Last();
+        float chunkX = chunk.transform.position.x;
+        int distance = Play.Stats.Distance;
+        Play.Run("wait 1");
+        Assert.Equal(chunkX, chunk.transform.position.x);
+        Assert.Equal(distance, Play.Stats.Distance);
+
+        Play.Run("click unpauseBackground");
+        Assert.Equal(GameState.Game, Play.State);
+        Fly(0.5f);
+        Assert.True(chunk.transform.position.x < chunkX);
+        Assert.True(Play.Stats.Distance > distance);
+    }
+
+    [Fact]
+    public void BackKeyOnEachScreenOfTheRun()
+    {
+        Play.Boot("games_count=1", "highscore=1000");
+        Play.Run("tap");
+        Play.Run("key escape");
+        Assert.Equal(GameState.Pause, Play.State);
+        Play.Run("key escape");
+        Assert.Equal(GameState.Game, Play.State);
+
+        Die();
+        Play.Run("key escape", "wait 1");
+        Assert.Equal(GameState.Result, Play.State);
+
+        Play.Run("key escape", "wait 0.5");
+        Assert.Equal(GameState.TapToStart, Play.State);
+    }
+
+    [Fact]
+    public void HeadstartRunFromTheResultScreen()
+    {
+        Play.Boot("games_count=1", "headstarts=2", "highscore=1000");
+        Die();
+        Play.Run("click closeButton", "wait 1");
+
+        Play.Run("click HeadstartButton");
+
+        HeadstartManager headstart = SingletonMonoBehaviour<HeadstartManager>.Instance;
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.True(headstart.IsActive);
+        Assert.Contains("headstarts = 1", Play.Run("prefs headstarts"));
+        Assert.Equal(headstart.HeadstartSpeed, SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier);
+        for (int i = 0; i < 100 && headstart.IsActive; i++)
+        {
+            Play.Run("wait 0.1");
+        }
+        Assert.False(headstart.IsActive);
+        Assert.NotNull(Copter);
+        Assert.True(Play.Stats.Distance >= headstart.HeadstartDuration);
+        Assert.Equal(OnlineSettingsManager.Settings.NormalSpeed, SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier);
+    }
+
+    [Fact]
+    public void TutorialHintOnTheFirstRun()
+    {
+        TutorialManager.isOff = TutorialManager.isOver = false;
+        Play.Boot();
+        Play.Run("tap", "wait 2");
+
+        Assert.Contains("HOLD TO FLY!", Play.Run("screen"));
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.NotNull(Copter);
+        Assert.True(SingletonMonoBehaviour<GameManager>.Instance.IsGamePaused);
+
+        Play.Run("press", "wait 0.3");
+        Assert.DoesNotContain("[TutorialPanel(Clone)]", Play.Run("screen"));
+        Assert.False(SingletonMonoBehaviour<GameManager>.Instance.IsGamePaused);
+        Fly(1f);
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.True(Play.Stats.Score > 0);
+    }
+
+    #endregion Jobs
+
+    #region Rules
+
+    [Fact]
+    public void ShieldSavesOnceAndTheNextTouchKills()
+    {
+        Play.Boot("games_count=1", "revive_tokens=3");
+        Die();
+        Play.Run("click reviveButton", "wait 3.5", "tap");
+
+        Play.Run("wait 2");
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.NotNull(Copter);
+        Assert.False(Play.Stats.IsShieldActive);
+
+        Play.Run("wait 2");
+        Assert.Equal(GameState.Popup, Play.State);
+    }
+
+    [Fact]
+    public void AnObstacleEndsTheRun()
+    {
+        Play.Boot("games_count=1");
+        Play.Run("tap");
+
+        Fly(15f, () => Copter == null, intoObstacle: true);
+        Play.Run("wait 1.5");
+
+        Assert.Equal(GameState.Popup, Play.State);
+        Assert.StartsWith("Obstacle", Play.Stats.DeathChunkBlock);
+    }
+
+    [Fact]
+    public void RevivePriceDoublesWithEachReviveOfTheRun()
+    {
+        Play.Boot("games_count=1", "revive_tokens=3");
+        Die();
+        Play.Run("click reviveButton", "wait 3.5", "tap", "wait 5");
+
+        Assert.Equal(GameState.Popup, Play.State);
+        string screen = Play.Run("screen");
+        Assert.Contains("priceLabel: 2", screen);
+        Assert.Contains("reviveTokenLabel: 2", screen);
+        Assert.Equal(2, Play.Stats.GamesCount);
+    }
+
+    [Fact]
+    public void TokensShortOfThePriceDoNotRevive()
+    {
+        Play.Boot("games_count=1", "revive_tokens=0");
+        Die();
+
+        Play.Run("click reviveButton", "wait 3.5");
+
+        Assert.Equal(GameState.Popup, Play.State);
+        Assert.Equal(0, Play.Stats.ReviveTokens);
+    }
+
+    [Fact]
+    public void HighScoreChangesOnlyWhenBeaten()
+    {
+        Play.Boot("games_count=1", "highscore=1000");
+        Die();
+        int score = Play.Stats.Score;
+
+        string screen = Play.Run("click closeButton", "wait 1", "screen");
+
+        Assert.Equal(GameState.Result, Play.State);
+        Assert.DoesNotContain("[HighscorePanelPopup(Clone)]", screen);
+        Assert.Contains("ScoreLabel: SCORE: " + score, screen);
+        Assert.Equal(1000, Play.Stats.HighScore);
+    }
+
+    [Fact]
+    public void HeadstartNeedsAStoredHeadstart()
+    {
+        Play.Boot("games_count=1", "headstarts=0", "highscore=1000");
+        Die();
+        Play.Run("click closeButton", "wait 1");
+
+        Play.Run("click HeadstartButton");
+
+        Assert.Equal(GameState.Result, Play.State);
+        Assert.False(SingletonMonoBehaviour<HeadstartManager>.Instance.IsActive);
+    }
+
+    [Fact]
+    public void TheFirstFlowIsCompletedByTheStoredOnboardingState()
+    {
+        Play.Boot("games_count=1");
+        Play.Run("tap");
+        Assert.False(Play.Stats.IsFirstFlowCompleted);
+
+        Play.Boot("games_count=1", "onboarding_save=1");
+        Play.Run("tap");
+        Assert.True(Play.Stats.IsFirstFlowCompleted);
+    }
+
+    [Fact]
+    public void TheLevelNeverHoldsTwoChunksInOnePlace()
+    {
+        Play.Boot("games_count=1", "highscore=1000");
+        Assert.Equal(0, OverlappingChunks());
+
+        Die();
+        Play.Run("click closeButton", "wait 1", "click StartPanelButton", "wait 0.5");
+        Assert.Equal(0, OverlappingChunks());
+    }
+
+    [Fact]
+    public void ShieldPickupActivatesTheShield()
+    {
+        StartWithOnboardingPickup(6);
+
+        Fly(15f, () => Play.Stats.IsShieldActive, "ShieldPickup");
+
+        Assert.True(Play.Stats.IsShieldActive);
+    }
+
+    [Fact]
+    public void ChilliPickupSpeedsTheLevelUp()
+    {
+        StartWithOnboardingPickup(5);
+
+        Fly(15f, () => Play.Stats.IsChilliActive, "ChilliBlock");
+
+        Assert.True(Play.Stats.IsChilliActive);
+        Assert.Equal(1.3f, SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier);
+    }
+
+    [Fact]
+    public void EvilCheesePickupTakesEffect()
+    {
+        StartWithOnboardingPickup(4);
+
+        Fly(15f, () => Play.Stats.IsCheeseActive, "EvilCheeseBlock");
+        Fly(0.6f);
+
+        Assert.True(Play.Stats.IsCheeseActive);
+        Assert.Equal(1.15f, Copter.GetComponentInChildren<SkinComponent>().transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void FruitPickupAddsItsPoints()
+    {
+        StartWithOnboardingPickup(2);
+
+        Fly(15f, () => Play.Stats.PointsPickupsSession > 0, "Score3Block");
+
+        Assert.Equal(OnlineSettingsManager.Settings.BigPointPickup, Play.Stats.PointsPickupsSession);
+    }
+
+    #endregion Rules
+
+    #region Helpers
+
+    private static Character Copter
+    {
+        get { return SingletonMonoBehaviour<LevelManager>.Instance.Character; }
+    }
+
+    private static Chunk[] Chunks()
+    {
+        return Host.FindAll<Chunk>().OrderBy(chunk => chunk.transform.position.x).ToArray();
+    }
+
+    /// <summary>Chunks that start before the chunk on their left ends.</summary>
+    private static int OverlappingChunks()
+    {
+        Chunk[] chunks = Chunks();
+        return chunks.Zip(chunks.Skip(1), (left, right) => right.StartPosition.x < left.EndPosition.x - 0.5f).Count(overlap => overlap);
+    }
+
+    /// <summary>
+    /// Starts a run whose first pickup is the onboarding pickup of the given count (PickupChunkPrefabLink: the
+    /// first of every three pickups while the onboarding mission is on).
+    /// </summary>
+    private static void StartWithOnboardingPickup(int onboardingCount)
+    {
+        Play.Boot("games_count=1", "onboarding_count=" + onboardingCount);
+        typeof(PickupChunkPrefabLink).GetField("pickupCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 3);
+        Play.Run("tap");
+    }
+
+    /// <summary>Taps to start when on the start screen, lets go and waits for Save Me to show.</summary>
+    private static void Die()
+    {
+        if (Play.State == GameState.TapToStart)
+        {
+            Play.Run("tap");
+        }
+        for (int i = 0; i < 50 && Play.State != GameState.Popup; i++)
+        {
+            Play.Run("release", "wait 0.1");
+        }
+        Play.Run("wait 0.5");
+    }
+
+    /// <summary>
+    /// Flies with short press/release steps: away from the next obstacle, else to the next pickup of the given
+    /// name (candy by default), else to the middle; or into the next obstacle.
+    /// </summary>
+    private static void Fly(float seconds, Func<bool> until = null, string pickup = "CoinBlock", bool intoObstacle = false)
+    {
+        for (float time = 0f; time < seconds && (until == null || !until()); time += 0.05f)
+        {
+            Character copter = Copter;
+            if (copter == null || Play.State != GameState.Game)
+            {
+                break;
+            }
+            LevelComponent[] ahead = Host.FindAll<LevelComponent>()
+                .Where(part => !(part is ChunkPrefabLink) && part.transform.position.x > -2f && part.transform.position.x < 7f)
+                .OrderBy(part => part.transform.position.x).ToArray();
+            LevelComponent obstacle = ahead.FirstOrDefault(part => part.ComponentType == LevelComponentType.obstacles);
+            LevelComponent candy = ahead.FirstOrDefault(part => part.name == pickup && part.transform.position.x > -0.5f);
+            float target = obstacle != null ? (intoObstacle ? obstacle.transform.position.y : obstacle.transform.position.y > 1f ? -3f : 3f) : candy != null ? candy.transform.position.y : 0f;
+            float predicted = copter.transform.position.y + copter.GetComponent<Rigidbody>().velocity.y * 0.15f;
+            Play.Run(predicted < target ? "press" : "release", "wait 0.05");
+        }
+        Play.Run("release");
+    }
+
+    #endregion Helpers
+}
