@@ -18,7 +18,7 @@ public static class SceneLevel
     private const float Gap = 5f;           // half height of the cave
     private const float BlockHalf = 16f;     // half height of a floor/ceiling block (Level.CountLineYPos counts with 16)
     private const float CellWidth = 3f;
-    private const int CellsPerChunk = 6;
+    private const int CellsPerChunk = 8;
 
     private static readonly Skin[] Skins = (Skin[])Enum.GetValues(typeof(Skin));
     private static readonly BlockType[] BlockTypes = (BlockType[])Enum.GetValues(typeof(BlockType));
@@ -44,11 +44,11 @@ public static class SceneLevel
     /// Chunk layouts, one token per cell: upper case an obstacle (T hanging from the ceiling, M in the middle,
     /// B standing on the floor), lower case a pickup (u up, m middle, d down), '.' nothing.
     /// </summary>
-    private static readonly string[] StartLayouts = { ". . . . . .", ". . . . . ." };
-    private static readonly string[] EasyLayouts = { "u . T . . m", "d . . B . u", ". m . . M ." };
-    private static readonly string[] NormalLayouts = { "T . u B . .", ". B . d T .", "M . u . B m" };
-    private static readonly string[] HardLayouts = { "T . B . T d", "B u T . M .", ". M d T . B" };
-    private static readonly string[] CandyLayouts = { "m u u m d d", "d d m u u m" };
+    private static readonly string[] StartLayouts = { ". . . . . . . .", ". . . . . . . ." };
+    private static readonly string[] EasyLayouts = { "u . T . . m . .", "d . . B . u . .", ". m . . M . . ." };
+    private static readonly string[] NormalLayouts = { "T . u B . . . .", ". B . d T . . .", "M . u . B m . ." };
+    private static readonly string[] HardLayouts = { "T . B . T d . .", "B u T . M . . .", ". M d T . B . ." };
+    private static readonly string[] CandyLayouts = { "m u u m d d . .", "d d m u u m . ." };
 
     private static GameObject folder;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,13 @@ public static class Play
     /// <summary>A new install (fresh data folder) with the given prefs stored ("key=value"), booted to the start screen.</summary>
     public static void Boot(params string[] prefs)
     {
+        Boot(true, prefs);
+    }
+
+    /// <summary>The same, with the device online or offline.</summary>
+    public static void Boot(bool online, params string[] prefs)
+    {
+        NewProcess(online);
         Host.Reset();
         string data = Path.Combine(Path.GetTempPath(), "jellycopter-test-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = data;
@@ -22,6 +30,18 @@ public static class Play
         Host.Reset();
         Program.Boot(data);
         Program.Wait(2f);
+    }
+
+    /// <summary>What a fresh start of the app has: the game's static state as first loaded.</summary>
+    private static void NewProcess(bool online)
+    {
+        Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(ShopManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+        typeof(PickupChunkPrefabLink).GetField("pickupCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 3);
+        TutorialManager.isOff = TutorialManager.isOver = false;
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>

@@ -279,11 +279,6 @@ public class RewardTests
     /// <summary>A new install past the tutorial with the given prefs (a new process: online, no store connection yet).</summary>
     internal static void Boot(params string[] prefs)
     {
-        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-        {
-            typeof(ShopManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Play.Boot(new[] { "games_count=5", "roulette_activation=1", "is_free_gift_activation=1" }.Concat(prefs).ToArray());
     }
 

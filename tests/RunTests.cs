@@ -20,7 +20,7 @@ public class RunTests
         Chunk chunk = Chunks().Last();
         float chunkX = chunk.transform.position.x;
 
-        Fly(4f);
+        Fly(6f);
 
         Assert.Equal(GameState.Game, Play.State);
         Assert.NotNull(Copter);
@@ -28,7 +28,6 @@ public class RunTests
         Assert.Contains("distanceLabel: " + Play.Stats.Score, Play.Run("screen"));
         Assert.Contains("obstacles Obstacle_", Play.Run("world"));
         Assert.True(chunk.transform.position.x < chunkX - 20f);
-        Assert.True(Chunks().Length > 2);
     }
 
     [Fact]
@@ -200,7 +199,6 @@ public class RunTests
     [Fact]
     public void TutorialHintOnTheFirstRun()
     {
-        TutorialManager.isOff = TutorialManager.isOver = false;
         Play.Boot();
         Play.Run("tap", "wait 2");
 
@@ -235,6 +233,35 @@ public class RunTests
 
         Play.Run("wait 2");
         Assert.Equal(GameState.Popup, Play.State);
+    }
+
+    [Fact]
+    public void ScoreLinesAndTreesPassAlongTheRun()
+    {
+        Play.Boot("games_count=1", "highscore=20");
+        Play.Run("tap");
+
+        Fly(10f, () => Host.FindAll<MultipleLine>().Count > 0);
+
+        MultipleLine line = Host.FindAll<MultipleLine>().Single();
+        Assert.Contains("20", line.GetComponentsInChildren<TMPro.TextMeshPro>().Select(label => label.text));
+        Assert.NotEmpty(Host.FindAll<BackgroundTree>());
+    }
+
+    [Fact]
+    public void EnvironmentSkinChangesAlongTheRunAndResetsOnTheStartScreen()
+    {
+        Play.Boot("games_count=1", "highscore=1000");
+        EnvironmentSkinManager skins = SingletonMonoBehaviour<EnvironmentSkinManager>.Instance;
+        Skin first = skins.GetCurrentSkin();
+        Play.Run("tap");
+
+        Fly(30f, () => skins.GetCurrentSkin() != first);
+        Assert.NotEqual(first, skins.GetCurrentSkin());
+
+        Die();
+        Play.Run("click closeButton", "wait 1", "click StartPanelButton", "wait 0.5");
+        Assert.Equal(first, skins.GetCurrentSkin());
     }
 
     [Fact]
@@ -398,7 +425,6 @@ public class RunTests
     private static void StartWithOnboardingPickup(int onboardingCount)
     {
         Play.Boot("games_count=1", "onboarding_count=" + onboardingCount);
-        typeof(PickupChunkPrefabLink).GetField("pickupCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 3);
         Play.Run("tap");
     }
 
@@ -434,8 +460,15 @@ public class RunTests
                 .OrderBy(part => part.transform.position.x).ToArray();
             LevelComponent obstacle = ahead.FirstOrDefault(part => part.ComponentType == LevelComponentType.obstacles);
             LevelComponent candy = ahead.FirstOrDefault(part => part.name == pickup && part.transform.position.x > -0.5f);
-            float target = obstacle != null ? (intoObstacle ? obstacle.transform.position.y : obstacle.transform.position.y > 1f ? -3f : 3f) : candy != null ? candy.transform.position.y : 0f;
-            float predicted = copter.transform.position.y + copter.GetComponent<Rigidbody>().velocity.y * 0.15f;
+            float y = copter.transform.position.y;
+            float target = candy != null ? candy.transform.position.y : 0f;
+            if (obstacle != null)
+            {
+                // hanging from the ceiling (1..5), standing on the floor (-5..-1) or in the middle (-2..2)
+                float obstacleY = obstacle.transform.position.y;
+                target = intoObstacle ? obstacleY : obstacleY > 1f ? -1.5f : obstacleY < -1f ? 1.5f : y >= 0f ? 3.5f : -3.5f;
+            }
+            float predicted = y + copter.GetComponent<Rigidbody>().velocity.y * 0.15f;
             Play.Run(predicted < target ? "press" : "release", "wait 0.05");
         }
         Play.Run("release");

@@ -38,14 +38,12 @@ public class ServicesTests
         CultureInfo current = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo(culture);
         CultureInfo.CurrentCulture.ClearCachedData();
-        Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         try
         {
-            Play.Boot(prefs);
+            Play.Boot(online, prefs);
         }
         finally
         {
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             CultureInfo.CurrentCulture = current;
             current.ClearCachedData();
         }
