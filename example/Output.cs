@@ -26,7 +26,7 @@ public static class Output
         {
             text.AppendLine("character " + character.name + " at " + Format(character.transform.position));
         }
-        foreach (Chunk chunk in Host.FindAll<Chunk>().Where(c => InView(c.transform.position.x)))
+        foreach (Chunk chunk in Host.FindAll<Chunk>().Where(c => c.EndPosition.x > -8f && c.StartPosition.x < 15f))
         {
             text.AppendLine("chunk " + chunk.name + " at x " + chunk.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
             foreach (LevelComponent part in chunk.GetComponentsInChildren<LevelComponent>().Where(p => !(p is ChunkPrefabLink) && InView(p.transform.position.x)))
