@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -42,16 +40,7 @@ public static class Scene
 
         Placeholders.Fill(Prefabs);
         Placeholders.Fill(Root);
-        SetTexts();
         Root.SetActive(true);
-    }
-
-    /// <summary>The labels whose text the prefabs hold (the code never sets it), in English from the strings file.</summary>
-    private static void SetTexts()
-    {
-        JObject strings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", LocalisationManager.STRINGS_FILE)));
-        StartPanel start = Prefabs.GetComponentInChildren<StartPanel>(true);
-        Get<TextMeshProUGUI>(start, "TapToFlyLabel").text = (string)strings["ui.screen.taptostart.taptostart"];
     }
 
     /// <summary>Reads a serialized field by name.</summary>
@@ -82,8 +71,8 @@ public static class Scene
         Field(target, field).SetValue(target, value);
     }
 
-    /// <summary>A field by name, private fields of base classes included.</summary>
-    private static FieldInfo Field(object target, string field)
+    /// <summary>A field by name, private fields of base classes included; null when it has none and it is not required.</summary>
+    public static FieldInfo Field(object target, string field, bool required = true)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)
         {
@@ -93,7 +82,7 @@ public static class Scene
                 return info;
             }
         }
-        throw new MissingFieldException(target.GetType().Name, field);
+        return required ? throw new MissingFieldException(target.GetType().Name, field) : null;
     }
 
     private static bool IsManager(Type type)

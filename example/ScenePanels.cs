@@ -36,6 +36,23 @@ public static class ScenePanels
 
     #region Panels
 
+    private static void Build(StartPanel p)
+    {
+        Set(p, "TapToFlyLabel", Label(p.gameObject, "TapToFlyLabel"));
+        p.GetComponentInChildren<TextMeshProUGUI>(true).text = Text("ui.screen.taptostart.taptostart");
+    }
+
+    /// <summary>The score and the level display show and hide with their holders.</summary>
+    private static void Build(DistancePanel p)
+    {
+        GameObject score = Scene.Child(p.gameObject, "scoreTransform");
+        GameObject level = Scene.Child(p.gameObject, "LevelDisplayTransform");
+        Set(p, "scoreTransform", score.transform);
+        Set(p, "LevelDisplayTransform", level.transform);
+        Set(p, "distanceLabel", Label(score, "distanceLabel"));
+        Set(p, "levelLabel", Label(level, "levelLabel"));
+    }
+
     private static void Build(CoinsPanel p)
     {
         Btn(p, "coinButton");
@@ -428,14 +445,7 @@ public static class ScenePanels
 
     private static bool Has(Component owner, string field)
     {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null)
-            {
-                return true;
-            }
-        }
-        return false;
+        return Scene.Field(owner, field, false) != null;
     }
 
     /// <summary>Wires the button as Unity's inspector does: the call survives Instantiate, aimed at the copy's component.</summary>
