@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,7 +30,7 @@ public static class Placeholders
         }
     }
 
-    public static void Fill(object target, int depth)
+    private static void Fill(object target, int depth)
     {
         if (target == null || target.GetType().Assembly != game || depth > 3)
         {
@@ -84,7 +82,7 @@ public static class Placeholders
     }
 
     /// <summary>A blank object of the type: a child object named after the field for components.</summary>
-    public static Object Make(Type type, string name, Transform holder)
+    private static Object Make(Type type, string name, Transform holder)
     {
         if (type == typeof(Object))
         {
@@ -92,12 +90,7 @@ public static class Placeholders
         }
         if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
         {
-            GameObject child = new GameObject(name);
-            if (holder is RectTransform)
-            {
-                child.AddComponent<RectTransform>();
-            }
-            child.transform.SetParent(holder, false);
+            GameObject child = Scene.Child(holder.gameObject, name);
             if (type == typeof(GameObject))
             {
                 return child;
@@ -135,7 +128,7 @@ public static class Placeholders
     }
 
     /// <summary>The fields Unity serializes: public ones and those marked [SerializeField], base classes included.</summary>
-    public static IEnumerable<FieldInfo> SerializedFields(Type type)
+    private static IEnumerable<FieldInfo> SerializedFields(Type type)
     {
         for (Type t = type; t != null && t.Assembly == game; t = t.BaseType)
         {

@@ -30,7 +30,8 @@ public static class Program
                 break;
             }
         }
-        Shutdown();
+        Host.Quit();
+        PlayerPrefs.Save();
     }
 
     /// <summary>Sets the device folders and the services of this machine, builds the scene and runs its first frame.</summary>
@@ -48,12 +49,6 @@ public static class Program
         NistDaytimeServer.Start();
         Scene.Build();
         Host.Frame(FrameTime);
-    }
-
-    public static void Shutdown()
-    {
-        Host.Quit();
-        PlayerPrefs.Save();
     }
 
     public static void Wait(float seconds)

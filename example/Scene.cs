@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// The game's scene, built in code as Unity would load it: every manager, the cameras, the UI canvas
@@ -41,12 +40,6 @@ public static class Scene
         Placeholders.Fill(Prefabs);
         Placeholders.Fill(Root);
         Root.SetActive(true);
-    }
-
-    /// <summary>Reads a serialized field by name.</summary>
-    public static T Get<T>(object target, string field)
-    {
-        return (T)Field(target, field).GetValue(target);
     }
 
     /// <summary>A new child object of the parent.</summary>

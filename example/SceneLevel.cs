@@ -71,11 +71,7 @@ public static class SceneLevel
         BuildComponents(Manager<LevelComponentsDataManager>());
         BuildEnvironment(Manager<EnvironmentSkinManager>());
 
-        Light light = root.transform.Find("Directional Light")?.GetComponent<Light>();
-        if (light != null)
-        {
-            Set(Manager<GameManager>(), "directionalLightInGame", light);
-        }
+        Set(Manager<GameManager>(), "directionalLightInGame", root.transform.Find("Directional Light").GetComponent<Light>());
 
         LevelManager levelManager = Manager<LevelManager>();
         Set(levelManager, "level", level);
@@ -283,10 +279,7 @@ public static class SceneLevel
         Pickup component = pickup.GetComponent<Pickup>();
         component.ComponentType = type;
         Set(component, "modelCachedTransform", Child(pickup, "Model", typeof(MeshRenderer)).transform);
-        SphereCollider collider = Child(pickup, "Collider", typeof(SphereCollider)).GetComponent<SphereCollider>();
-        collider.radius = 0.6f;
-        collider.isTrigger = true;
-        Set(component, "colliderObject", collider.gameObject);
+        Set(component, "colliderObject", Collider(pickup, "Collider", 0.6f, true).gameObject);
         Set(component, "particles", Particles(pickup, "Particles"));
         Set(component, "particlsesOnCatch", Particles(pickup, "CatchParticles"));
         return component;

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Scene;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -193,9 +194,9 @@ public static class ScenePanels
         Add<TextMeshProUGUI>(p, "rouletteCostLabelCandy", candies);
         Wired(candies, "okCandiesButton", p, nameof(RoulettePanelPopup.CloseButton_OnClick));
         Wired(candies, "spinAgainCandiesButton", p, nameof(RoulettePanelPopup.ReSpinButton_OnClick));
-        foreach (string screen in new[] { "RewardObject", "RewardObjectNoSpin", "RewardCandies" })
+        foreach (GameObject screen in new[] { reward, noSpin, candies })
         {
-            Scene.Get<GameObject>(p, screen).SetActive(false);
+            screen.SetActive(false);
         }
         Btn(p, "closeButton", nameof(RoulettePanelPopup.CloseButton_OnClick));
     }
@@ -235,29 +236,20 @@ public static class ScenePanels
         Wired(Add<GameObject>(p, "noVideoButtonObject"), "OkButton", p, nameof(FreeGiftPanelPopup.CloseButton_OnClick));
     }
 
+    /// <summary>Also the popups derived from it (no ads, dev info): Build picks the closest parameter type.</summary>
     private static void Build(GenericPanelPopup p)
     {
-        GenericButtons(p, "mainButton", "buttonText");
-    }
-
-    private static void Build(NoAdsPopup p)
-    {
-        GenericButtons(p, "mainButton", "buttonText");
-    }
-
-    private static void Build(DevInfoPopUp p)
-    {
-        GenericButtons(p, "mainButton", "buttonText");
+        GenericButtons(p);
     }
 
     private static void Build(FacebookPopUp p)
     {
-        GenericButtons(p, "mainButton", "buttonText");
+        GenericButtons(p);
     }
 
     private static void Build(DailyChallangePopUp p)
     {
-        GenericButtons(p, "mainButton", "buttonText");
+        GenericButtons(p);
         GameObject pickup = Scene.Child(holder, "DailyPickup", typeof(Image));
         Set(p, "prefabPickupElement", pickup);
         List<Condition.PropertyType> types = Enum.GetValues(typeof(Condition.PropertyType)).Cast<Condition.PropertyType>().Where(t => t != Condition.PropertyType.SpecificCharacter).ToList();
@@ -297,7 +289,7 @@ public static class ScenePanels
         Set(p, "fireworks", Enumerable.Range(0, 2).Select(i => Scene.Child(holder, "CandyFireworks" + i, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray());
         Set(p, "curve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
         Set(p, "coinRreward", Scene.Child(holder, "CandyRewardModel"));
-        GenericButtons(p, "mainButton", "buttonText");
+        GenericButtons(p);
     }
 
     private static void Build(SpentTokensPanelPopup p)
@@ -328,10 +320,7 @@ public static class ScenePanels
     private static void RouletteModels()
     {
         RouletteManager roulette = Scene.Root.GetComponentInChildren<RouletteManager>(true);
-        if (Scene.Get<GameObject[]>(roulette, "prefabsForRoulette") == null)
-        {
-            Scene.Set(roulette, "prefabsForRoulette", new[] { RouletteManager.ROULETTE_MANAGER_HEADSTART_NAME, RouletteManager.ROULETTE_MANAGER_REVIVE_NAME }.Select(n => Scene.Child(holder, n)).ToArray());
-        }
+        Scene.Set(roulette, "prefabsForRoulette", new[] { RouletteManager.ROULETTE_MANAGER_HEADSTART_NAME, RouletteManager.ROULETTE_MANAGER_REVIVE_NAME }.Select(n => Scene.Child(holder, n)).ToArray());
     }
 
     /// <summary>The result screen's try-for-free offer as the inspector sets it: offered in 30 % of the results from the third game on, at most every 10 minutes.</summary>
@@ -356,10 +345,10 @@ public static class ScenePanels
     }
 
     /// <summary>The popup's buttons inside the interactable elements, which SetWaitPopup hides.</summary>
-    private static void GenericButtons(Component p, string main, string mainText)
+    private static void GenericButtons(Component p)
     {
         GameObject elements = Add<GameObject>(p, "interactableElements");
-        Add<TextMeshProUGUI>(p, mainText, Btn(p, main, null, elements).gameObject);
+        Add<TextMeshProUGUI>(p, "buttonText", Btn(p, "mainButton", null, elements).gameObject);
         if (Has(p, "closeButton"))
         {
             Btn(p, "closeButton", null, elements);
@@ -436,11 +425,6 @@ public static class ScenePanels
     private static Sprite Sprite(string name)
     {
         return new Sprite { name = name };
-    }
-
-    private static void Set(Component owner, string field, object value)
-    {
-        Scene.Set(owner, field, value);
     }
 
     private static bool Has(Component owner, string field)

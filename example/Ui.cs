@@ -11,16 +11,11 @@ using UnityEngine.UI;
 /// </summary>
 public static class Ui
 {
-    /// <summary>The open panels (active, under the canvas), in hierarchy order.</summary>
-    public static List<PanelBase> OpenPanels()
-    {
-        return Scene.Canvas.GetComponentsInChildren<PanelBase>().Where(p => p.gameObject.activeInHierarchy).ToList();
-    }
-
+    /// <summary>The open panels (active, under the canvas) in hierarchy order, with their labels and buttons.</summary>
     public static string Describe()
     {
         StringBuilder text = new StringBuilder();
-        foreach (PanelBase panel in OpenPanels())
+        foreach (PanelBase panel in Scene.Canvas.GetComponentsInChildren<PanelBase>().Where(p => p.gameObject.activeInHierarchy))
         {
             text.AppendLine("[" + panel.name + "]");
             foreach (TMP_Text label in panel.GetComponentsInChildren<TMP_Text>())

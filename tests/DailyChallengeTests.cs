@@ -4,11 +4,6 @@ using Xunit;
 /// <summary>Daily challenge (drawn at boot, checked at each run's end, popup) and the daily leaderboard against the bots.</summary>
 public class DailyChallengeTests
 {
-    private static readonly string[] PastOnboarding =
-    {
-        "onboarding_save=1", "onboarding_expired=1", "onboarding_count=7", "checkmissionvalue=9", "level=5", "total_experience-key=200"
-    };
-
     private const string LowBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":3,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":5,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":8,\"idChar\":2,\"idSkin\":5}]";
 
     private static DailyChallengeManager Daily
@@ -76,7 +71,7 @@ public class DailyChallengeTests
     [Fact]
     public void Leaderboard_BeatingTheBotsGivesTheChestRewardOnce()
     {
-        Play.Boot(MissionTests.With(PastOnboarding, "coins=200", LowBots));
+        Play.Boot(MissionTests.With(Play.PastOnboarding, "coins=200", LowBots));
         string board = Play.Run("screen");
         AssertInOrder(board, "Name: Maya P.", "Name: Hugo W.", "Name: Mia F.", "Name: ME");
 
@@ -138,7 +133,7 @@ public class DailyChallengeTests
     [Fact]
     public void Leaderboard_BotsAndThePlayerAreMadePastLevelTwoAndTheDailyScoreGoesOnThePlayersRow()
     {
-        Play.Boot(PastOnboarding);
+        Play.Boot(Play.PastOnboarding);
         FBManager fb = SingletonMonoBehaviour<FBManager>.Instance;
 
         Assert.Equal(3, fb.fakeFBUsers.Count);

@@ -5,12 +5,6 @@ using Xunit;
 /// <summary>Missions (onboarding, regular, claim, skip, next-mission timer), experience and level up.</summary>
 public class MissionTests
 {
-    // Past the onboarding: regular missions, the skip button, level 5.
-    private static readonly string[] PastOnboarding =
-    {
-        "onboarding_save=1", "onboarding_expired=1", "onboarding_count=7", "checkmissionvalue=9", "level=5", "total_experience-key=200"
-    };
-
     #region Jobs
 
     [Fact]
@@ -35,7 +29,7 @@ public class MissionTests
     [Fact]
     public void Missions_SkipSpendsCandiesAndRaisesThePrice()
     {
-        Play.Boot(With(PastOnboarding, "coins=200"));
+        Play.Boot(With(Play.PastOnboarding, "coins=200"));
         Play.Run("click closeButton", "wait 1", "tap");
         string result = EndRunToResult();
         Assert.Contains("CostSkipLabel: 10", result);
@@ -52,7 +46,7 @@ public class MissionTests
     public void Missions_NextMissionTimerShowsWhileTheMissionWaits()
     {
         string pending = MissionJson(3, "missions.distance.reach", DateTime.Now.AddMinutes(10));
-        Play.Boot(With(PastOnboarding, "games_count=1", "active_mission=" + pending));
+        Play.Boot(With(Play.PastOnboarding, "games_count=1", "active_mission=" + pending));
         Play.Run("click closeButton", "wait 1", "tap");
         string result = EndRunToResult();
 
@@ -185,7 +179,7 @@ public class MissionTests
         string twoStrawberries = MissionJson(9, "missions.collect.strawberries", DateTime.Now.AddDays(-1))
             .Replace("\"Property\":0,\"Operator\":0,\"Value\":300.0,\"Incremental\":false", "\"Property\":13,\"Operator\":0,\"Value\":2,\"Incremental\":true")
             .Replace("\"HasBeenShowed\":false", "\"HasBeenShowed\":true"); // shown on an earlier result
-        Play.Boot(With(PastOnboarding, "games_count=1", "active_mission=" + twoStrawberries));
+        Play.Boot(With(Play.PastOnboarding, "games_count=1", "active_mission=" + twoStrawberries));
         Play.Run("click closeButton", "wait 1", "tap");
         PickUp(1);
         EndRunToResult();
@@ -194,7 +188,7 @@ public class MissionTests
 
         string distance = MissionJson(3, "missions.distance.reach", DateTime.Now.AddDays(-1)).Replace("300.0", "20")
             .Replace("\"HasBeenShowed\":false", "\"HasBeenShowed\":true");
-        Play.Boot(With(PastOnboarding, "games_count=1", "active_mission=" + distance));
+        Play.Boot(With(Play.PastOnboarding, "games_count=1", "active_mission=" + distance));
         Play.Run("click closeButton", "wait 1", "tap");
         Play.Stats.PointsPickupsSession = 25;
         EndRunToResult();
@@ -204,7 +198,7 @@ public class MissionTests
     [Fact]
     public void MissionManager_SkipIsRefusedWithoutEnoughCandies()
     {
-        Play.Boot(With(PastOnboarding, "coins=5"));
+        Play.Boot(With(Play.PastOnboarding, "coins=5"));
         MissionManager missions = SingletonMonoBehaviour<MissionManager>.Instance;
         string before = missions.SavedMission.Description + missions.SavedMission.ID;
 

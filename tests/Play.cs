@@ -47,21 +47,41 @@ public static class Play
     /// <summary>Runs the commands and returns what they printed.</summary>
     public static string Run(params string[] commands)
     {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
+        return Capture(() =>
         {
             foreach (string command in commands)
             {
                 Program.Run(command);
             }
+        });
+    }
+
+    /// <summary>What the action printed.</summary>
+    public static string Capture(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
         }
         finally
         {
             Console.SetOut(console);
         }
         return output.ToString();
+    }
+
+    /// <summary>Prefs past the onboarding: regular missions, the skip button, level 5.</summary>
+    public static readonly string[] PastOnboarding =
+    {
+        "onboarding_save=1", "onboarding_expired=1", "onboarding_count=7", "checkmissionvalue=9", "level=5", "total_experience-key=200"
+    };
+
+    public static Character Copter
+    {
+        get { return SingletonMonoBehaviour<LevelManager>.Instance.Character; }
     }
 
     public static GameState State

@@ -23,7 +23,7 @@ public class RunTests
         Fly(6f);
 
         Assert.Equal(GameState.Game, Play.State);
-        Assert.NotNull(Copter);
+        Assert.NotNull(Play.Copter);
         Assert.True(Play.Stats.Distance >= 30, "distance " + Play.Stats.Distance);
         Assert.Contains("distanceLabel: " + Play.Stats.Score, Play.Run("screen"));
         Assert.Contains("obstacles Obstacle_", Play.Run("world"));
@@ -76,7 +76,7 @@ public class RunTests
         Assert.Equal(GameState.Game, Play.State);
         Fly(1f);
         Assert.Equal(GameState.Game, Play.State);
-        Assert.NotNull(Copter);
+        Assert.NotNull(Play.Copter);
     }
 
     [Fact]
@@ -191,7 +191,7 @@ public class RunTests
             Play.Run("wait 0.1");
         }
         Assert.False(headstart.IsActive);
-        Assert.NotNull(Copter);
+        Assert.NotNull(Play.Copter);
         Assert.True(Play.Stats.Distance >= headstart.HeadstartDuration);
         Assert.Equal(OnlineSettingsManager.Settings.NormalSpeed, SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier);
     }
@@ -204,7 +204,7 @@ public class RunTests
 
         Assert.Contains("HOLD TO FLY!", Play.Run("screen"));
         Assert.Equal(GameState.Game, Play.State);
-        Assert.NotNull(Copter);
+        Assert.NotNull(Play.Copter);
         Assert.True(SingletonMonoBehaviour<GameManager>.Instance.IsGamePaused);
 
         Play.Run("press", "wait 0.3");
@@ -228,7 +228,7 @@ public class RunTests
 
         Play.Run("wait 2");
         Assert.Equal(GameState.Game, Play.State);
-        Assert.NotNull(Copter);
+        Assert.NotNull(Play.Copter);
         Assert.False(Play.Stats.IsShieldActive);
 
         Play.Run("wait 2");
@@ -270,7 +270,7 @@ public class RunTests
         Play.Boot("games_count=1");
         Play.Run("tap");
 
-        Fly(15f, () => Copter == null, intoObstacle: true);
+        Fly(15f, () => Play.Copter == null, intoObstacle: true);
         Play.Run("wait 1.5");
 
         Assert.Equal(GameState.Popup, Play.State);
@@ -384,7 +384,7 @@ public class RunTests
         Fly(0.6f);
 
         Assert.True(Play.Stats.IsCheeseActive);
-        Assert.Equal(1.15f, Copter.GetComponentInChildren<SkinComponent>().transform.localScale.x, 2);
+        Assert.Equal(1.15f, Play.Copter.GetComponentInChildren<SkinComponent>().transform.localScale.x, 2);
     }
 
     [Fact]
@@ -400,11 +400,6 @@ public class RunTests
     #endregion Rules
 
     #region Helpers
-
-    private static Character Copter
-    {
-        get { return SingletonMonoBehaviour<LevelManager>.Instance.Character; }
-    }
 
     private static Chunk[] Chunks()
     {
@@ -450,7 +445,7 @@ public class RunTests
     {
         for (float time = 0f; time < seconds && (until == null || !until()); time += 0.05f)
         {
-            Character copter = Copter;
+            Character copter = Play.Copter;
             if (copter == null || Play.State != GameState.Game)
             {
                 break;

@@ -149,13 +149,13 @@ public class ServicesTests
         RateMeManager rateMe = SingletonMonoBehaviour<RateMeManager>.Instance;
         ProposalManager proposals = SingletonMonoBehaviour<ProposalManager>.Instance;
 
-        Assert.Contains("[url] market://details?id=com.veltano.jellycopter", Capture(rateMe.RateAppAction));
+        Assert.Contains("[url] market://details?id=com.veltano.jellycopter", Play.Capture(rateMe.RateAppAction));
         Assert.False(rateMe.IsRateMeAvalaible);
         Assert.False(proposals.IsRateUsAvailable);
 
-        Assert.Contains("[url] https://twitter.example/studio", Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
-        Assert.Contains("[url] https://twitter.example/partner", Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
-        Assert.DoesNotContain("[url]", Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
+        Assert.Contains("[url] https://twitter.example/studio", Play.Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
+        Assert.Contains("[url] https://twitter.example/partner", Play.Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
+        Assert.DoesNotContain("[url]", Play.Capture(() => rateMe.FollowAction(ProposalMenuType.Twitter)));
         Assert.False(proposals.IsFollowTwitter);
     }
 
@@ -179,21 +179,6 @@ public class ServicesTests
 
     #region Rules
 
-    private static string Capture(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
 
     [Fact]
     public void Multiplier_BoostEndsIntoCooldownAndCandiesCountOnce()
@@ -292,7 +277,7 @@ public class ServicesTests
     public void GameCenter_SignedOutReportsNoAchievementAndHasNoFriends()
     {
         Play.Boot();
-        Assert.Equal(string.Empty, Capture(() => SingletonMonoBehaviour<GameCenterManager>.Instance.ReportAchievementTries(1000)));
+        Assert.Equal(string.Empty, Play.Capture(() => SingletonMonoBehaviour<GameCenterManager>.Instance.ReportAchievementTries(1000)));
         Assert.Equal(string.Empty, Play.Stats.AchievementsUnlockedSet);
         Assert.Empty(SingletonMonoBehaviour<ScoreManager>.Instance.Friends);
     }

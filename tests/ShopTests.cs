@@ -77,9 +77,9 @@ public class ShopTests
         Assert.Equal(GameState.TapToStart, Play.State);
         Assert.Equal((int)CharacterType.Catacopter, Play.Stats.LastCharacterID);
         Play.Run("tap", "wait 0.5");
-        Assert.Equal(CharacterType.Catacopter, Copter.Type);
+        Assert.Equal(CharacterType.Catacopter, Play.Copter.Type);
         SingletonMonoBehaviour<GameManager>.Instance.RestartGame();
-        Assert.Equal(CharacterType.Catacopter, Copter.Type);
+        Assert.Equal(CharacterType.Catacopter, Play.Copter.Type);
     }
 
     [Fact]
@@ -118,11 +118,11 @@ public class ShopTests
         Play.Run("click TryForFreeButton", "wait 1");
 
         Assert.Equal(GameState.TapToStart, Play.State);
-        Assert.Equal(tried.CharacterType, Copter.Type);
+        Assert.Equal(tried.CharacterType, Play.Copter.Type);
         RewardTests.Result();
         Play.Run("click PlayButton", "wait 0.5");
         Assert.Equal(GameState.Game, Play.State);
-        Assert.Equal(tried.CharacterType, Copter.Type);
+        Assert.Equal(tried.CharacterType, Play.Copter.Type);
 
         SingletonMonoBehaviour<GameManager>.Instance.RestartGame();
         RewardTests.Result();
@@ -214,26 +214,13 @@ public class ShopTests
 
     #region Helpers
 
-    private static Character Copter
-    {
-        get { return SingletonMonoBehaviour<LevelManager>.Instance.Character; }
-    }
-
     private static string CaptureBuy(string productId)
     {
-        System.IO.TextWriter console = Console.Out;
-        System.IO.StringWriter output = new System.IO.StringWriter();
-        Console.SetOut(output);
-        try
+        return Play.Capture(() =>
         {
             SingletonMonoBehaviour<ShopManager>.Instance.BuyProductID(productId);
             Program.Run("wait 1");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
+        });
     }
 
     #endregion

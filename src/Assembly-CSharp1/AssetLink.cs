@@ -5,11 +5,9 @@ using UnityEngine;
 /// </summary>
 public abstract class AssetLink
 {
-    public Object Asset { get; private set; }
-
-    public AssetLink(Object asset)
+    // Nothing in the game reads the linked asset back, so it is not kept.
+    protected AssetLink(Object asset)
     {
-        Asset = asset;
     }
 
     public abstract System.Type type { get; }

@@ -38,16 +38,6 @@ namespace DG.Tweening
             return Play(new Sequence());
         }
 
-        // Drops every tween without completing it (the host calls it when it resets).
-        public static void KillAll()
-        {
-            foreach (Tween tween in playing)
-            {
-                tween.killed = true;
-            }
-            playing.Clear();
-        }
-
         internal static T Play<T>(T tween) where T : Tween
         {
             playing.Add(tween);
@@ -109,7 +99,6 @@ namespace DG.Tweening
 
         internal Sequence parent;               // the sequence that plays it, if any
         internal float sequencePosition;        // where it starts in that sequence
-        internal bool silent;                   // completes without running OnComplete
         internal bool killed;
         internal bool started;
         internal bool finished;
@@ -168,21 +157,8 @@ namespace DG.Tweening
                 {
                     killed = true;
                 }
-                if (onComplete != null && !silent)
-                {
-                    onComplete();
-                }
+                onComplete?.Invoke();
             }
-        }
-
-        // Jumps to the end and runs OnComplete (tweens with infinite loops have no end).
-        internal virtual void Complete(bool withCallbacks)
-        {
-            if (killed || finished || loops < 0)
-            {
-                return;
-            }
-            Goto(FullDuration);
         }
 
         // Back to the start of its first loop, to play again (a part of a looping sequence).
@@ -267,7 +243,6 @@ namespace DG.Tweening
         private readonly List<Tween> parts = new List<Tween>();
         private float duration;
         private float lastPosition;
-        private bool partCallbacks = true;
 
         internal Sequence()
         {
@@ -275,12 +250,10 @@ namespace DG.Tweening
 
         internal override float Duration => duration;
 
-        private void Add(Tween tween, float position)
+        // join: starts with the last tween put in; otherwise after everything already in.
+        internal void Add(Tween tween, bool join)
         {
-            if (tween == null || tween == this || parts.Contains(tween))
-            {
-                return;
-            }
+            float position = join ? lastPosition : duration;
             DOTween.Remove(tween);
             tween.parent = this;
             tween.sequencePosition = position;
@@ -289,26 +262,8 @@ namespace DG.Tweening
             duration = Math.Max(duration, position + tween.FullDuration);
         }
 
-        internal void AddAtEnd(Tween tween)
-        {
-            Add(tween, duration);
-        }
-
-        internal void AddWithLast(Tween tween)
-        {
-            Add(tween, lastPosition);
-        }
-
         internal override void Startup()
         {
-        }
-
-        // withCallbacks: whether the parts' own OnComplete run on the way to the end.
-        internal override void Complete(bool withCallbacks)
-        {
-            partCallbacks = withCallbacks;
-            base.Complete(withCallbacks);
-            partCallbacks = true;
         }
 
         internal override void Apply(float time)
@@ -319,7 +274,6 @@ namespace DG.Tweening
                 {
                     continue;
                 }
-                part.silent = silent || !partCallbacks;
                 part.Goto(time - part.sequencePosition);
             }
         }

@@ -23,14 +23,14 @@ namespace DG.Tweening
             return To(target, duration, () => target.localPosition, v => target.localPosition = v, (s, e) => Snap(Vector3.LerpUnclamped(s, endValue, e), snapping));
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
             return To(target, duration, () => target.localPosition.x, x =>
             {
                 Vector3 p = target.localPosition;
                 p.x = x;
                 target.localPosition = p;
-            }, (s, e) => Snap(Mathf.LerpUnclamped(s, endValue, e), snapping));
+            }, (s, e) => Mathf.LerpUnclamped(s, endValue, e));
         }
 
         // Fast: to the rotation endValue (euler angles) the short way round; LocalAxisAdd: turns by endValue around the local axes.
@@ -102,14 +102,14 @@ namespace DG.Tweening
             return To(target, duration, () => target.anchoredPosition, v => target.anchoredPosition = v, (s, e) => Snap(Vector2.LerpUnclamped(s, endValue, e), snapping));
         }
 
-        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
         {
             return To(target, duration, () => target.anchoredPosition.x, x =>
             {
                 Vector2 p = target.anchoredPosition;
                 p.x = x;
                 target.anchoredPosition = p;
-            }, (s, e) => Snap(Mathf.LerpUnclamped(s, endValue, e), snapping));
+            }, (s, e) => Mathf.LerpUnclamped(s, endValue, e));
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
@@ -152,26 +152,17 @@ namespace DG.Tweening
 
         #region Control by target
 
-        // Jumps the target's playing tweens to their end (running their OnComplete); withCallbacks: also the OnComplete of a sequence's parts.
-        public static int DOComplete(this Component target, bool withCallbacks = false)
+        // Jumps the target's playing tweens to their end (running their OnComplete).
+        // withCallbacks concerns a sequence's parts, and sequences have no target here.
+        public static void DOComplete(this Component target, bool withCallbacks = false)
         {
-            var tweens = DOTween.TweensOf(target);
-            foreach (Tween tween in tweens)
-            {
-                tween.Complete(withCallbacks);
-            }
-            return tweens.Count;
+            DOTween.TweensOf(target).ForEach(tween => tween.Complete());
         }
 
         // Stops the target's playing tweens where they are.
-        public static int DOKill(this Component target)
+        public static void DOKill(this Component target)
         {
-            var tweens = DOTween.TweensOf(target);
-            foreach (Tween tween in tweens)
-            {
-                tween.Kill();
-            }
-            return tweens.Count;
+            DOTween.TweensOf(target).ForEach(tween => tween.Kill());
         }
 
         #endregion

@@ -5,14 +5,8 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t.ease = ease;
-            return t;
-        }
-
-        // overshoot: how far the Back eases go past their ends (1.70158 by default).
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
+        // overshoot: how far the Back eases go past their ends.
+        public static T SetEase<T>(this T t, Ease ease, float overshoot = 1.70158f) where T : Tween
         {
             t.ease = ease;
             t.overshoot = overshoot;
@@ -48,14 +42,14 @@ namespace DG.Tweening
         // Plays t after everything already in the sequence.
         public static Sequence Append(this Sequence s, Tween t)
         {
-            s.AddAtEnd(t);
+            s.Add(t, false);
             return s;
         }
 
         // Plays t together with the last tween put in the sequence.
         public static Sequence Join(this Sequence s, Tween t)
         {
-            s.AddWithLast(t);
+            s.Add(t, true);
             return s;
         }
     }
@@ -63,27 +57,24 @@ namespace DG.Tweening
     // Called on a null tween (never created) they do nothing, like DOTween's.
     public static class TweenExtensions
     {
-        // complete: jump to the end (and run OnComplete) first.
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
             if (t == null || t.killed)
             {
                 return;
             }
-            if (complete)
-            {
-                t.Complete(true);
-            }
             t.killed = true;
             DOTween.Remove(t);
         }
 
+        // Jumps to the end and runs OnComplete (tweens with infinite loops have no end).
         public static void Complete(this Tween t)
         {
-            if (t != null)
+            if (t == null || t.killed || t.finished || t.loops < 0)
             {
-                t.Complete(true);
+                return;
             }
+            t.Goto(t.FullDuration);
         }
     }
 }

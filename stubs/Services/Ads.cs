@@ -67,9 +67,8 @@ public class IronSource
             Console.WriteLine("[ads] ironSource: no rewarded video available");
             return;
         }
-        IronSourcePlacement placement = new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1);
-        Console.WriteLine("[ads] ironSource: playing rewarded video (" + placement + ")");
-        NextFrame.Run(() => IronSourceEvents.RewardedVideoEnded(placement));
+        Console.WriteLine("[ads] ironSource: playing rewarded video");
+        NextFrame.Run(() => IronSourceEvents.RewardedVideoEnded(new IronSourcePlacement()));
     }
 
     public void loadInterstitial()
@@ -106,23 +105,9 @@ public static class IronSourceEvents
     }
 }
 
+// The placement whose video was watched; the game reads nothing of it.
 public class IronSourcePlacement
 {
-    private readonly string placementName;
-    private readonly string rewardName;
-    private readonly int rewardAmount;
-
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-
-    public override string ToString()
-    {
-        return placementName + ": " + rewardAmount + " " + rewardName;
-    }
 }
 
 // Runs an action once, when the current frame of the host's loop ends (used by the service stand-ins for their asynchronous answers).

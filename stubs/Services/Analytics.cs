@@ -42,7 +42,7 @@ namespace UnityEngine.Analytics
 
 namespace FlurryAnalitycs
 {
-    public enum LogLevel { All, Debug, Info, Warn, Error, Assert }
+    public enum LogLevel { All, Warn }
 
     // Flurry's plug-in hands out one instance of its classes.
     public class MonoSingleton<T> where T : MonoSingleton<T>, new()

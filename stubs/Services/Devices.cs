@@ -55,41 +55,24 @@ public class AndroidPlugin
 // The device's notification scheduler.
 public static class LocalNotification
 {
-    public class Notification
-    {
-        public readonly int id;
-        public readonly DateTime fireTime;
-        public readonly string title;
-        public readonly string message;
+    private static readonly List<int> scheduled = new List<int>();
 
-        public Notification(int id, DateTime fireTime, string title, string message)
-        {
-            this.id = id;
-            this.fireTime = fireTime;
-            this.title = title;
-            this.message = message;
-        }
-    }
-
-    private static readonly List<Notification> scheduled = new List<Notification>();
-
-    // The notifications waiting to be shown, in the order they were scheduled.
-    public static IReadOnlyList<Notification> Scheduled
+    // The ids of the notifications waiting to be shown, in the order they were scheduled.
+    public static IReadOnlyList<int> Scheduled
     {
         get { return scheduled; }
     }
 
     public static void SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
-        scheduled.RemoveAll(n => n.id == id);
-        Notification notification = new Notification(id, DateTime.Now.AddMilliseconds(delayMs), title, message);
-        scheduled.Add(notification);
-        Console.WriteLine("[notification] #" + id + " at " + notification.fireTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + ": " + title + " - " + message);
+        scheduled.Remove(id);
+        scheduled.Add(id);
+        Console.WriteLine("[notification] #" + id + " at " + DateTime.Now.AddMilliseconds(delayMs).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + ": " + title + " - " + message);
     }
 
     public static void CancelNotification(int id)
     {
-        if (scheduled.RemoveAll(n => n.id == id) > 0)
+        if (scheduled.Remove(id))
         {
             Console.WriteLine("[notification] #" + id + " cancelled");
         }

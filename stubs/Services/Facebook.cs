@@ -12,25 +12,23 @@ namespace Facebook.Unity
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        bool Cancelled { get; }
     }
 
     internal class Result : IResult
     {
         public string Error { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-        public bool Cancelled { get; set; }
+        public IDictionary<string, object> ResultDictionary { get; } = new Dictionary<string, object>();
     }
 
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
 
-        // Set by a completed log-in; on this machine every log-in is cancelled.
-        public static bool IsLoggedIn { get; private set; }
+        // Only a completed log-in would set it; on this machine every log-in is cancelled.
+        public static bool IsLoggedIn { get; }
 
         // Read from the Facebook settings asset, which does not ship with the game.
-        public static string AppId { get; private set; } = string.Empty;
+        public static string AppId { get; } = string.Empty;
 
         public static void Init(Action onInitComplete, Action<bool> onHideUnity = null)
         {
@@ -56,12 +54,11 @@ namespace Facebook.Unity
             AnalyticsLog.Append("fb", logEvent, data, "[fb] ");
         }
 
-        public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
+        public static void LogPurchase(float logPurchase, string currency, Dictionary<string, object> parameters)
         {
             Dictionary<string, object> data = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
-            data["_valueToSum"] = logPurchase;
-            data["fb_currency"] = currency ?? "USD";
-            AnalyticsLog.Append("fb", "fb_mobile_purchase", data, "[fb] ");
+            data["fb_currency"] = currency;
+            LogAppEvent("fb_mobile_purchase", logPurchase, data);
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, Action<IResult> callback = null)
@@ -76,15 +73,14 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, Action<IResult> callback = null)
         {
-            string error = IsLoggedIn ? null : "An active access token must be used to query information about the current user.";
-            Console.WriteLine("[fb] " + method + " " + query + (error != null ? ": no access token" : string.Empty));
-            callback?.Invoke(new Result { Error = error });
+            Console.WriteLine("[fb] " + method + " " + query + ": no access token");
+            callback?.Invoke(new Result { Error = "An active access token must be used to query information about the current user." });
         }
 
         private static void LogIn(string kind, IEnumerable<string> permissions, Action<IResult> callback)
         {
             Console.WriteLine("[fb] log-in (" + kind + ": " + string.Join(", ", permissions) + "): cancelled, no Facebook account on this device");
-            callback?.Invoke(new Result { Cancelled = true });
+            callback?.Invoke(new Result());
         }
     }
 }

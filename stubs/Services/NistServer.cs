@@ -8,28 +8,27 @@ using System.Threading;
 
 public static class NistDaytimeServer
 {
-    private static readonly object gate = new object();
+    private const int PORT = 13;
+
     private static TcpListener listener;
 
-    public static void Start(int port = 13)
+    // Listens once per process; later calls (one per boot) find it listening.
+    public static void Start()
     {
-        lock (gate)
+        if (listener != null)
         {
-            if (listener != null)
-            {
-                return;
-            }
-            try
-            {
-                listener = new TcpListener(IPAddress.Loopback, port);
-                listener.Start();
-            }
-            catch (SocketException e)
-            {
-                listener = null;
-                Console.WriteLine("[nist] cannot listen on 127.0.0.1:" + port + ": " + e.Message);
-                return;
-            }
+            return;
+        }
+        try
+        {
+            listener = new TcpListener(IPAddress.Loopback, PORT);
+            listener.Start();
+        }
+        catch (SocketException e)
+        {
+            listener = null;
+            Console.WriteLine("[nist] cannot listen on 127.0.0.1:" + PORT + ": " + e.Message);
+            return;
         }
         Thread thread = new Thread(Serve) { IsBackground = true, Name = "NIST daytime" };
         thread.Start(listener);

@@ -10,10 +10,10 @@ using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum AndroidStore { GooglePlay }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined, DuplicateTransaction }
+    public enum PurchaseProcessingResult { Pending }
+    public enum PurchaseFailureReason { PaymentDeclined, DuplicateTransaction }
     public enum InitializationFailureReason { NoProductsAvailable }
 
     #region Catalog
@@ -29,7 +29,6 @@ namespace UnityEngine.Purchasing
         public string id;
         public ProductType type;
         public decimal price;
-        public string title;
         [JsonProperty("storeIDs")] private List<StoreID> storeIDs = new List<StoreID>();
 
         public ICollection<StoreID> allStoreIDs
@@ -115,7 +114,6 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             string storeSpecificId = storeIDs != null ? storeIDs.ForStore(module.StoreName) : null;
-            products.RemoveAll(p => p.id == id);
             products.Add(new ProductDefinition(id, storeSpecificId ?? id, type));
             return this;
         }
@@ -181,11 +179,6 @@ namespace UnityEngine.Purchasing
         public Product WithID(string id)
         {
             return products.FirstOrDefault(p => p.definition.id == id);
-        }
-
-        internal IEnumerable<Product> All
-        {
-            get { return products; }
         }
     }
 
@@ -262,7 +255,6 @@ namespace UnityEngine.Purchasing
 
         private readonly IStoreListener listener;
         private readonly string storeName;
-        private readonly List<Product> pending = new List<Product>();
         private readonly List<Product> owned = new List<Product>();
 
         public ProductCollection products { get; private set; }
@@ -275,20 +267,15 @@ namespace UnityEngine.Purchasing
             Current = this;
         }
 
+        // The game offers only products the store lists.
         public void InitiatePurchase(Product product)
         {
-            if (product == null || !product.availableToPurchase)
-            {
-                Console.WriteLine("[billing] purchase " + (product != null ? product.definition.id : "?") + ": product unavailable");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
             Console.WriteLine("[billing] purchase " + product.definition.id + " (" + product.metadata.localizedPriceString + "): payment declined");
             listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
         }
 
         // The buyer pays for the product: the store makes a receipt and hands the purchase to the listener.
-        public PurchaseProcessingResult CompletePurchase(string productId)
+        public void CompletePurchase(string productId)
         {
             Product product = products.WithID(productId);
             if (product == null || !product.availableToPurchase)
@@ -306,15 +293,12 @@ namespace UnityEngine.Purchasing
                 owned.Add(product);
             }
             Console.WriteLine("[billing] purchase " + productId + " (" + product.metadata.localizedPriceString + "): paid");
-            return Deliver(product);
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
         public void ConfirmPendingPurchase(Product product)
         {
-            if (pending.Remove(product))
-            {
-                Console.WriteLine("[billing] purchase " + product.definition.id + ": confirmed");
-            }
+            Console.WriteLine("[billing] purchase " + product.definition.id + ": confirmed");
         }
 
         public T GetExtension<T>() where T : IStoreExtension
@@ -326,25 +310,11 @@ namespace UnityEngine.Purchasing
         public void RestoreTransactions(Action<bool> callback)
         {
             Console.WriteLine("[billing] restore: " + owned.Count + " owned products");
-            foreach (Product product in owned.ToList())
+            foreach (Product product in owned)
             {
-                Deliver(product);
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
             callback?.Invoke(true);
-        }
-
-        private PurchaseProcessingResult Deliver(Product product)
-        {
-            if (!pending.Contains(product))
-            {
-                pending.Add(product);
-            }
-            PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
-            if (result == PurchaseProcessingResult.Complete)
-            {
-                pending.Remove(product);
-            }
-            return result;
         }
     }
 

@@ -32,7 +32,7 @@ namespace Seltalio.Common.HTTP
         // The cached responses carry no expiry of their own, so expired and old both mean not written for maxAgeSeconds.
         public static void ClearCache(ClearCacheFlags flags, float maxAgeSeconds)
         {
-            if ((flags & (ClearCacheFlags.Expired | ClearCacheFlags.Old)) == 0 || !Directory.Exists(CacheFolder))
+            if (!Directory.Exists(CacheFolder))
             {
                 return;
             }
@@ -69,7 +69,7 @@ namespace Seltalio.Common.Backend
     // Settings of type T served as {base}/{name}.json; the last downloaded copy is kept in the web cache.
     public class OnlineSettings<T> where T : class, new()
     {
-        public const string SETTINGS_DIR_VARIABLE = "JELLY_SETTINGS_DIR";
+        private const string SETTINGS_DIR_VARIABLE = "JELLY_SETTINGS_DIR";
 
         private readonly string url;
         private readonly string fileName;
@@ -82,8 +82,8 @@ namespace Seltalio.Common.Backend
 
         public OnlineSettings(Uri baseUrl, string name)
         {
-            url = baseUrl.ToString().TrimEnd('/') + "/" + name + ".json";
-            fileName = Path.GetFileName(new Uri(url).AbsolutePath);
+            fileName = name + ".json";
+            url = baseUrl.ToString().TrimEnd('/') + "/" + fileName;
 
             string cachePath = Path.Combine(WebClient.CacheFolder, fileName);
             if (File.Exists(cachePath))

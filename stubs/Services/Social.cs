@@ -115,23 +115,19 @@ namespace UnityEngine
 
 namespace GooglePlayGames.BasicApi
 {
+    // Nobody signs in here, so saved games (the one setting the game makes) have nothing to save.
     public class PlayGamesClientConfiguration
     {
-        public bool IsEnablingSavedGames { get; private set; }
-
         public class Builder
         {
-            private bool enableSavedGames;
-
             public Builder EnableSavedGames()
             {
-                enableSavedGames = true;
                 return this;
             }
 
             public PlayGamesClientConfiguration Build()
             {
-                return new PlayGamesClientConfiguration { IsEnablingSavedGames = enableSavedGames };
+                return new PlayGamesClientConfiguration();
             }
         }
     }
@@ -143,29 +139,19 @@ namespace GooglePlayGames
 
     public class PlayGamesPlatform : Local
     {
-        private static PlayGamesPlatform instance;
-
-        private readonly PlayGamesClientConfiguration configuration;
-
-        private PlayGamesPlatform(PlayGamesClientConfiguration configuration) : base("Google Play Games")
+        private PlayGamesPlatform() : base("Google Play Games")
         {
-            this.configuration = configuration;
         }
 
-        public static PlayGamesPlatform Instance
-        {
-            get { return instance ?? (instance = new PlayGamesPlatform(new PlayGamesClientConfiguration.Builder().Build())); }
-        }
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            instance = new PlayGamesPlatform(configuration);
         }
 
-        public static PlayGamesPlatform Activate()
+        public static void Activate()
         {
             Social.Active = Instance;
-            return Instance;
         }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine.Events
         private List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
 
         // Calls the listeners present when it starts, in the order they were added.
@@ -44,8 +43,6 @@ namespace UnityEngine.Events
         private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -59,13 +56,9 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 
     public class BaseEventData
     {
@@ -84,46 +77,26 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
-        PointerDown = 2,
-        PointerUp = 3,
-        PointerClick = 4,
-        Drag = 5,
-        BeginDrag = 13,
-        EndDrag = 14
+        PointerDown
     }
 
-    // Runs the callbacks of its entries whose event happens on its object.
-    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    // Runs the callbacks of its entries (pointer-down ones, the only kind here) when its object is pressed.
+    public class EventTrigger : MonoBehaviour
     {
-        [Serializable]
-        public class TriggerEvent : UnityEvent<BaseEventData> { }
-
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
+            public EventTriggerType eventID = EventTriggerType.PointerDown;
+            public UnityEvent<BaseEventData> callback = new UnityEvent<BaseEventData>();
         }
 
         public List<Entry> triggers = new List<Entry>();
 
-        public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-        public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
-        public void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-        public void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
-
-        private void Execute(EventTriggerType id, BaseEventData eventData)
+        public void OnPointerDown(PointerEventData eventData)
         {
             foreach (Entry entry in triggers.ToArray())
             {
-                if (entry.eventID == id)
-                {
-                    entry.callback.Invoke(eventData);
-                }
+                entry.callback.Invoke(eventData);
             }
         }
     }
@@ -132,11 +105,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
-
-        private void Awake()
-        {
-            current = this;
-        }
 
         private void OnEnable()
         {
@@ -164,71 +132,22 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        private float fill = 1f;
-
         public Sprite sprite;
-
-        public float fillAmount
-        {
-            get { return fill; }
-            set { fill = Mathf.Clamp01(value); }
-        }
+        public float fillAmount = 1f;
     }
 
-    public class Selectable : Behaviour
+    public class Button : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
+        public UnityEvent onClick = new UnityEvent();
 
-        // The target graphic as an Image; the object's own Image when no target is set.
-        public Image image
-        {
-            get { return targetGraphic != null ? targetGraphic as Image : GetComponent<Image>(); }
-            set { targetGraphic = value; }
-        }
+        public Image image => GetComponent<Image>();
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Slider : Behaviour
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
-
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-        // A click reaches the listeners only while the button is active, enabled and interactable.
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (enabled && gameObject.activeInHierarchy && interactable)
-            {
-                onClick.Invoke();
-            }
-        }
-    }
-
-    public class Slider : Selectable
-    {
-        private float min;
-        private float max = 1f;
-        private float current;
-
-        public float minValue
-        {
-            get { return min; }
-            set { min = value; this.value = current; }
-        }
-
-        public float maxValue
-        {
-            get { return max; }
-            set { max = value; this.value = current; }
-        }
-
-        // Kept between minValue and maxValue.
-        public float value
-        {
-            get { return current; }
-            set { current = Mathf.Clamp(value, min, max); }
-        }
+        public float maxValue = 1f;
+        public float value;
     }
 
     public class HorizontalLayoutGroup : Behaviour { }

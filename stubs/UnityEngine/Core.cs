@@ -170,17 +170,12 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
         }
 
-        /// <summary>Adds a component (and the ones its [RequireComponent] names, if missing); on an active object it gets Awake and OnEnable at once. Adding a RectTransform turns the Transform into one; adding the transform's own type returns it.</summary>
+        /// <summary>Adds a component; on an active object it gets Awake and OnEnable at once. Adding a RectTransform turns the Transform into one; adding the transform's own type returns it.</summary>
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type))
@@ -190,16 +185,6 @@ namespace UnityEngine
                     transform = transform.ReplaceWith(new RectTransform());
                 }
                 return transform;
-            }
-            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
-                }
             }
             Component c = Runtime.CreateComponent(this, type);
             Runtime.Refresh(c);
@@ -216,18 +201,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.destroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public T[] GetComponents<T>()
@@ -347,15 +320,7 @@ namespace UnityEngine
             set { if (go != null) go.name = value; }
         }
 
-        public string tag
-        {
-            get { return go?.tag; }
-            set { go.tag = value; }
-        }
-
-        public bool CompareTag(string value) => go.CompareTag(value);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -400,32 +365,9 @@ namespace UnityEngine
             return Runtime.StartRoutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Runtime.StopRoutines(this);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Runtime.AddInvoke(this, methodName, time, -1f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Runtime.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Runtime.CancelInvokes(this, null);
         }
 
         public void CancelInvoke(string methodName)
@@ -452,7 +394,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
-            set { localRotation = parentTransform == null ? value : Inverse(parentTransform.rotation) * value; }
+            set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
         public Vector3 eulerAngles
@@ -467,7 +409,7 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        internal Vector3 lossyScale => parentTransform == null ? localScale : Scale(parentTransform.lossyScale, localScale);
+        internal Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
         public Transform parent
         {
@@ -582,7 +524,7 @@ namespace UnityEngine
 
         internal Vector3 LocalToWorld(Vector3 point)
         {
-            Vector3 p = localRotation * Scale(localScale, point) + localPosition;
+            Vector3 p = localRotation * Vector3.Scale(localScale, point) + localPosition;
             return parentTransform == null ? p : parentTransform.LocalToWorld(p);
         }
 
@@ -592,22 +534,7 @@ namespace UnityEngine
             {
                 point = parentTransform.WorldToLocal(point);
             }
-            return InverseScale(Inverse(localRotation) * (point - localPosition), localScale);
-        }
-
-        private static Quaternion Inverse(Quaternion q)
-        {
-            float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-            if (n <= 0f)
-            {
-                return new Quaternion { w = 1f };
-            }
-            return new Quaternion { x = -q.x / n, y = -q.y / n, z = -q.z / n, w = q.w / n };
-        }
-
-        private static Vector3 Scale(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+            return InverseScale(Quaternion.Inverse(localRotation) * (point - localPosition), localScale);
         }
 
         private static Vector3 InverseScale(Vector3 a, Vector3 b)
@@ -624,16 +551,10 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-
-        public Vector2 sizeDelta { get; set; }
-    }
-
-    public class YieldInstruction
-    {
     }
 
     /// <summary>Suspends a coroutine for the given seconds of scaled time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -643,45 +564,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A running coroutine; yielding it waits until it ends.</summary>
-    public sealed class Coroutine : YieldInstruction
+    /// <summary>A running coroutine.</summary>
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal readonly IEnumerator routine;
         internal bool done;
         internal double resumeTime;
-        internal Coroutine waitFor;
         internal int lastStepFrame = -1;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
-        }
-    }
-
-    /// <summary>AddComponent adds the named components first when the object lacks them.</summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public readonly Type m_Type0, m_Type1, m_Type2;
-
-        public RequireComponent(Type requiredComponent)
-        {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
+            this.routine = routine;
         }
     }
 
@@ -698,11 +593,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 }

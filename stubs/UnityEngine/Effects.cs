@@ -12,8 +12,6 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        private bool playing;
-        private bool emissionEnabled = true;
         private MinMaxCurve emissionRateOverTime = 10f;
         private MinMaxCurve emissionRateOverDistance = 0f;
 
@@ -21,36 +19,14 @@ namespace UnityEngine
         public float startSpeed = 5f;
         public float gravityModifier;
 
-        public bool isPlaying => playing;
-
         public EmissionModule emission => new EmissionModule(this);
 
-        public void Play() => Play(true);
+        // Nothing is drawn: playing changes nothing the game reads.
+        public void Play() { }
 
-        public void Play(bool withChildren)
-        {
-            foreach (ParticleSystem system in Family(withChildren))
-            {
-                system.playing = true;
-            }
-        }
+        public void Play(bool withChildren) { }
 
-        public void Stop() => Stop(true);
-
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
-        {
-            foreach (ParticleSystem system in Family(withChildren))
-            {
-                system.playing = false;
-            }
-        }
-
-        public void Clear(bool withChildren = true) { }
-
-        private IEnumerable<ParticleSystem> Family(bool withChildren)
-        {
-            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        }
+        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { }
 
         public struct MinMaxCurve
         {
@@ -68,85 +44,49 @@ namespace UnityEngine
 
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
-            public bool enabled
-            {
-                get { return system.emissionEnabled; }
-                set { system.emissionEnabled = value; }
-            }
-
             public MinMaxCurve rateOverTime
             {
                 get { return system.emissionRateOverTime; }
                 set { system.emissionRateOverTime = value; }
             }
 
-            public MinMaxCurve rateOverDistance
-            {
-                get { return system.emissionRateOverDistance; }
-                set { system.emissionRateOverDistance = value; }
-            }
+            public MinMaxCurve rateOverDistance => system.emissionRateOverDistance;
 
             // The old name of rateOverTime.
-            public MinMaxCurve rate
-            {
-                get { return rateOverTime; }
-                set { rateOverTime = value; }
-            }
+            public MinMaxCurve rate => rateOverTime;
         }
     }
 
     public class Avatar : Object { }
 
-    public enum AnimatorControllerParameterType
-    {
-        Float = 1,
-        Int = 3,
-        Bool = 4,
-        Trigger = 9
-    }
-
     public class AnimatorControllerParameter
     {
         public string name;
-        public AnimatorControllerParameterType type;
     }
 
     public class Animator : Behaviour
     {
         private List<AnimatorControllerParameter> declared = new List<AnimatorControllerParameter>();
-        private Dictionary<string, float> values = new Dictionary<string, float>();
 
         public float speed = 1f;
         public Avatar avatar;
 
-        // Parameters are declared by the first Set of their name.
+        // Parameters are declared by the first SetBool of their name; their values are not kept (nothing reads them back).
         public AnimatorControllerParameter[] parameters => declared.ToArray();
 
-        public void SetBool(string name, bool value) => Set(name, AnimatorControllerParameterType.Bool, value ? 1f : 0f);
-        public bool GetBool(string name) => Get(name) != 0f;
-        public void SetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 1f);
-        public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
-        public void SetFloat(string name, float value) => Set(name, AnimatorControllerParameterType.Float, value);
-        public float GetFloat(string name) => Get(name);
-        public void SetInteger(string name, int value) => Set(name, AnimatorControllerParameterType.Int, value);
-        public int GetInteger(string name) => (int)Get(name);
+        public void SetBool(string name, bool value)
+        {
+            if (!declared.Exists(p => p.name == name))
+            {
+                declared.Add(new AnimatorControllerParameter { name = name });
+            }
+        }
 
         // No clips here: the state plays nothing.
         public void Play(string stateName) { }
 
-        // Back to the default pose: every parameter to its default.
-        public void Rebind() => values.Clear();
-
-        private float Get(string name) => values.TryGetValue(name, out float value) ? value : 0f;
-
-        private void Set(string name, AnimatorControllerParameterType type, float value)
-        {
-            if (!declared.Exists(p => p.name == name))
-            {
-                declared.Add(new AnimatorControllerParameter { name = name, type = type });
-            }
-            values[name] = value;
-        }
+        // No pose or parameter values are kept: nothing to reset.
+        public void Rebind() { }
     }
 
     public class AudioClip : Object { }
@@ -165,7 +105,6 @@ namespace UnityEngine
 
         public bool mute
         {
-            get => muted;
             set
             {
                 if (value != muted && playing && loop)
@@ -186,7 +125,5 @@ namespace UnityEngine
         }
 
         public void Stop() => playing = false;
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 }

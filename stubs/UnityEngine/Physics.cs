@@ -6,36 +6,23 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
         Acceleration = 5
     }
 
     public class Rigidbody : Component
     {
         internal Vector3 acceleration;
-        internal Vector3 velocityChange;
 
         public Vector3 velocity { get; set; }
 
-        /// <summary>Radians per second around each world axis.</summary>
+        /// <summary>Kept as set; the body does not turn.</summary>
         public Vector3 angularVelocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
 
         /// <summary>Applied at the next fixed step.</summary>
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            float m = mass > 0f ? mass : 1f;
-            switch (mode)
-            {
-                case ForceMode.Force: acceleration += force * (1f / m); break;
-                case ForceMode.Acceleration: acceleration += force; break;
-                case ForceMode.Impulse: velocityChange += force * (1f / m); break;
-                case ForceMode.VelocityChange: velocityChange += force; break;
-            }
+            acceleration += force;
         }
     }
 
@@ -66,7 +53,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
 
         /// <summary>The world axis-aligned box around the eight transformed corners.</summary>
@@ -77,9 +63,9 @@ namespace UnityEngine
             for (int i = 0; i < 8; i++)
             {
                 Vector3 corner = new Vector3(
-                    center.x + size.x * ((i & 1) == 0 ? -0.5f : 0.5f),
-                    center.y + size.y * ((i & 2) == 0 ? -0.5f : 0.5f),
-                    center.z + size.z * ((i & 4) == 0 ? -0.5f : 0.5f));
+                    size.x * ((i & 1) == 0 ? -0.5f : 0.5f),
+                    size.y * ((i & 2) == 0 ? -0.5f : 0.5f),
+                    size.z * ((i & 4) == 0 ? -0.5f : 0.5f));
                 Vector3 p = transform.LocalToWorld(corner);
                 min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
                 max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
@@ -90,14 +76,13 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
         internal override Shape WorldShape()
         {
             Vector3 scale = transform.lossyScale;
             float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
-            Vector3 c = transform.LocalToWorld(center);
+            Vector3 c = transform.position;
             return new Shape { sphere = true, radius = r, center = c, min = c - new Vector3(r, r, r), max = c + new Vector3(r, r, r) };
         }
     }
@@ -113,9 +98,8 @@ namespace UnityEngine
         {
             if (sphere && other.sphere)
             {
-                Vector3 d = center - other.center;
                 float r = radius + other.radius;
-                return d.x * d.x + d.y * d.y + d.z * d.z <= r * r;
+                return (center - other.center).sqrMagnitude <= r * r;
             }
             if (sphere)
             {
@@ -144,8 +128,8 @@ namespace UnityEngine
             if (sphere)
             {
                 Vector3 oc = o - center;
-                float b = oc.x * d.x + oc.y * d.y + oc.z * d.z;
-                float c = oc.x * oc.x + oc.y * oc.y + oc.z * oc.z - radius * radius;
+                float b = Vector3.Dot(oc, d);
+                float c = oc.sqrMagnitude - radius * radius;
                 float disc = b * b - c;
                 if (disc < 0f)
                 {
@@ -189,9 +173,8 @@ namespace UnityEngine
     {
         private static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         private static readonly List<Collider> colliders = new List<Collider>();
+        private static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         private static HashSet<long> touching = new HashSet<long>();
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>The enabled colliders on active objects that overlap the sphere (triggers included).</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius)
@@ -223,7 +206,7 @@ namespace UnityEngine
                 if (t >= 0f && t < best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { collider = c, distance = t, point = ray.origin + ray.direction * t };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return hitInfo.collider != null;
@@ -257,10 +240,9 @@ namespace UnityEngine
             bodies.Clear();
             colliders.Clear();
             touching.Clear();
-            gravity = new Vector3(0f, -9.81f, 0f);
         }
 
-        /// <summary>One fixed step: move the non-kinematic bodies, then send OnTriggerEnter for trigger pairs that start to overlap.</summary>
+        /// <summary>One fixed step: move the bodies, then send OnTriggerEnter for trigger pairs that start to overlap.</summary>
         internal static void Step(float dt)
         {
             foreach (Rigidbody body in bodies.ToArray())
@@ -269,19 +251,10 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (!body.isKinematic)
-                {
-                    Vector3 a = body.acceleration + (body.useGravity ? gravity : new Vector3(0f, 0f, 0f));
-                    body.velocity = body.velocity + a * dt + body.velocityChange;
-                    body.transform.position = body.transform.position + body.velocity * dt;
-                    Vector3 w = body.angularVelocity;
-                    if (w.x != 0f || w.y != 0f || w.z != 0f)
-                    {
-                        body.transform.rotation = Quaternion.Euler(w * (dt * 57.29578f)) * body.transform.rotation;
-                    }
-                }
-                body.acceleration = new Vector3(0f, 0f, 0f);
-                body.velocityChange = new Vector3(0f, 0f, 0f);
+                Vector3 a = body.acceleration + (body.useGravity ? gravity : Vector3.zero);
+                body.velocity = body.velocity + a * dt;
+                body.transform.position = body.transform.position + body.velocity * dt;
+                body.acceleration = Vector3.zero;
             }
 
             ResolveContacts();
@@ -335,7 +308,7 @@ namespace UnityEngine
             foreach (Collider a in colliders.ToArray())
             {
                 Rigidbody body = a.isTrigger || !IsLive(a) ? null : a.Body;
-                if (body == null || body.isKinematic || body.destroyed)
+                if (body == null || body.destroyed)
                 {
                     continue;
                 }
@@ -351,7 +324,7 @@ namespace UnityEngine
                         continue;
                     }
                     Vector3 push = PushOut(mine, other);
-                    float length = (float)Math.Sqrt(push.x * push.x + push.y * push.y + push.z * push.z);
+                    float length = push.magnitude;
                     if (length <= 0f)
                     {
                         continue;
@@ -359,7 +332,7 @@ namespace UnityEngine
                     body.transform.position = body.transform.position + push;
                     Vector3 normal = push * (1f / length);
                     Vector3 v = body.velocity;
-                    float into = v.x * normal.x + v.y * normal.y + v.z * normal.z;
+                    float into = Vector3.Dot(v, normal);
                     if (into < 0f)
                     {
                         body.velocity = v - normal * into;
@@ -374,7 +347,7 @@ namespace UnityEngine
             if (a.sphere && b.sphere)
             {
                 Vector3 d = a.center - b.center;
-                float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+                float distance = d.magnitude;
                 return distance > 0f ? d * ((a.radius + b.radius - distance) / distance) : new Vector3(0f, a.radius + b.radius, 0f);
             }
             if (a.sphere)
@@ -382,7 +355,7 @@ namespace UnityEngine
                 Vector3 c = a.center;
                 Vector3 closest = new Vector3(Math.Max(b.min.x, Math.Min(c.x, b.max.x)), Math.Max(b.min.y, Math.Min(c.y, b.max.y)), Math.Max(b.min.z, Math.Min(c.z, b.max.z)));
                 Vector3 d = c - closest;
-                float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+                float distance = d.magnitude;
                 if (distance > 0f)
                 {
                     return d * ((a.radius - distance) / distance);

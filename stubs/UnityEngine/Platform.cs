@@ -12,20 +12,13 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        Android = 11
     }
 
     public enum SystemLanguage
@@ -34,12 +27,11 @@ namespace UnityEngine
         English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic,
         Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian,
         Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese,
-        ChineseSimplified, ChineseTraditional, Unknown
+        Unknown
     }
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 
@@ -64,13 +56,11 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // The game is an Android app.
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
 
-        public static string version { get; set; } = "1.0";
+        public static string version { get; } = "1.0";
 
-        public static SystemLanguage systemLanguage { get; set; } = MachineLanguage();
-
-        public static event Action quitting;
+        public static SystemLanguage systemLanguage { get; } = MachineLanguage();
 
         public static void OpenURL(string url) => Console.WriteLine("[url] " + url);
 
@@ -79,11 +69,7 @@ namespace UnityEngine
             Console.WriteLine("[external] " + functionName + "(" + string.Join(", ", args.Select(a => Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
         }
 
-        public static void Quit()
-        {
-            Console.WriteLine("[quit]");
-            quitting?.Invoke();
-        }
+        public static void Quit() => Console.WriteLine("[quit]");
 
         private static string RunFolder(string name) => Made(Path.Combine(Path.GetTempPath(), "unity-" + Environment.ProcessId, name));
 
@@ -155,10 +141,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("[warning] " + message);
         public static void LogError(object message) => Console.WriteLine("[error] " + message);
-        public static void LogException(Exception exception) => Console.WriteLine("[exception] " + exception.GetType().Name + ": " + exception.Message);
     }
 
     public class WWW

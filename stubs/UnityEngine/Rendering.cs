@@ -11,9 +11,9 @@ namespace UnityEngine
     {
         private static readonly List<Camera> created = new List<Camera>();
 
-        public float fieldOfView = 60f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
+        // Every camera here is a perspective one with Unity's default field of view.
+        private const float FieldOfView = 60f;
+
         public RenderTexture targetTexture;
 
         public Camera()
@@ -31,9 +31,6 @@ namespace UnityEngine
             }
         }
 
-        // The first enabled camera tagged "MainCamera".
-        public static Camera main => Array.Find(allCameras, c => c.gameObject.tag == "MainCamera");
-
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
@@ -43,14 +40,8 @@ namespace UnityEngine
             float aspect = (float)pixelWidth / pixelHeight;
             float nx = 2f * position.x / pixelWidth - 1f;
             float ny = 2f * position.y / pixelHeight - 1f;
-            Quaternion rotation = transform.rotation;
-            if (orthographic)
-            {
-                Vector3 offset = new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, 0f);
-                return new Ray(transform.position + rotation * offset, rotation * Vector3.forward);
-            }
-            float tan = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
-            return new Ray(transform.position, rotation * new Vector3(nx * tan * aspect, ny * tan, 1f));
+            float tan = (float)Math.Tan(FieldOfView * Mathf.Deg2Rad * 0.5f);
+            return new Ray(transform.position, transform.rotation * new Vector3(nx * tan * aspect, ny * tan, 1f));
         }
     }
 
@@ -59,11 +50,8 @@ namespace UnityEngine
         private Material[] shared = new Material[0];
         private Material[] instanced;
 
-        public bool enabled = true;
-
         public Material[] sharedMaterials
         {
-            get { return (Material[])shared.Clone(); }
             set
             {
                 shared = value != null ? (Material[])value.Clone() : new Material[0];
@@ -89,21 +77,6 @@ namespace UnityEngine
                 }
                 return (Material[])instanced.Clone();
             }
-            set
-            {
-                sharedMaterials = value;
-                instanced = (Material[])shared.Clone();
-            }
-        }
-
-        public Material material
-        {
-            get
-            {
-                Material[] all = materials;
-                return all.Length > 0 ? all[0] : null;
-            }
-            set { materials = ReplaceFirst(shared, value); }
         }
 
         private static Material[] ReplaceFirst(Material[] array, Material first)
@@ -120,10 +93,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        // Property tables are replaced on each change, never changed in place, so an instantiated copy keeps its own.
+        // The colour table is replaced on each change, never changed in place, so an instantiated copy keeps its own.
         private Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private Dictionary<string, float> floats = new Dictionary<string, float>();
-        private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material() { }
 
@@ -131,44 +102,28 @@ namespace UnityEngine
         {
             name = source.name;
             colors = source.colors;
-            floats = source.floats;
-            textures = source.textures;
         }
 
         public Color color
         {
-            get { return GetColor("_Color"); }
             set { SetColor("_Color", value); }
         }
 
+        public void SetColor(string propertyName, Color value) => colors = new Dictionary<string, Color>(colors) { [propertyName] = value };
+        public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
+
+        // Textures and float properties only change how it is drawn, and nothing is drawn here.
         public Texture mainTexture
         {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
+            set { }
         }
 
-        public bool HasProperty(string propertyName) => colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
-
-        public void SetColor(string propertyName, Color value) => colors = With(colors, propertyName, value);
-        public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
-        public void SetFloat(string propertyName, float value) => floats = With(floats, propertyName, value);
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out float f) ? f : 0f;
-        public void SetTexture(string propertyName, Texture value) => textures = With(textures, propertyName, value);
-        public Texture GetTexture(string propertyName) => textures.TryGetValue(propertyName, out Texture t) ? t : null;
-
-        private static Dictionary<string, T> With<T>(Dictionary<string, T> table, string key, T value)
-        {
-            Dictionary<string, T> copy = new Dictionary<string, T>(table);
-            copy[key] = value;
-            return copy;
-        }
+        public void SetFloat(string propertyName, float value) { }
+        public void SetTexture(string propertyName, Texture value) { }
     }
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5
     }
 
@@ -185,9 +140,6 @@ namespace UnityEngine
     {
         public static RenderTexture active;
 
-        // What a camera drew into it, row by row from the bottom; null while nothing has been drawn.
-        public Color[] pixels;
-
         public RenderTexture(int width, int height, int depth)
         {
             pixelWidth = width;
@@ -195,76 +147,27 @@ namespace UnityEngine
         }
     }
 
+    // No camera draws here, so every pixel stays transparent black.
     public class Texture2D : Texture
     {
-        private Color[] pixels;
-
-        public TextureFormat format;
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             pixelWidth = width;
             pixelHeight = height;
-            format = textureFormat;
-            pixels = new Color[width * height];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-            {
-                pixels[y * width + x] = color;
-            }
-        }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
-        }
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
-        // Copies the rectangle of RenderTexture.active to (destX, destY); pixels stay as they are when it holds none.
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            RenderTexture rt = RenderTexture.active;
-            if (rt == null || rt.pixels == null)
-            {
-                return;
-            }
-            for (int y = 0; y < (int)source.height; y++)
-            {
-                for (int x = 0; x < (int)source.width; x++)
-                {
-                    int sx = (int)source.x + x;
-                    int sy = (int)source.y + y;
-                    if (sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height && sy * rt.width + sx < rt.pixels.Length)
-                    {
-                        SetPixel(destX + x, destY + y, rt.pixels[sy * rt.width + sx]);
-                    }
-                }
-            }
-        }
-
-        public void Apply() { }
-
-        // An 8-bit RGBA PNG of the pixels (top row first, as PNG stores them).
+        // An 8-bit RGBA PNG of the pixels.
         public byte[] EncodeToPNG()
         {
             MemoryStream raw = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
+            for (int y = 0; y < height; y++)
             {
                 raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    Color32 c = pixels[y * width + x];
-                    raw.WriteByte(c.r);
-                    raw.WriteByte(c.g);
-                    raw.WriteByte(c.b);
-                    raw.WriteByte(c.a);
-                }
+                raw.Write(new byte[width * 4]);
             }
             MemoryStream compressed = new MemoryStream();
             using (ZLibStream zlib = new ZLibStream(compressed, CompressionLevel.Optimal, true))
@@ -324,21 +227,7 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public class TextAsset : Object
-    {
-        public string text { get; private set; }
+    public class TextAsset : Object { }
 
-        public TextAsset() : this("") { }
-
-        public TextAsset(string text)
-        {
-            this.text = text;
-        }
-    }
-
-    public class Light : Behaviour
-    {
-        public Color color = Color.white;
-        public float intensity = 1f;
-    }
+    public class Light : Behaviour { }
 }

@@ -63,7 +63,7 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Sets mouse button 0 (the touch); the down/up edges are seen by the next frame.</summary>
+        /// <summary>Sets mouse button 0 (the touch); the down edge is seen by the next frame.</summary>
         public static void SetMouseButton(bool down, Vector3 position)
         {
             Input.Set(down, position);
@@ -390,71 +390,40 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs the coroutine until its next yield: null waits a frame, WaitForSeconds scaled time, a Coroutine its end; a nested IEnumerator runs inside.</summary>
+        /// <summary>Runs the coroutine until its next yield: null waits a frame, WaitForSeconds scaled time.</summary>
         private static void Step(Coroutine co)
         {
             co.lastStepFrame = Time.frameCountValue;
-            co.waitFor = null;
-            while (!co.done)
+            try
             {
-                if (co.stack.Count == 0)
+                if (!co.routine.MoveNext())
                 {
                     co.done = true;
-                    break;
                 }
-                IEnumerator top = co.stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    LogException(e);
-                    co.done = true;
-                    break;
-                }
-                if (co.done)
-                {
-                    break;
-                }
-                if (!moved)
-                {
-                    co.stack.Pop();
-                    continue;
-                }
-                object yielded = top.Current;
-                if (yielded is IEnumerator nested)
-                {
-                    co.stack.Push(nested);
-                    continue;
-                }
-                if (yielded is WaitForSeconds wait)
-                {
-                    co.resumeTime = Time.timeValue + wait.seconds;
-                }
-                else if (yielded is Coroutine other)
-                {
-                    co.waitFor = other;
-                }
-                return;
             }
-            co.owner.routines?.Remove(co);
+            catch (Exception e)
+            {
+                LogException(e);
+                co.done = true;
+            }
+            if (co.done)
+            {
+                co.owner.routines?.Remove(co);
+            }
+            else if (co.routine.Current is WaitForSeconds wait)
+            {
+                co.resumeTime = Time.timeValue + wait.seconds;
+            }
         }
 
         internal static void RunCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (co.done || co.lastStepFrame == Time.frameCountValue || co.owner.destroyed)
+                if (!co.done && co.lastStepFrame != Time.frameCountValue && !co.owner.destroyed && Time.timeValue >= co.resumeTime)
                 {
-                    continue;
+                    Step(co);
                 }
-                if ((co.waitFor != null && !co.waitFor.done) || Time.timeValue < co.resumeTime)
-                {
-                    continue;
-                }
-                Step(co);
             }
             coroutines.RemoveAll(co => co.done || co.owner.destroyed);
         }
@@ -489,14 +458,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (entry.repeatRate > 0f)
-                {
-                    entry.time += entry.repeatRate;
-                }
-                else
-                {
-                    entry.cancelled = true;
-                }
+                entry.time += entry.repeatRate;
                 Send(entry.owner, entry.method);
             }
             invokes.RemoveAll(entry => entry.cancelled || entry.owner.destroyed);

@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Time
     {
         internal static double timeValue;
-        internal static double unscaledTimeValue;
         internal static double fixedTimeValue;
         internal static int frameCountValue;
         internal static bool inFixedStep;
@@ -20,10 +19,6 @@ namespace UnityEngine
         public static float deltaTime => inFixedStep ? fixedStep : frameDeltaTime;
         public static float unscaledDeltaTime => frameUnscaledDeltaTime;
         public static float time => (float)(inFixedStep ? fixedTimeValue : timeValue);
-        public static float unscaledTime => (float)unscaledTimeValue;
-
-        /// <summary>Seconds of game time since start, as the host advances it (not the wall clock).</summary>
-        public static float realtimeSinceStartup => (float)unscaledTimeValue;
 
         public static float fixedDeltaTime
         {
@@ -42,13 +37,12 @@ namespace UnityEngine
             frameCountValue++;
             frameUnscaledDeltaTime = dt;
             frameDeltaTime = dt * scale;
-            unscaledTimeValue += dt;
             timeValue += frameDeltaTime;
         }
 
         internal static void Reset()
         {
-            timeValue = unscaledTimeValue = fixedTimeValue = 0;
+            timeValue = fixedTimeValue = 0;
             frameCountValue = 0;
             inFixedStep = false;
             frameDeltaTime = frameUnscaledDeltaTime = 0f;
@@ -57,21 +51,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Mouse button 0 (the touch) and keys as the host sets them; down/up edges last one frame.</summary>
+    /// <summary>Mouse button 0 (the touch) and keys as the host sets them; a down edge lasts one frame.</summary>
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static bool hostDown, pendingDown, pendingUp;
-        private static bool held, downEdge, upEdge;
+        private static bool hostDown, pendingDown;
+        private static bool held, downEdge;
         private static Vector3 pointer;
 
-        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool multiTouchEnabled;
         public static Vector3 mousePosition => pointer;
 
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && downEdge;
-        public static bool GetMouseButtonUp(int button) => button == 0 && upEdge;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 
         internal static void Set(bool down, Vector3 position)
@@ -81,10 +74,6 @@ namespace UnityEngine
             {
                 pendingDown = true;
             }
-            if (!down && hostDown)
-            {
-                pendingUp = true;
-            }
             hostDown = down;
         }
 
@@ -92,9 +81,8 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             downEdge = pendingDown;
-            upEdge = pendingUp;
             held = hostDown || downEdge;
-            pendingDown = pendingUp = false;
+            pendingDown = false;
             keysDown.Clear();
             keysDown.UnionWith(pendingKeys);
             pendingKeys.Clear();
@@ -102,11 +90,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            hostDown = pendingDown = pendingUp = held = downEdge = upEdge = false;
+            hostDown = pendingDown = held = downEdge = false;
             pointer = default(Vector3);
             pendingKeys.Clear();
             keysDown.Clear();
-            multiTouchEnabled = true;
         }
     }
 }

@@ -89,17 +89,11 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     }
 
     /// <summary>
-    /// Stops key after delay seconds (at once for 0).
+    /// Stops key. The game only stops at once (delay 0).
     /// </summary>
     public static void StopAudioWithKey(string key, float delay)
     {
-        SoundManager soundManager = SingletonMonoBehaviour<SoundManager>.Instance;
-        if (delay <= 0f)
-        {
-            soundManager.Stop(key);
-            return;
-        }
-        SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(soundManager, () => soundManager.Stop(key), delay);
+        SingletonMonoBehaviour<SoundManager>.Instance.Stop(key);
     }
 
     #endregion Playing

@@ -3,20 +3,6 @@
 /// </summary>
 public abstract class BundlePrefixAbstract<T> where T : BundlePrefixAbstract<T>, new()
 {
-    private static T instance;
-
-    private static T Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new T();
-            }
-            return instance;
-        }
-    }
-
     /// <summary>
     /// The prefix every id of this bundle starts with.
     /// </summary>
@@ -24,12 +10,12 @@ public abstract class BundlePrefixAbstract<T> where T : BundlePrefixAbstract<T>,
 
     public static string LeaderboardIDPrefix()
     {
-        return Instance.BundlePrefix + ".leaderboard.";
+        return new T().BundlePrefix + ".leaderboard.";
     }
 
     public static string AchievementIDPrefix()
     {
-        return Instance.BundlePrefix + ".achievement.";
+        return new T().BundlePrefix + ".achievement.";
     }
 }
 

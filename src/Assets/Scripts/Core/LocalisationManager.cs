@@ -38,19 +38,6 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
 
     #endregion Properties
 
-    #region Unity Methods
-
-    protected override void Awake()
-    {
-        base.Awake();
-        if (texts == null)
-        {
-            texts = LoadTexts();
-        }
-    }
-
-    #endregion Unity Methods
-
     #region Public Methods
 
     /// <summary>

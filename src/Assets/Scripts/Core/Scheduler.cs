@@ -42,11 +42,6 @@ public class Scheduler : SingletonMonoBehaviour<Scheduler>
         return task;
     }
 
-    public void UnscheduleMethod(SchedulerTask task)
-    {
-        tasks.Remove(task);
-    }
-
     /// <summary>
     /// Removes every waiting call of action made by owner.
     /// </summary>

@@ -15,16 +15,6 @@ namespace Serialization
         public string fieldName;
         public object value;
 
-        public SerializedField()
-        {
-        }
-
-        public SerializedField(string fieldName, object value)
-        {
-            this.fieldName = fieldName;
-            this.value = value;
-        }
-
         /// <summary>
         /// Sets the field or property named fieldName of instance (searched up its base types) to the stored value.
         /// </summary>

@@ -83,14 +83,6 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         source.Play();
     }
 
-    public void PauseMusic()
-    {
-        if (musicKey != null)
-        {
-            Stop(musicKey);
-        }
-    }
-
     public void UnpauseMusic()
     {
         if (musicKey != null && !IsPlaying(musicKey))
@@ -121,10 +113,6 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     /// </summary>
     private AudioClip FindClip(string key)
     {
-        if (clips == null)
-        {
-            clips = new List<AudioClip>();
-        }
         AudioClip clip = clips.Find(item => item != null && item.name == key);
         if (clip == null)
         {

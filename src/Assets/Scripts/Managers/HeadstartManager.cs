@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Headstart: a spent headstart opens the next run at HeadstartSpeed, the character flying untouchable
 /// for HeadstartDuration of distance, then the run goes on at normal speed.

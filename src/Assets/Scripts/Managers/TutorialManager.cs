@@ -85,11 +85,7 @@ public class TutorialManager
         IsShown = true;
         isTopShown = isTop;
         SingletonMonoBehaviour<UIManager>.Instance.OpenModal<TutorialPanel>().SetIsTop(isTop);
-
-        if (onShownChanged != null)
-        {
-            onShownChanged(true);
-        }
+        onShownChanged(true);
     }
 
     /// <summary>
@@ -118,11 +114,7 @@ public class TutorialManager
         }
 
         SingletonMonoBehaviour<UIManager>.Instance.CloseModal<TutorialPanel>();
-
-        if (onShownChanged != null)
-        {
-            onShownChanged(false);
-        }
+        onShownChanged(false);
     }
 
     #endregion Public Methods

@@ -19,20 +19,6 @@ public class ObjectPool
         this.prefab = prefab;
     }
 
-    #region Properties
-
-    public GameObject Prefab
-    {
-        get { return prefab; }
-    }
-
-    public int WaitingCount
-    {
-        get { return waiting.Count; }
-    }
-
-    #endregion Properties
-
     #region Public Methods
 
     /// <summary>

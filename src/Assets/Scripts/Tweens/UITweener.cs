@@ -8,8 +8,6 @@ using UnityEngine;
 public enum Method
 {
     Linear,
-    EaseIn,
-    EaseOut,
     EaseInOut,
 }
 
@@ -23,15 +21,7 @@ public abstract class UITweener : MonoBehaviour, ITweener
     public enum Style
     {
         Once,
-        Loop,
         PingPong,
-    }
-
-    private class TimedCallback
-    {
-        public string id;
-        public float factor;
-        public Action<ITweener> callback;
     }
 
     #region Public Fields
@@ -49,21 +39,8 @@ public abstract class UITweener : MonoBehaviour, ITweener
     private float direction = 1f;
     private bool isFinished;
     private List<Action<ITweener>> onFinished;
-    private List<TimedCallback> timedCallbacks;
 
     #endregion Private Fields
-
-    #region Properties
-
-    /// <summary>
-    /// Progress of the tween, 0 at the begin state and 1 at the end state.
-    /// </summary>
-    public float Factor
-    {
-        get { return factor; }
-    }
-
-    #endregion Properties
 
     #region Unity Methods
 
@@ -81,7 +58,6 @@ public abstract class UITweener : MonoBehaviour, ITweener
     protected virtual void Update()
     {
         float deltaTime = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        float previous = factor;
         factor += direction * (duration > 0f ? deltaTime / duration : 1f);
 
         bool finished = false;
@@ -93,9 +69,6 @@ public abstract class UITweener : MonoBehaviour, ITweener
                     factor = Mathf.Clamp01(factor);
                     finished = true;
                     break;
-                case Style.Loop:
-                    factor -= Mathf.Floor(factor);
-                    break;
                 case Style.PingPong:
                     factor = factor >= 1f ? 2f - factor : -factor;
                     direction = -direction;
@@ -104,7 +77,6 @@ public abstract class UITweener : MonoBehaviour, ITweener
         }
 
         Sample(Ease(factor));
-        RunTimedCallbacks(previous, factor);
 
         if (finished)
         {
@@ -136,23 +108,10 @@ public abstract class UITweener : MonoBehaviour, ITweener
     }
 
     /// <summary>
-    /// Calls callback each time the tween passes factor (0..1) while playing.
+    /// Character removes its timed callback by id; this game adds none, so there is nothing to remove.
     /// </summary>
-    public void AddTimedCallback(string id, float atFactor, Action<ITweener> callback)
-    {
-        if (timedCallbacks == null)
-        {
-            timedCallbacks = new List<TimedCallback>();
-        }
-        timedCallbacks.Add(new TimedCallback { id = id, factor = atFactor, callback = callback });
-    }
-
     public void RemoveTimedCallback(string id)
     {
-        if (timedCallbacks != null)
-        {
-            timedCallbacks.RemoveAll(item => item.id == id);
-        }
     }
 
     /// <summary>
@@ -214,31 +173,10 @@ public abstract class UITweener : MonoBehaviour, ITweener
     {
         switch (method)
         {
-            case Method.EaseIn:
-                return t * t;
-            case Method.EaseOut:
-                return 1f - (1f - t) * (1f - t);
             case Method.EaseInOut:
                 return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
             default:
                 return t;
-        }
-    }
-
-    private void RunTimedCallbacks(float previous, float current)
-    {
-        if (timedCallbacks == null)
-        {
-            return;
-        }
-        float low = Mathf.Min(previous, current);
-        float high = Mathf.Max(previous, current);
-        foreach (TimedCallback timed in timedCallbacks.ToArray())
-        {
-            if (timed.factor > low && timed.factor <= high && timed.callback != null)
-            {
-                timed.callback(this);
-            }
         }
     }
 
