@@ -34,6 +34,16 @@ public static class Output
                 text.AppendLine("  " + part.ComponentType + " " + part.name + " at " + Format(part.transform.position));
             }
         }
+        foreach (BackgroundTree tree in Host.FindAll<BackgroundTree>().Where(t => InView(t.transform.position.x)))
+        {
+            text.AppendLine("tree " + tree.name + " at " + Format(tree.transform.position));
+        }
+        foreach (MultipleLine line in Host.FindAll<MultipleLine>().Where(l => InView(l.transform.position.x)))
+        {
+            // name, score, multiplier
+            string labels = string.Join(" ", line.GetComponentsInChildren<TMPro.TextMeshPro>().Reverse().Select(l => l.text).Where(t => t.Length > 0));
+            text.AppendLine("line \"" + labels + "\" at " + Format(line.transform.position));
+        }
         return text.ToString();
     }
 

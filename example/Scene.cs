@@ -29,7 +29,8 @@ public static class Scene
         Prefabs.SetActive(false);
 
         GameObject managers = Child(Root, "Managers");
-        foreach (Type type in game.GetTypes().Where(IsManager))
+        // the project's script execution order: the online settings come before the managers that read them
+        foreach (Type type in game.GetTypes().Where(IsManager).OrderBy(type => type != typeof(OnlineSettingsManager)))
         {
             Child(managers, type.Name).AddComponent(type);
         }

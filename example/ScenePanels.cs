@@ -52,6 +52,12 @@ public static class ScenePanels
         Set(p, "LevelDisplayTransform", level.transform);
         Set(p, "distanceLabel", Label(score, "distanceLabel"));
         Set(p, "levelLabel", Label(level, "levelLabel"));
+        // the flying "+N" of a fruit: one hidden label object serves the three fields
+        TextMeshProUGUI points = Label(p.gameObject, "scorePointsLabel");
+        points.gameObject.SetActive(false);
+        Set(p, "scorePointsLabel", points);
+        Set(p, "scorePointsLabelTransform", points.transform);
+        Set(p, "scorePointsLabelGameObject", points.gameObject);
     }
 
     private static void Build(CoinsPanel p)

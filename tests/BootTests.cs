@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,5 +13,10 @@ public class BootTests
         Assert.Contains("[StartPanel(Clone)]", screen);
         Assert.Contains("[CoinsPanel(Clone)]", screen);
         Assert.Contains("character ", Play.Run("world"));
+
+        // flown in, the copter hovers up and down on the start screen
+        float[] heights = Enumerable.Range(0, 5).Select(i => { Play.Run("wait 0.3"); return Play.Copter.transform.position.y; }).ToArray();
+        Assert.Equal(0f, Play.Copter.transform.position.x, 1);
+        Assert.True(heights.Max() - heights.Min() > 0.2f, string.Join(", ", heights));
     }
 }

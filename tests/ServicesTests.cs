@@ -297,11 +297,11 @@ public class ServicesTests
     {
         Play.Boot();
         Assert.Contains("QUIT GAME", Play.Run("key escape", "wait 1", "screen"));
-        Assert.DoesNotContain("[quit]", Play.Run("click cancelButton", "wait 1"));
+        Assert.DoesNotContain("[quit]", Play.Run("click closeButton", "wait 1"));
         Assert.DoesNotContain("[ClosePopUp", Play.Run("screen"));
 
-        Play.Boot();
-        Assert.Contains("[quit]", Play.Run("key escape", "wait 1", "click acceptButton"));
+        Assert.Contains("QUIT GAME", Play.Run("key escape", "wait 1", "screen"));
+        Assert.Contains("[quit]", Play.Run("click acceptButton"));
     }
 
     [Fact]

@@ -219,7 +219,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            Collect(this, includeInactive, found, true);
+            // the object itself is searched whatever its active state, its inactive children only when asked
+            Collect(this, includeInactive, found, true, true);
             return found.Count > 0 ? found[0] : default(T);
         }
 
@@ -246,9 +247,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        private static bool Collect<T>(GameObject go, bool includeInactive, List<T> found, bool firstOnly)
+        private static bool Collect<T>(GameObject go, bool includeInactive, List<T> found, bool firstOnly, bool self = false)
         {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!self && !includeInactive && !go.activeInHierarchy)
             {
                 return false;
             }

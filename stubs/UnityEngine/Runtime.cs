@@ -324,7 +324,8 @@ namespace UnityEngine
 
         internal static void RunPhase(List<Component> list, Func<Messages, MethodInfo> message)
         {
-            foreach (Component c in list.ToArray())
+            // a behaviour enabled during the pass is updated from the next pass on
+            foreach (Component c in list.FindAll(c => c.enabledSent))
             {
                 if (c.enabledSent && !c.destroyed)
                 {

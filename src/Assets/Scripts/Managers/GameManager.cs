@@ -195,6 +195,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // the reward toast listens to the statistics from the start
         SingletonMonoBehaviour<UIManager>.Instance.GetOverlay<RewardPanel>();
         CurrentGameState = GameState.TapToStart;
+        // the first character flies in and hovers on the start screen
+        SingletonMonoBehaviour<LevelManager>.Instance.CreateCharacter();
     }
 
     private void Update()

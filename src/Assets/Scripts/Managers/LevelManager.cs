@@ -107,7 +107,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
     private void Start()
     {
-        CreateCharacter();
         StartIngameMusic();
     }
 

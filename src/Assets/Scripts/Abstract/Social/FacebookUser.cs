@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -5,6 +6,7 @@ using UnityEngine;
 /// A person on the daily leaderboard: the player, a Facebook friend or one of the bots FBManager
 /// makes (bots carry a character and skin id for their picture). Bots are stored as JSON.
 /// </summary>
+[Serializable]
 public class FacebookUser
 {
     #region Fields
