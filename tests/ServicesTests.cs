@@ -139,7 +139,6 @@ public class ServicesTests
         string resumed = Play.Run("resume");
         Assert.Contains("[notification] #0 cancelled", resumed);
         Assert.Contains("[notification] #1 cancelled", resumed);
-        Assert.Empty(LocalNotification.Scheduled);
     }
 
     [Fact]

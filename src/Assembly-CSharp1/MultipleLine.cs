@@ -51,25 +51,21 @@ public class MultipleLine : MonoBehaviour
 
     public string MultipleText
     {
-        get { return multipleLabel.text; }
         set { multipleLabel.text = value; }
     }
 
     public string ScoreText
     {
-        get { return scoreLabel.text; }
         set { scoreLabel.text = value; }
     }
 
     public string FriendNameText
     {
-        get { return friendNameLabel.text; }
         set { friendNameLabel.text = value; }
     }
 
     public Sprite FBImage
     {
-        get { return friendImage.sprite; }
         set { friendImage.sprite = value; }
     }
 
@@ -78,20 +74,13 @@ public class MultipleLine : MonoBehaviour
     /// </summary>
     public Vector3 StartPosition
     {
-        get { return startPosition; }
-        set
-        {
-            startPosition = value;
-            transform.position = value;
-        }
+        set { transform.position = value; }
     }
 
     /// <summary>
     /// Position where the line leaves the level.
     /// </summary>
     public Vector3 EndPosition { get; set; }
-
-    private Vector3 startPosition;
 
     #endregion Properties
 

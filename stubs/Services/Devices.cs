@@ -57,12 +57,6 @@ public static class LocalNotification
 {
     private static readonly List<int> scheduled = new List<int>();
 
-    // The ids of the notifications waiting to be shown, in the order they were scheduled.
-    public static IReadOnlyList<int> Scheduled
-    {
-        get { return scheduled; }
-    }
-
     public static void SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
         scheduled.Remove(id);

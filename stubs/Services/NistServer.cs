@@ -61,18 +61,6 @@ public static class NistDaytimeServer
     {
         int mjd = (int)(utc.Date - new DateTime(1858, 11, 17)).TotalDays;
         return "\n" + mjd.ToString("D5") + " " + utc.ToString("yy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
-            + " " + DaylightCode(utc.Date).ToString("D2") + " 0 0   0.0 UTC(NIST) *\n";
-    }
-
-    // TT: 50 while the United States keep daylight saving time (second Sunday of March to first Sunday of November), 00 otherwise.
-    private static int DaylightCode(DateTime date)
-    {
-        return date >= NthSunday(date.Year, 3, 2) && date < NthSunday(date.Year, 11, 1) ? 50 : 0;
-    }
-
-    private static DateTime NthSunday(int year, int month, int n)
-    {
-        DateTime first = new DateTime(year, month, 1);
-        return first.AddDays(((7 - (int)first.DayOfWeek) % 7) + 7 * (n - 1));
+            + " 00 0 0   0.0 UTC(NIST) *\n"; // GUITimer reads only the date and time, so TT (daylight saving) stays 00
     }
 }

@@ -1,12 +1,6 @@
-using System;
-
 /// <summary>
-/// A tween the game can jump to its ends and be told when it finishes.
+/// A tween, as the finished-callbacks of the tween components name it.
 /// </summary>
 public interface ITweener
 {
-    void SetBeginStateImmediately();
-    void SetEndStateImmediately();
-    void AddOnFinishedDelegate(Action<ITweener> onFinished);
-    void RemoveOnFinishedDelegate(Action<ITweener> onFinished);
 }

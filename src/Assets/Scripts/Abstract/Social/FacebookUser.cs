@@ -24,10 +24,6 @@ public class FacebookUser
 
     #region Constructors
 
-    public FacebookUser()
-    {
-    }
-
     public FacebookUser(string id, string name, int score, string picture, bool isReal, int idChar, int idSkin)
     {
         this.id = id;
