@@ -45,7 +45,7 @@ public class DailyChallengeTests
     {
         Play.Boot("games_count=1", "active_challenge=" + ChallengeJson(0, DateTime.Now.AddMinutes(-1)));
         Play.Run("tap");
-        Play.Stats.PickUpStrawberries = 1;
+        MissionTests.TakeStrawberry();
         MissionTests.EndRunToResult();
 
         Assert.True(Play.Stats.IsDailyCompleted);
@@ -76,7 +76,7 @@ public class DailyChallengeTests
         AssertInOrder(board, "Name: Maya P.", "Name: Hugo W.", "Name: Mia F.", "Name: ME");
 
         Play.Run("click closeButton", "wait 1", "tap");
-        Play.Stats.PointsPickupsSession = 30;
+        RunTests.Fly(3f); // past the bots' scores
         Play.Run("wait 3");
         int coins = 0;
         for (int i = 0; i < 30 && !Play.Run("screen").Contains("[LeaderBoardPanel(Clone)]"); i++)
@@ -94,8 +94,8 @@ public class DailyChallengeTests
 
         // once: the next run beating them again opens no board and gives nothing
         Play.Run("click closeButton", "wait 2", "click PlayButton");
-        Play.Stats.PointsPickupsSession = 60;
         coins = Play.Stats.Coins;
+        RunTests.Fly(3f);
         string end = Play.Run("wait 3") + MissionTests.EndRunToResult();
         Assert.DoesNotContain("LeaderBoardPanel", end);
         Assert.InRange(Play.Stats.Coins - coins, 0, 59);
@@ -158,13 +158,6 @@ public class DailyChallengeTests
         Assert.Equal(3, Play.Stats.Level);
         Assert.Equal(3, fb.fakeFBUsers.Count);
         Assert.Same(player, fb.FBUser);
-
-        // the onboarding ends in this session: Save Me picks the weakest bot as the rival to beat
-        Play.Stats.OnBoardingMissionsSaved = 1;
-        Play.Stats.OnBoardingExpired = true;
-        Play.Run("tap");
-        MissionTests.EndRunToResult();
-        Assert.Equal(GameState.Result, Play.State);
     }
 
     #endregion

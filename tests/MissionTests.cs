@@ -15,7 +15,7 @@ public class MissionTests
         Assert.Contains("MissionProgressLabel: COLLECT 0/1 STRAWBERRIES", EndRunToResult());
 
         Play.Run("click PlayButton");
-        PickUp(1); // the strawberry the first onboarding mission asks for
+        TakeStrawberry(); // the one the first onboarding mission asks for
         string result = EndRunToResult();
 
         Assert.Equal(GameState.Result, Play.State);
@@ -61,7 +61,7 @@ public class MissionTests
         Play.Run("tap");
         EndRunToResult(); // shows the first mission
         Play.Run("click PlayButton");
-        PickUp(1);
+        TakeStrawberry();
         EndRunToResult();
         string popup = Play.Run("wait 2", "screen");
 
@@ -211,6 +211,13 @@ public class MissionTests
     #endregion
 
     #region Helpers
+
+    /// <summary>Flies into the run's first strawberry (the onboarding pickup while the onboarding mission is on).</summary>
+    internal static void TakeStrawberry()
+    {
+        RunTests.Fly(15f, () => Play.Stats.PickUpStrawberries > 0, "Score1Block");
+        Assert.Equal(1, Play.Stats.PickUpStrawberries);
+    }
 
     /// <summary>What the character registers when it takes a pickup (0 candy, 1 strawberry, 2 grape, 3 pineapple...).</summary>
     internal static void PickUp(int pickup)

@@ -220,7 +220,7 @@ public class RunTests
     #region Rules
 
     [Fact]
-    public void ShieldSavesOnceAndTheNextTouchKills()
+    public void ShieldSavesOnceTheNextTouchKillsAndTheRevivePriceDoubles()
     {
         Play.Boot("games_count=1", "revive_tokens=3");
         Die();
@@ -230,9 +230,14 @@ public class RunTests
         Assert.Equal(GameState.Game, Play.State);
         Assert.NotNull(Play.Copter);
         Assert.False(Play.Stats.IsShieldActive);
+        Assert.InRange(Play.Copter.transform.position.y, -5f, 5f); // pushed back between the floor and the ceiling
 
-        Play.Run("wait 2");
+        Play.Run("wait 3");
         Assert.Equal(GameState.Popup, Play.State);
+        string screen = Play.Run("screen");
+        Assert.Contains("priceLabel: 2", screen);
+        Assert.Contains("reviveTokenLabel: 2", screen);
+        Assert.Equal(2, Play.Stats.GamesCount);
     }
 
     [Fact]
@@ -275,20 +280,6 @@ public class RunTests
 
         Assert.Equal(GameState.Popup, Play.State);
         Assert.StartsWith("Obstacle", Play.Stats.DeathChunkBlock);
-    }
-
-    [Fact]
-    public void RevivePriceDoublesWithEachReviveOfTheRun()
-    {
-        Play.Boot("games_count=1", "revive_tokens=3");
-        Die();
-        Play.Run("click reviveButton", "wait 3.5", "tap", "wait 5");
-
-        Assert.Equal(GameState.Popup, Play.State);
-        string screen = Play.Run("screen");
-        Assert.Contains("priceLabel: 2", screen);
-        Assert.Contains("reviveTokenLabel: 2", screen);
-        Assert.Equal(2, Play.Stats.GamesCount);
     }
 
     [Fact]
@@ -441,7 +432,7 @@ public class RunTests
     /// Flies with short press/release steps: away from the next obstacle, else to the next pickup of the given
     /// name (candy by default), else to the middle; or into the next obstacle.
     /// </summary>
-    private static void Fly(float seconds, Func<bool> until = null, string pickup = "CoinBlock", bool intoObstacle = false)
+    internal static void Fly(float seconds, Func<bool> until = null, string pickup = "CoinBlock", bool intoObstacle = false)
     {
         for (float time = 0f; time < seconds && (until == null || !until()); time += 0.05f)
         {

@@ -24,17 +24,10 @@ public class SettingsTests
         Assert.Contains("NotifyLabel: NOTIFICATIONS: OFF", Play.Run("click Notify", "screen"));
         Assert.Contains("LocalNotifyEnable = 0", Play.Run("prefs LocalNotifyEnable"));
 
-        // sound effects are silent while the switch is off
+        // sound effects are silent while the switch is off, and play again once it is back on
         Assert.DoesNotContain("[sound] helly_flyup", Play.Run("click Back", "wait 1", "tap"));
-    }
-
-    [Fact]
-    public void SwitchingOnAgain_RestoresLabelsAndSounds()
-    {
-        OpenSettings("games_count=1", "sounds_enabled=0", "music_enabled=0");
-        Assert.Contains("SoundLabel: SOUND: OFF", Play.Run("screen"));
-
-        Assert.Contains("[sound] music_ingame unmuted", Play.Run("click Sound", "click Music"));
+        MissionTests.EndRunToResult();
+        Assert.Contains("[sound] music_ingame unmuted", Play.Run("click StartPanelButton", "wait 1", "click SettingsButton", "wait 1", "click Sound", "click Music"));
         Assert.Contains("SoundLabel: SOUND: ON", Play.Run("screen"));
         Assert.Contains("[sound] helly_flyup", Play.Run("click Back", "wait 1", "tap"));
     }

@@ -115,7 +115,7 @@ public class ShopTests
         ShopItemCharacter tried = SingletonMonoBehaviour<ProposalManager>.Instance.TryCharacter;
         Assert.Contains("TryForFreeButton", Play.Run("screen"));
 
-        Play.Run("click TryForFreeButton", "wait 1");
+        Assert.Contains("[analytics] video.freetry", Play.Run("click TryForFreeButton", "wait 1"));
 
         Assert.Equal(GameState.TapToStart, Play.State);
         Assert.Equal(tried.CharacterType, Play.Copter.Type);
