@@ -30,6 +30,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void CoinShop_BackThenLetsTheResultsBackKeyGoToTheStartScreen()
+    {
+        RewardTests.Boot("coins=10");
+        RewardTests.Result();
+
+        Play.Run("click RouletteSpinButton", "wait 1", "click adToCoins", "wait 1", "key escape", "wait 1");
+        Assert.Equal(GameState.Result, Play.State);
+
+        Play.Run("key escape", "wait 1");
+        Assert.Equal(GameState.TapToStart, Play.State);
+    }
+
+    [Fact]
     public void CoinShop_NoAdsPurchaseIsDeclined()
     {
         RewardTests.Boot("coins=70");

@@ -564,6 +564,7 @@ public class ResultPanel : PanelBase {
     }, 0.25f);
     SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, delegate {
       secureScreen.gameObject.SetActive(false);
+      SingletonMonoBehaviour<StatisticsManager>.Instance.IsPopUpActive = 0;
     }, 2f);
   }
 

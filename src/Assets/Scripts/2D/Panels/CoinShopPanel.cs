@@ -124,6 +124,7 @@ public class CoinShopPanel : PanelBase
     private void Back_OnClick()
     {
         SingletonMonoBehaviour<UIManager>.Instance.CloseModal<SettingsPanel>();
+        StatisticsManager.Instance.IsPopUpActive = 0;
         SingletonMonoBehaviour<GameManager>.Instance.CurrentGameState = GameState.Result;
     }
 
