@@ -211,6 +211,18 @@ public class MissionTests
     }
 
     [Fact]
+    public void MissionManager_SkippedMissionIsSavedActive()
+    {
+        Play.Boot(With(Play.PastOnboarding, "games_count=1", "coins=200"));
+        MissionManager missions = SingletonMonoBehaviour<MissionManager>.Instance;
+
+        missions.SkipMission();
+
+        Assert.Equal(190, Play.Stats.Coins);
+        Assert.True(missions.SavedMission.IsActive); // what the next start loads
+    }
+
+    [Fact]
     public void MissionManager_SkipIsRefusedWithoutEnoughCandies()
     {
         Play.Boot(With(Play.PastOnboarding, "coins=5"));

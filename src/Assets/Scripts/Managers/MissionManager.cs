@@ -281,9 +281,6 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
 
             CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? DateTime.Now.AddDays(-1) : DateTime.Now.AddSeconds(OnlineSettingsManager.Settings.MissionCooldown);
 
-            // Save mission.
-            SavedMission = CurrentMission;
-
 
             // Update statistics.
             SingletonMonoBehaviour<StatisticsManager>.Instance.Coins -= SingletonMonoBehaviour<StatisticsManager>.Instance.SkipButtonAmount;
@@ -297,6 +294,8 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
                 SingletonMonoBehaviour<UIManager>.Instance.OpenMissionProposal();
             }, 0.25f);
             SingletonMonoBehaviour<MissionManager>.Instance.CurrentMission.DateToActivate = SingletonMonoBehaviour<GameManager>.Instance.Date.AddDays(-10);
+            // Save mission.
+            SavedMission = CurrentMission;
             SingletonMonoBehaviour<StatisticsManager>.Instance.ResetStatisticsAfterMission();
             InitializeNextMissionTimer();
         }
