@@ -6,6 +6,8 @@ public class DailyChallengeTests
 {
     private const string LowBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":3,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":5,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":8,\"idChar\":2,\"idSkin\":5}]";
 
+    private const string WeakBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":0,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":1,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":1,\"idChar\":2,\"idSkin\":5}]";
+
     private static DailyChallengeManager Daily
     {
         get { return SingletonMonoBehaviour<DailyChallengeManager>.Instance; }
@@ -69,6 +71,17 @@ public class DailyChallengeTests
     }
 
     [Fact]
+    public void DailyChallenge_CompletedPopupClickDrawsTheNextChallengeADayOn()
+    {
+        string completed = ChallengeJson(0, DateTime.Now.AddMinutes(-1)).Replace("\"IsComplete\":false", "\"IsComplete\":true");
+        Play.Boot("games_count=3", "daily_complete=1", "active_challenge=" + completed);
+
+        Play.Run("wait 1", "click mainButton", "wait 1");
+
+        Assert.InRange(Daily.SavedMission.DateToActivate, DateTime.Now.AddHours(23), DateTime.Now.AddHours(24));
+    }
+
+    [Fact]
     public void Leaderboard_BeatingTheBotsGivesTheChestRewardOnce()
     {
         Play.Boot(MissionTests.With(Play.PastOnboarding, "coins=200", LowBots));
@@ -99,6 +112,38 @@ public class DailyChallengeTests
         string end = Play.Run("wait 3") + MissionTests.EndRunToResult();
         Assert.DoesNotContain("LeaderBoardPanel", end);
         Assert.InRange(Play.Stats.Coins - coins, 0, 59);
+    }
+
+    [Fact]
+    public void Leaderboard_ChestIsGivenAfterTheFruitChallengeIsDone()
+    {
+        string fruitsDone = ChallengeJson(0, DateTime.Now.AddHours(-1)).Replace("\"IsComplete\":false", "\"IsComplete\":true");
+        Play.Boot(MissionTests.With(Play.PastOnboarding, "games_count=1", "highscore=1000", WeakBots, "daily_complete=1", "active_challenge=" + fruitsDone));
+        Play.Run("click closeButton", "wait 1", "tap");
+        MissionTests.EndRunToResult();
+
+        Assert.True(Play.Stats.IsDailyCompleted);
+        Assert.True(Play.Stats.IsDailyChallengeCompleted);
+        Assert.Equal(2, Play.Stats.Headstarts);
+    }
+
+    [Fact]
+    public void Leaderboard_AfterTheChestANewDayOpensAtTheStartScreenAndCountsALowerRun()
+    {
+        Play.Boot(MissionTests.With(Play.PastOnboarding, "games_count=1", "highscore=1000"));
+        Play.Run("click closeButton", "wait 1");
+        // the day ends after a chest and a best of 50 earlier in this session
+        Play.Stats.SessionHighScore = 50;
+        Play.Stats.DailyScore = 50;
+        Play.Stats.IsDailyChallengeCompleted = true;
+        Play.Stats.LastDailyChallengeTimer = DateTime.Now.AddMinutes(-1);
+
+        string board = Play.Run("click SettingsButton", "wait 1", "click Back", "wait 1", "screen");
+        Assert.Contains("Name: ME\n  Score: 0", board.Replace("\r", ""));
+
+        Play.Run("click closeButton", "wait 1", "tap");
+        MissionTests.EndRunToResult();
+        Assert.InRange(Play.Stats.DailyScore, 1, 49);
     }
 
     #endregion

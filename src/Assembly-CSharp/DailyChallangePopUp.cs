@@ -144,6 +144,7 @@ public class DailyChallangePopUp : PanelPopup
 				if (SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted)
 				{
 					completed.SetActive(true);
+					mainButton.onClick.RemoveAllListeners();
 					mainButton.onClick.AddListener(RouletteAndClose);
 				}
 				else

@@ -160,6 +160,11 @@ public class StartPanel : PanelBase {
     }
 
     public void OpenDailyChallenge() {
+        if (SingletonMonoBehaviour<StatisticsManager>.Instance.LastDailyChallengeInterval.TotalSeconds < 0) {
+            SingletonMonoBehaviour<StatisticsManager>.Instance.DailyScore = 0;
+            SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyChallengeCompleted = false;
+            SingletonMonoBehaviour<StatisticsManager>.Instance.ResetDailyChallenge();
+        }
         if (!SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyChallengeCompleted && !SingletonMonoBehaviour<StatisticsManager>.Instance.LeaderboardDisplayedOnEnable) {
             SingletonMonoBehaviour<GameManager>.Instance.UpdateDailyChallenge(SingletonMonoBehaviour<StatisticsManager>.Instance.DailyScore);
             SingletonMonoBehaviour<UIManager>.Instance.OpenModal<LeaderBoardPanel>();

@@ -212,7 +212,7 @@ public class LeaderBoardPanel : PanelPopup
     {
         List<FacebookUser> orderedUsers = new List<FacebookUser>(allUsers);
         orderedUsers.RemoveAt(indexOfMyCharacter);
-        if(orderedUsers[0].score < allUsers[indexOfMyCharacter].fbldb.score && !StatisticsManager.Instance.IsDailyCompleted && StatisticsManager.Instance.IsLeaderBoardShown == true){
+        if(orderedUsers[0].score < allUsers[indexOfMyCharacter].fbldb.score && !StatisticsManager.Instance.IsDailyChallengeCompleted && StatisticsManager.Instance.IsLeaderBoardShown == true){
                         StatisticsManager.Instance.Coins += OnlineSettingsManager.Settings.DailyChallengeCandyReward;
             StatisticsManager.Instance.Headstarts += OnlineSettingsManager.Settings.DailyChallengeHeadStartReward;
             StatisticsManager.Instance.ReviveTokens += OnlineSettingsManager.Settings.DailyChallengeReviveReward;
