@@ -265,6 +265,23 @@ public class ServicesTests
     }
 
     [Fact]
+    public void Facebook_IncentiveComesAfterTheSessionsCountedAtEachStart()
+    {
+        // the day's leaderboard is done, so no run's score opens it instead
+        string dayDone = "last_daily_challenge=\"" + DateTime.Now.AddHours(1).ToBinary() + "\"";
+        Play.Boot(MissionTests.With(Play.PastOnboarding, "games_count=1", "highscore=1000", "is_daily_challenge_completed=1", dayDone,
+            "total_session_count=4", "fb_session_appereance=0"));
+        Assert.Equal(5, Play.Stats.TotalSessionCount);
+
+        string seen = Play.Run("tap", "wait 5", "click closeButton", "wait 1", "screen");
+        for (int run = 1; run < 4 && !seen.Contains("[FacebookPopUp(Clone)]"); run++)
+        {
+            seen = Play.Run("click PlayButton", "wait 5", "click closeButton", "wait 1", "screen");
+        }
+        Assert.Contains("[FacebookPopUp(Clone)]", seen);
+    }
+
+    [Fact]
     public void Facebook_ResultProposalLogsIn()
     {
         Play.Boot("games_count=1");

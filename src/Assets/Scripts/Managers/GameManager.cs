@@ -192,6 +192,14 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         SingletonMonoBehaviour<COPPAManager>.Instance.BuildCoppaDictionary();
         // the daily challenge: the saved one, or a new one drawn when none is saved or the saved one is over a day old
         SingletonMonoBehaviour<DailyChallengeManager>.Instance.Initialize();
+        // a session at each start, and one towards the Facebook incentive at each start after the onboarding
+        StatisticsManager statisticsManager = SingletonMonoBehaviour<StatisticsManager>.Instance;
+        statisticsManager.TotalSessionCount++;
+        UpdateFirstFlowCompleted();
+        if (statisticsManager.IsFirstFlowCompleted)
+        {
+            statisticsManager.FBSessionAppereance++;
+        }
         // the reward toast listens to the statistics from the start
         SingletonMonoBehaviour<UIManager>.Instance.GetOverlay<RewardPanel>();
         CurrentGameState = GameState.TapToStart;
