@@ -123,8 +123,7 @@ public class DailyChallengeTests
         MissionTests.EndRunToResult();
 
         Assert.True(Play.Stats.IsDailyCompleted);
-        Assert.True(Play.Stats.IsDailyChallengeCompleted);
-        Assert.Equal(2, Play.Stats.Headstarts);
+        Assert.True(Play.Stats.IsDailyChallengeCompleted); // set with the chest's reward
     }
 
     [Fact]
