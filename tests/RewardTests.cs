@@ -120,6 +120,18 @@ public class RewardTests
     }
 
     [Fact]
+    public void FreeGift_VideoTappedOfflineLeavesTheNextVideoDoublingOnce()
+    {
+        Boot(LastFreeChest(DateTime.Now.AddHours(-4)));
+        Result();
+        int tokens = LockedTokens();
+
+        Play.Run("click FreeGiftButton", "wait 3", "net off", "click VideoButton", "wait 1", "net on", "click VideoButton", "wait 1");
+
+        Assert.Equal(tokens + 6, LockedTokens());
+    }
+
+    [Fact]
     public void FreeGift_OfflineUsesTheDeviceClock()
     {
         Boot(LastFreeChest(DateTime.Now.AddHours(-4)));

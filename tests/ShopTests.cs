@@ -76,6 +76,17 @@ public class ShopTests
     }
 
     [Fact]
+    public void CoinShop_VideoTappedOfflineLeavesTheNextVideoPayingOnce()
+    {
+        RewardTests.Boot("coins=0");
+        RewardTests.Result();
+
+        Play.Run("click coinButton", "wait 1", "net off", "click adToCoins", "wait 1", "net on", "click adToCoins", "wait 1");
+
+        Assert.Equal(20, Play.Stats.Coins);
+    }
+
+    [Fact]
     public void Characters_BrowseByDragAndTheSelectedOneFliesTheNextRuns()
     {
         RewardTests.Boot("character_catacopter=3");

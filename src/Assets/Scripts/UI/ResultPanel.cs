@@ -517,6 +517,8 @@ public class ResultPanel : PanelBase {
 
     if (Application.internetReachability == NetworkReachability.NotReachable) {
       SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>().SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button", null);
+      IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
+      AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
     }
     else if (MediationWrapper.IsVideoAvailable()) {
       afterVideoAction = AfterVideoAction.FreeSpin;
@@ -659,6 +661,8 @@ public class ResultPanel : PanelBase {
     if (Application.internetReachability == NetworkReachability.NotReachable) {
       GenericPanelPopup genericPopup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
       genericPopup.SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button", null);
+      IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
+      AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
     }
     else if (MediationWrapper.IsVideoAvailable()) {
       SingletonMonoBehaviour<AdvertisingManager>.Instance.AnalyticsVideoType = "video.freetry";

@@ -186,6 +186,8 @@ public class CoinShopPanel : PanelBase
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>().SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+            AdColony.Ads.OnRewardGranted -= OnAdCoinsVideoEndedHandler;
+            IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourcehandler;
         }
         else if (MediationWrapper.IsVideoAvailable())
         {

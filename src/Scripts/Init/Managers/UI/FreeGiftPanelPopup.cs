@@ -81,6 +81,8 @@ public class FreeGiftPanelPopup : PanelPopup
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
 			SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>().SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+			Ads.OnRewardGranted -= OnVideoEndedHandler;
+			IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
 		}
 		else if (MediationWrapper.IsVideoAvailable())
 		{

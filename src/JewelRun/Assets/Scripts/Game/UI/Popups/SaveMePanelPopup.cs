@@ -242,6 +242,8 @@ public class SaveMePanelPopup : PanelPopup
         {
             GenericPanelPopup popup = UIManager.Instance.OpenModal<GenericPanelPopup>();
             popup.SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+            AdColony.Ads.OnRewardGranted -= OnVideoEndedhandler;
+            IronSourceEvents.onRewardedVideoAdRewardedEvent -= RewardedVideoAdEndedEvent;
         }
         else
         {
