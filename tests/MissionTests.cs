@@ -198,11 +198,10 @@ public class MissionTests
     [Fact]
     public void MissionClaim_BackKeyThenLeavesTheResultForTheStartScreen()
     {
-        string distance = MissionJson(3, "missions.distance.reach", DateTime.Now.AddDays(-1)).Replace("300.0", "20")
+        string distance = MissionJson(3, "missions.distance.reach", DateTime.Now.AddDays(-1)).Replace("300.0", "1")
             .Replace("\"HasBeenShowed\":false", "\"HasBeenShowed\":true");
         Play.Boot(With(Play.PastOnboarding, "games_count=1", "active_mission=" + distance));
         Play.Run("click closeButton", "wait 1", "tap");
-        Play.Stats.PointsPickupsSession = 25;
         EndRunToResult();
         Assert.Equal(1, Play.Stats.CompletedMissionCount);
 

@@ -122,7 +122,7 @@ public class RewardTests
     [Fact]
     public void FreeGift_VideoTappedOfflineLeavesTheNextVideoDoublingOnce()
     {
-        Boot(LastFreeChest(DateTime.Now.AddHours(-4)));
+        Boot(LastFreeChest(DateTime.Now.AddHours(-4)), "character_catacopter=3"); // no gift that unlocks at once
         Result();
         int tokens = LockedTokens();
 
