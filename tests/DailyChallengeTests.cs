@@ -6,7 +6,7 @@ public class DailyChallengeTests
 {
     private const string LowBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":3,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":5,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":8,\"idChar\":2,\"idSkin\":5}]";
 
-    private const string WeakBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":0,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":1,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":1,\"idChar\":2,\"idSkin\":5}]";
+    private const string WeakBots = "saved_bots=[{\"name\":\"Mia F.\",\"score\":0,\"idChar\":6,\"idSkin\":5},{\"name\":\"Hugo W.\",\"score\":0,\"idChar\":2,\"idSkin\":5},{\"name\":\"Maya P.\",\"score\":0,\"idChar\":2,\"idSkin\":5}]";
 
     private static DailyChallengeManager Daily
     {
