@@ -30,6 +30,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void CoinShop_BackThenLetsTheResultsBackKeyGoToTheStartScreen()
+    {
+        RewardTests.Boot("coins=10");
+        RewardTests.Result();
+
+        Play.Run("click RouletteSpinButton", "wait 1", "click adToCoins", "wait 1", "key escape", "wait 1");
+        Assert.Equal(GameState.Result, Play.State);
+
+        Play.Run("key escape", "wait 1");
+        Assert.Equal(GameState.TapToStart, Play.State);
+    }
+
+    [Fact]
     public void CoinShop_NoAdsPurchaseIsDeclined()
     {
         RewardTests.Boot("coins=70");
@@ -60,6 +73,17 @@ public class ShopTests
         string screen = Play.Run("click back", "wait 1", "click coinButton", "wait 1", "screen");
         Assert.DoesNotContain("adToCoins (off)", screen);
         Assert.Contains("adToCoins", screen);
+    }
+
+    [Fact]
+    public void CoinShop_VideoTappedOfflineLeavesTheNextVideoPayingOnce()
+    {
+        RewardTests.Boot("coins=0");
+        RewardTests.Result();
+
+        Play.Run("click coinButton", "wait 1", "net off", "click adToCoins", "wait 1", "net on", "click adToCoins", "wait 1");
+
+        Assert.Equal(20, Play.Stats.Coins);
     }
 
     [Fact]

@@ -124,6 +124,7 @@ public class CoinShopPanel : PanelBase
     private void Back_OnClick()
     {
         SingletonMonoBehaviour<UIManager>.Instance.CloseModal<SettingsPanel>();
+        StatisticsManager.Instance.IsPopUpActive = 0;
         SingletonMonoBehaviour<GameManager>.Instance.CurrentGameState = GameState.Result;
     }
 
@@ -185,6 +186,8 @@ public class CoinShopPanel : PanelBase
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>().SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+            AdColony.Ads.OnRewardGranted -= OnAdCoinsVideoEndedHandler;
+            IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourcehandler;
         }
         else if (MediationWrapper.IsVideoAvailable())
         {
