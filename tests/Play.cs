@@ -41,7 +41,7 @@ public static class Play
             typeof(ShopManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
         typeof(PickupChunkPrefabLink).GetField("pickupCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 3);
-        // no video reward handler left by an earlier boot's screens (StartPanel keeps one after a click in the cooldown)
+        // no video reward handler of an earlier boot's screens
         typeof(AdColony.Ads).GetField("OnRewardGranted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(IronSourceEvents).GetField("onRewardedVideoAdRewardedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         TutorialManager.isOff = TutorialManager.isOver = false;

@@ -101,7 +101,7 @@ public class RewardTests
     [Fact]
     public void FreeGift_ExpiredTimerGivesTokensTheVideoDoublesThemAndTheTimerRestarts()
     {
-        Boot(LastFreeChest(DateTime.Now.AddHours(-4)));
+        Boot("character_catacopter=3", LastFreeChest(DateTime.Now.AddHours(-4))); // no gift that unlocks at once
         Result();
         int tokens = LockedTokens();
 

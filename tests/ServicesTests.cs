@@ -187,6 +187,11 @@ public class ServicesTests
         Assert.False(Play.Stats.IsDoubleCandiesActive);
         Play.Stats.Coins += OnlineSettingsManager.Settings.CoinPickup;
         Assert.Equal(1, Play.Stats.Coins);
+
+        // a tap in the cooldown leaves no reward handler: the coin shop's video does not start the boost
+        Play.Run("click MultiplierButton", "wait 1", "click coinButton", "wait 1", "click adToCoins", "wait 1");
+        Assert.Equal(21, Play.Stats.Coins);
+        Assert.Equal(1, Play.Stats.BonusTimes);
     }
 
     [Fact]
@@ -196,6 +201,11 @@ public class ServicesTests
         string output = Play.Run("net off", "click MultiplierButton", "wait 1", "screen", "net on");
         Assert.DoesNotContain("[ads]", output);
         Assert.Contains("[GenericPanelPopup(Clone)]", output);
+        Assert.False(Play.Stats.IsDoubleCandiesActive);
+
+        // nor does the offline tap leave one for the next video
+        Play.Run("click mainButton", "wait 1", "click coinButton", "wait 1", "click adToCoins", "wait 1");
+        Assert.Equal(20, Play.Stats.Coins);
         Assert.False(Play.Stats.IsDoubleCandiesActive);
     }
 

@@ -212,6 +212,8 @@ public class StartPanel : PanelBase {
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
                     var popuppp = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
                     popuppp.SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+                    AdColony.Ads.OnRewardGranted -= OnvideoEndedhandler;
+                    IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
                     return;
                 }
 
@@ -237,6 +239,8 @@ public class StartPanel : PanelBase {
 
         }
 
+        AdColony.Ads.OnRewardGranted -= OnvideoEndedhandler;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
         if (SingletonMonoBehaviour<StatisticsManager>.Instance.MultiplierTimeSpan.TotalSeconds > 0) {
             ShowMessage(string.Empty);
         } else {
