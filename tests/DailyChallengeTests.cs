@@ -204,6 +204,17 @@ public class DailyChallengeTests
         Assert.Same(player, fb.FBUser);
     }
 
+    [Fact]
+    public void Leaderboard_ANewDayBelowLevelThreeShowsThePlayerAloneAndTheCopter()
+    {
+        string boot = Play.Capture(() => Play.Boot(MissionTests.With(Play.PastOnboarding, "games_count=1", "level=2", "total_experience-key=60")));
+
+        Assert.DoesNotContain("Exception", boot);
+        Assert.Contains("Name: ME", Play.Run("screen"));
+        Assert.True(Play.Stats.LeaderboardDisplayedOnEnable);
+        Assert.NotNull(Play.Copter);
+    }
+
     #endregion
 
     #region Helpers

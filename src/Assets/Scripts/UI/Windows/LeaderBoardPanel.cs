@@ -35,7 +35,10 @@ public class LeaderBoardPanel : PanelPopup
 
         SetLeaderBoardPopup();
         SortFakeFriends();
-        SetupPlayerobjects();
+        if (!Facebook.Unity.FB.IsLoggedIn)
+        {
+            SetupPlayerobjects();
+        }
     }
 
     public override void Init()
@@ -105,6 +108,10 @@ public class LeaderBoardPanel : PanelPopup
 
     private void SetAfterDailyScreen()
     {
+        if (gameManager == null)
+        {
+            return;
+        }
         if (gameManager.CurrentGameState == GameState.TapToStart)
         {
             gameManager.CurrentGameState = GameState.TapToStart;
@@ -136,7 +143,7 @@ public class LeaderBoardPanel : PanelPopup
         {
             FBManager.Instance.CheckFBUsersAvailability();
             allUsers = new List<FacebookUser>(FBManager.Instance.elegibleFBusers);
-            allUsers.Insert(myIndex,FBManager.Instance.FBUser);
+            allUsers.Insert(Mathf.Min(myIndex, allUsers.Count),FBManager.Instance.FBUser);
             FBManager.Instance.FBUser.score = StatisticsManager.Instance.DailyScore;
             myIndex = indexOfMyCharacter;
             allUsers = allUsers.OrderByDescending(i=>i.score).ToList();
@@ -212,7 +219,7 @@ public class LeaderBoardPanel : PanelPopup
     {
         List<FacebookUser> orderedUsers = new List<FacebookUser>(allUsers);
         orderedUsers.RemoveAt(indexOfMyCharacter);
-        if(orderedUsers[0].score < allUsers[indexOfMyCharacter].fbldb.score && !StatisticsManager.Instance.IsDailyChallengeCompleted && StatisticsManager.Instance.IsLeaderBoardShown == true){
+        if(orderedUsers.Count > 0 && orderedUsers[0].score < allUsers[indexOfMyCharacter].fbldb.score && !StatisticsManager.Instance.IsDailyChallengeCompleted && StatisticsManager.Instance.IsLeaderBoardShown == true){
                         StatisticsManager.Instance.Coins += OnlineSettingsManager.Settings.DailyChallengeCandyReward;
             StatisticsManager.Instance.Headstarts += OnlineSettingsManager.Settings.DailyChallengeHeadStartReward;
             StatisticsManager.Instance.ReviveTokens += OnlineSettingsManager.Settings.DailyChallengeReviveReward;
@@ -228,6 +235,7 @@ public class LeaderBoardPanel : PanelPopup
         {
             if (item != null) Destroy(item.gameObject);
         }
+        fakeFBFriendsLeaderboardObjects.Clear();
     }
 
     private void ActivateLogin()

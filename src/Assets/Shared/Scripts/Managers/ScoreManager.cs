@@ -205,6 +205,8 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
         CleanTempFBList();
         if (sortedFbUsers.Count > 0)
         {
+            if (SingletonMonoBehaviour<StatisticsManager>.Instance.LastFriendIndex >= sortedFbUsers.Count)
+                SingletonMonoBehaviour<StatisticsManager>.Instance.LastFriendIndex = 0;
             if (score == sortedFbUsers[SingletonMonoBehaviour<StatisticsManager>.Instance.LastFriendIndex].score)
             {
                 var result = sortedFbUsers[SingletonMonoBehaviour<StatisticsManager>.Instance.LastFriendIndex];
