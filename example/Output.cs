@@ -75,7 +75,7 @@ public static class Output
         StringBuilder text = new StringBuilder();
         foreach (JProperty property in prefs.Properties().OrderBy(p => p.Name, StringComparer.Ordinal))
         {
-            if (words.Length == 1 || property.Name == (words[1] == "set" ? words[2] : words[1]))
+            if (words.Length == 1 || (words.Length == 2 && words[1] == "set") || property.Name == (words[1] == "set" ? words[2] : words[1]))
             {
                 text.AppendLine(property.Name + " = " + property.Value.ToString(Newtonsoft.Json.Formatting.None));
             }

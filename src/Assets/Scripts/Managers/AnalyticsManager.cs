@@ -41,7 +41,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
 
     private bool isReady;
 
-    private Stack<System.Action> stackedLogs = new Stack<System.Action>();
+    private Queue<System.Action> stackedLogs = new Queue<System.Action>();
     
     protected override void Awake()
     {
@@ -72,7 +72,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         }
         else
         {
-            stackedLogs.Push(() => { LogEvent(eventName, stats); });
+            stackedLogs.Enqueue(() => { LogEvent(eventName, stats); });
         }
     }
 
@@ -92,7 +92,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         }
         else
         {
-            stackedLogs.Push(() => { LogFlowEvent(eventName, stats); });
+            stackedLogs.Enqueue(() => { LogFlowEvent(eventName, stats); });
         }
     }
 
@@ -107,7 +107,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         }
         else
         {
-            stackedLogs.Push(() => { LogFBEvent(eventName, productD); });
+            stackedLogs.Enqueue(() => { LogFBEvent(eventName, productD); });
         }
     }
 
@@ -137,7 +137,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         }
         else
         {
-            stackedLogs.Push(() => { LogFBPurchase(price, currencyISO, product); });
+            stackedLogs.Enqueue(() => { LogFBPurchase(price, currencyISO, product); });
         }
     }
 
@@ -265,10 +265,11 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         commonData.Add("Name", settings.Name);
         commonData.Add("ENV", ENVIRONMENT);
         
-        System.IO.DirectoryInfo eventCacheDir = new System.IO.DirectoryInfo(Application.temporaryCachePath + "/analytics");
+        System.IO.DirectoryInfo eventCacheDir = new System.IO.DirectoryInfo(Application.temporaryCachePath + "/Analytics");
         if (eventCacheDir.Exists)
         {
             System.IO.Directory.Delete(eventCacheDir.ToString(), true);
+            eventCacheDir.Create();
         }
         else
         {
@@ -281,7 +282,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         isReady = true;
         while (stackedLogs.Count > 0)
         {
-            System.Action stackedAction = stackedLogs.Pop();
+            System.Action stackedAction = stackedLogs.Dequeue();
             stackedAction();
         }
     }
@@ -318,7 +319,7 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
 
         parameters.Add("CountIAP", statisticsManager.IAPCompleted);
         parameters.Add("TotalSessions", statisticsManager.GamesCount);
-        parameters.Add("TotaInGameMinutesPlayed", statisticsManager.TotalGameTime.TotalSeconds);
+        parameters.Add("TotaInGameMinutesPlayed", statisticsManager.TotalGameTime.TotalMinutes);
         parameters.Add("MissionsCompleted", statisticsManager.TotalMissionProgress);
 
         return parameters;

@@ -115,6 +115,8 @@ public class COPPAManager : SingletonMonoBehaviour<COPPAManager>
         else
         { 
             ageTreshold = COPPADictionary["Default"];
+            TresholdCheck = ageTreshold;
+            CountryID = countryIdDictionary["Default"];
             if(COPPADictionary["Default"] == 0)
             {
                 sceneLoader.IsCoppaDisplayed = true;
