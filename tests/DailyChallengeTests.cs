@@ -205,7 +205,7 @@ public class DailyChallengeTests
     }
 
     [Fact]
-    public void Leaderboard_ANewDayBelowLevelThreeShowsThePlayerAloneAndTheCopter()
+    public void Leaderboard_ANewDayBelowLevelThreeShowsThePlayerAloneUntilTheBotsAreMade()
     {
         string boot = Play.Capture(() => Play.Boot(MissionTests.With(Play.PastOnboarding, "games_count=1", "level=2", "total_experience-key=60")));
 
@@ -213,6 +213,12 @@ public class DailyChallengeTests
         Assert.Contains("Name: ME", Play.Run("screen"));
         Assert.True(Play.Stats.LeaderboardDisplayedOnEnable);
         Assert.NotNull(Play.Copter);
+
+        // level 3 in the same session: the board opened again shows the new bots
+        Play.Stats.TotalExperience = 90;
+        Play.Stats.LeaderboardDisplayedOnEnable = false;
+        string board = Play.Run("wait 0.1", "click closeButton", "wait 1", "click SettingsButton", "wait 1", "click Back", "wait 1", "screen");
+        Assert.Contains("Name: " + SingletonMonoBehaviour<FBManager>.Instance.fakeFBUsers[0].name, board);
     }
 
     #endregion

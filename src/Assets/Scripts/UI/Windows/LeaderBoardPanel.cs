@@ -35,10 +35,6 @@ public class LeaderBoardPanel : PanelPopup
 
         SetLeaderBoardPopup();
         SortFakeFriends();
-        if (!Facebook.Unity.FB.IsLoggedIn)
-        {
-            SetupPlayerobjects();
-        }
     }
 
     public override void Init()
@@ -156,6 +152,8 @@ public class LeaderBoardPanel : PanelPopup
             allUsers = allUsers.OrderByDescending(i=>i.score).ToList();
             allUsers.Add(FBManager.Instance.FBUser);
             myIndex = indexOfMyCharacter;
+            DestroyPlayerObjects();
+            SetupPlayerobjects();
         }
     }
 
