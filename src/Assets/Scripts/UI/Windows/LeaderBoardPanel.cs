@@ -35,6 +35,7 @@ public class LeaderBoardPanel : PanelPopup
 
         SetLeaderBoardPopup();
         SortFakeFriends();
+        SetupPlayerobjects();
     }
 
     public override void Init()
@@ -120,6 +121,7 @@ public class LeaderBoardPanel : PanelPopup
 
     private void SetupPlayerobjects()
     {
+        DestroyPlayerObjects();
         for (int i = 0; i < allUsers.Count; i++)
         {
             GameObject clone = Instantiate(i == indexOfMyCharacter ? playerData : rivalsDataObject);
