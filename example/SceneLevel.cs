@@ -232,7 +232,7 @@ public static class SceneLevel
             Set(component, size + "TextPlateRootGameObject", sizeRoot);
             Set(component, size + "TextLabel", Child(sizeRoot, "Label", typeof(TextMeshPro)).GetComponent<TextMeshPro>());
             Set(component, size + "TextKey", "textplate." + size);
-            Set(component, size + "Count", 6);
+            Set(component, size + "Count", 5);
         }
     }
 

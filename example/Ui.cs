@@ -102,7 +102,8 @@ public static class Ui
 
     private static bool InputOn()
     {
-        return EventSystem.current == null || EventSystem.current.enabled;
+        EventSystem events = Scene.Root.GetComponentInChildren<EventSystem>();
+        return events == null || events.enabled;
     }
 
     private static PanelBase Owner(Component c)

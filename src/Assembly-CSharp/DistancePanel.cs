@@ -160,7 +160,7 @@ public class DistancePanel : PanelBase
 	{
 		scorePointsLabelTransform.DOComplete(true);
 		scorePointsLabelGameObject.SetActive(true);
-		string text = ((!SingletonMonoBehaviour<StatisticsManager>.Instance.IsMultiplierActive) ? scorePoints.ToString() : (scorePoints + " <color #FFBA00FF>x2</color>"));
+		string text = ((!SingletonMonoBehaviour<StatisticsManager>.Instance.IsMultiplierActive) ? scorePoints.ToString() : (scorePoints + " <color=#FFBA00FF>x2</color>"));
 		scorePointsLabel.text = text;
 		originalPosition.x -= 3.35f;
 		originalPosition.y = originalPosition.y / 2f + 100f;

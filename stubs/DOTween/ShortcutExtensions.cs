@@ -165,6 +165,11 @@ namespace DG.Tweening
             DOTween.TweensOf(target).ForEach(tween => tween.Kill());
         }
 
+        public static void DOKill(this Material target)
+        {
+            DOTween.TweensOf(target).ForEach(tween => tween.Kill());
+        }
+
         #endregion
 
         #region Helpers

@@ -111,7 +111,8 @@ namespace UnityEngine.EventSystems
             current = this;
         }
 
-        private void OnDestroy()
+        // As in Unity, a disabled event system is no longer current.
+        private void OnDisable()
         {
             if (ReferenceEquals(current, this))
             {

@@ -50,7 +50,11 @@ namespace UnityEngine
                 set { system.emissionRateOverTime = value; }
             }
 
-            public MinMaxCurve rateOverDistance => system.emissionRateOverDistance;
+            public MinMaxCurve rateOverDistance
+            {
+                get { return system.emissionRateOverDistance; }
+                set { system.emissionRateOverDistance = value; }
+            }
 
             // The old name of rateOverTime.
             public MinMaxCurve rate => rateOverTime;
@@ -89,7 +93,16 @@ namespace UnityEngine
         public void Rebind() { }
     }
 
-    public class AudioClip : Object { }
+    // Made by Create only, as in Unity; the samples are not kept.
+    public sealed class AudioClip : Object
+    {
+        private AudioClip() { }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name };
+        }
+    }
 
     // The speaker: a clip that starts playing unmuted prints "[sound] name"; muting or unmuting a looping clip while it plays prints too.
     public class AudioSource : Behaviour

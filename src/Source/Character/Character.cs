@@ -141,6 +141,7 @@ public class Character : MonoBehaviour
     private Animator evilTrail;
     private SkinnedMeshRenderer[] renderers;
     private const float originalSpeedFactorMultiplier = 1f;
+    private float speedMultiplier = originalSpeedFactorMultiplier;
 
     #endregion
 
@@ -646,6 +647,7 @@ public class Character : MonoBehaviour
             if (SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier < speedFactorMultiplier && speedTimer > increasePeriod)
             {
                 SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier += addSpeed;
+                speedMultiplier = SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier;
                 speedTimer = 0f;
             }
         }
@@ -727,6 +729,7 @@ public class Character : MonoBehaviour
     {
         foreach (var item in renderers)
         {
+            item.materials[Type == CharacterType.Ghost || Type == CharacterType.Pumpkin ? 1 : 0].DOKill();
             if (SingletonMonoBehaviour<StatisticsManager>.Instance.IsCheeseActive)
             {
                 if (Type == CharacterType.Ghost || Type == CharacterType.Pumpkin)
@@ -781,7 +784,7 @@ public class Character : MonoBehaviour
 
         moveDownVelocityLimit = originalMoveDownVelocityLimit;
 
-        SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier = originalSpeedFactorMultiplier;
+        SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier = speedMultiplier;
     }
 
     private void CreateCheeseEffectPrefab()

@@ -202,7 +202,7 @@ public class PickupChunkPrefabLink : ChunkPrefabLink
         for (int i = 0; i < OnlineSettingsManager.Settings.PickableWeights.Length; i++)
         {
             basePower += OnlineSettingsManager.Settings.PickableWeights[i];
-            if (weight <= basePower)
+            if (weight < basePower)
             {
                 tempTypeIndex = i;
                 break;

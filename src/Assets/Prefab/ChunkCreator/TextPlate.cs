@@ -83,14 +83,14 @@ public class TextPlate : LevelComponent
 
     private string GenerateRandomText(string keyPrefix, int max, bool isBigText)
     {
-        int randomNumber = UnityEngine.Random.Range(1, max);
+        int randomNumber = UnityEngine.Random.Range(1, max + 1);
         int lastText = isBigText ? _lastBigText: _lastSmallText;
 
         do
         {
-            randomNumber = UnityEngine.Random.Range(1, max);
+            randomNumber = UnityEngine.Random.Range(1, max + 1);
         }
-        while (randomNumber == lastText);
+        while (randomNumber == lastText && max > 1);
 
         if (isBigText)
         {

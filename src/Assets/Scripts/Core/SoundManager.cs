@@ -116,8 +116,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         AudioClip clip = clips.Find(item => item != null && item.name == key);
         if (clip == null)
         {
-            clip = new AudioClip();
-            clip.name = key;
+            clip = AudioClip.Create(key, 1, 1, 44100, false);
             clips.Add(clip);
         }
         return clip;

@@ -738,7 +738,7 @@ public class Level : MonoBehaviour
                     }
                     else
                     {
-                        canDraw = false;
+                        return false;
                     }
                 }
             }

@@ -71,7 +71,7 @@ public class CameraController : MonoBehaviour
             newPosition.x *= attenuatedValue;
             newPosition.x *= XshakeAmount;
             
-            newPosition += transform.position;
+            newPosition += defaultPosition;
             transform.position = newPosition;
             
             shakeTimer -= Time.unscaledDeltaTime;

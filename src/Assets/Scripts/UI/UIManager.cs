@@ -18,6 +18,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 
     private readonly Dictionary<Type, PanelBase> panels = new Dictionary<Type, PanelBase>();
     private PanelBase menu;
+    private EventSystem eventSystem;
 
     #endregion
 
@@ -141,13 +142,17 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
     #region Input
 
     /// <summary>
-    /// Blocks (false) or allows (true) every click on the UI.
+    /// Blocks (false) or allows (true) every click on the UI. A disabled event system is no longer current, so the one last seen is kept.
     /// </summary>
     public void SetInput(bool isEnabled)
     {
         if (EventSystem.current != null)
         {
-            EventSystem.current.enabled = isEnabled;
+            eventSystem = EventSystem.current;
+        }
+        if (eventSystem != null)
+        {
+            eventSystem.enabled = isEnabled;
         }
     }
 

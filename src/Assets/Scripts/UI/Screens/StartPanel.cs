@@ -185,7 +185,7 @@ public class StartPanel : PanelBase {
         if (!availableCharacterspushed && SceneLoader.info)
         {
             SingletonMonoBehaviour<ShopManager>.Instance.AddToAvailableCharacters();
-            availableCharacterspushed = false;
+            availableCharacterspushed = true;
         }
     }
 
