@@ -388,6 +388,41 @@ public class RunTests
         Assert.Equal(OnlineSettingsManager.Settings.BigPointPickup, Play.Stats.PointsPickupsSession);
     }
 
+    [Fact]
+    public void AChilliPickedUnderTheCheeseKeepsItsTintAndTheSpeedUpOutlastsBoth()
+    {
+        StartWithOnboardingPickup(4);
+        // the speed-up from the first point on: 0.001 a second
+        typeof(Character).GetField("scoreIncreasingPoint", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Play.Copter, 0);
+        Fly(15f, () => Play.Stats.IsCheeseActive, "EvilCheeseBlock");
+        Play.Run("prefs set onboarding_count 5");
+
+        Fly(11f, () => Play.Stats.IsChilliActive, "ChilliBlock");
+        Play.Run("prefs set onboarding_count 3");
+        Fly(2.5f);
+        Assert.True(Play.Stats.IsChilliActive);
+        Assert.Equal((Color)new Color32(246, 69, 69, 255), Play.Copter.GetComponentInChildren<SkinnedMeshRenderer>().materials[0].GetColor("_VertexColor"));
+
+        Fly(25f, () => !Play.Stats.IsChilliActive);
+        Assert.False(Play.Stats.IsChilliActive);
+        Assert.True(SingletonMonoBehaviour<LevelManager>.Instance.SpeedMultiplier > 1f);
+    }
+
+    [Fact]
+    public void ASkinWhoseFlyUpEffectHasNoBoostStillGetsItsShield()
+    {
+        Play.Boot("games_count=1", "revive_tokens=3");
+        GameObject skin = SingletonMonoBehaviour<LevelManager>.Instance.SkinSwitcher.GetSkinWithType(CharacterType.Helly);
+        UnityEngine.Object.DestroyImmediate(skin.transform.Find("FX/FlyUp/Boost").gameObject);
+        Die();
+
+        string printed = Play.Run("click reviveButton", "wait 3.5", "tap");
+
+        Assert.DoesNotContain("Exception", printed);
+        Assert.True(Play.Stats.IsShieldActive);
+        Assert.True(Play.Copter.GetComponentInChildren<SkinComponent>().ShieldEffect.activeSelf);
+    }
+
     #endregion Rules
 
     #region Helpers
