@@ -43,6 +43,13 @@ public class DailyChallengeTests
     }
 
     [Fact]
+    public void DailyChallenge_BootAfterTheFirstGamesWithNoneSavedDrawsOne()
+    {
+        Assert.DoesNotContain("Exception", Play.Capture(() => Play.Boot("games_count=3")));
+        Assert.True(Daily.SavedMission.IsActive);
+    }
+
+    [Fact]
     public void DailyChallenge_RunEndChecksItsConditionsOnceAndCompletesIt()
     {
         Play.Boot("games_count=1", "active_challenge=" + ChallengeJson(0, DateTime.Now.AddMinutes(-1)));

@@ -76,6 +76,34 @@ public class MissionTests
         Assert.Contains("\"character_", Play.Run("prefs cloud_saved_game").Replace("character_helly", ""));
     }
 
+    [Fact]
+    public void Experience_BackKeyOnTheLevelUpPopupGivesItsRewardAndEndsTheFireworks()
+    {
+        Assert.Contains("tokenLabel: 1 LIVES", LevelUpAfterARun("total_experience-key=340", "level=6", "revive_tokens=3")); // level 7
+
+        Play.Run("key escape", "wait 1");
+
+        Assert.Equal(4, Play.Stats.ReviveTokens);
+        Assert.DoesNotContain("high_score", Play.Run("wait 3"));
+    }
+
+    [Fact]
+    public void Experience_TokenRewardWithEveryCharacterUnlockedGivesCandies()
+    {
+        Play.Boot();
+        List<string> prefs = new List<string> { "total_experience-key=260" }; // level 6: a token
+        foreach (ShopItemCharacter character in SingletonMonoBehaviour<ShopManager>.Instance.AvailableCharacters)
+        {
+            prefs.Add(character.ProductID + "=999");
+        }
+        string popup = LevelUpAfterARun(prefs.ToArray());
+        Assert.Contains("tokenLabel: 5 CANDYS", popup);
+        int coins = Play.Stats.Coins;
+
+        Assert.DoesNotContain("Exception", Play.Run("click mainButton", "wait 1"));
+        Assert.Equal(coins + 5, Play.Stats.Coins);
+    }
+
     #endregion
 
     #region Rules
@@ -127,6 +155,12 @@ public class MissionTests
         Assert.True(equal.Evaluate());
         Play.Stats.LastGameCoins = 1;
         Assert.False(equal.Evaluate());
+
+        // each condition keeps its own best: many candies meet no distance
+        Condition distance = new Condition(Condition.PropertyType.Distance, Condition.OperatorType.Higher, 300, false);
+        Play.Stats.LastGameCoins = 400;
+        Assert.True(new Condition(Condition.PropertyType.Coins, Condition.OperatorType.Higher, 5, false).Evaluate());
+        Assert.False(distance.Evaluate());
     }
 
     [Fact]
@@ -210,6 +244,35 @@ public class MissionTests
     }
 
     [Fact]
+    public void MissionManager_OnboardingMissionWithACharacterNotOwnedIsSkipped()
+    {
+        Play.Boot("games_count=1", "onboarding_count=6");
+        ClaimShieldMission();
+        Assert.Equal(1, Play.Stats.OnBoardingMissionsSaved); // the last one asks for Smelly Cat: the regular missions follow
+        Assert.DoesNotContain(SingletonMonoBehaviour<MissionManager>.Instance.CurrentMission.Objectives, objective => objective.Property == Condition.PropertyType.SpecificCharacter);
+
+        Play.Boot("games_count=1", "onboarding_count=6", "character_catacopter=3");
+        ClaimShieldMission();
+        Assert.Equal(7, SingletonMonoBehaviour<MissionManager>.Instance.CurrentMission.ID);
+    }
+
+    [Fact]
+    public void MissionManager_SingleObjectiveWithACharacterNotOwnedIsSkipped()
+    {
+        const string served = "{ \"OnBoardingMissions\": [" +
+            "{ \"ID\": 0, \"Objectives\": [{ \"Property\": 13, \"Operator\": 0, \"Value\": 1, \"Incremental\": true }], \"Rewards\": [] }," +
+            "{ \"ID\": 1, \"Objectives\": [{ \"Property\": 9, \"Operator\": 2, \"Value\": 5 }], \"Rewards\": [] }," +
+            "{ \"ID\": 2, \"Objectives\": [{ \"Property\": 10, \"Operator\": 0, \"Value\": 1, \"Incremental\": true }], \"Rewards\": [] }] }";
+        ServicesTests.BootServing(served, "games_count=1");
+        MissionManager missions = SingletonMonoBehaviour<MissionManager>.Instance;
+        missions.CurrentMission.HasBeenShowed = true;
+        PickUp(1);
+        missions.ClaimRewards();
+
+        Assert.Equal(2, missions.CurrentMission.ID); // not the one played with character 5
+    }
+
+    [Fact]
     public void MissionManager_SkippedMissionIsSavedActive()
     {
         Play.Boot(With(Play.PastOnboarding, "games_count=1", "coins=200"));
@@ -262,6 +325,25 @@ public class MissionTests
             Play.Run("wait 1", "click closeButton");
         }
         return Play.Run("wait 3", "screen");
+    }
+
+    /// <summary>Claims the shield mission of the onboarding, shown and completed.</summary>
+    private static void ClaimShieldMission()
+    {
+        SingletonMonoBehaviour<MissionManager>.Instance.CurrentMission.HasBeenShowed = true;
+        PickUp(4);
+        SingletonMonoBehaviour<MissionManager>.Instance.ClaimRewards();
+    }
+
+    /// <summary>Past the onboarding with these prefs, a run completes the mission and its XP levels up; returns the screen.</summary>
+    private static string LevelUpAfterARun(params string[] prefs)
+    {
+        string distance = MissionJson(3, "missions.distance.reach", DateTime.Now.AddDays(-1)).Replace("300.0", "1")
+            .Replace("\"HasBeenShowed\":false", "\"HasBeenShowed\":true");
+        Play.Boot(With(With(Play.PastOnboarding, "games_count=1", "active_mission=" + distance), prefs));
+        Play.Run("click closeButton", "wait 1", "tap");
+        EndRunToResult();
+        return Play.Run("wait 2", "screen");
     }
 
     internal static string[] With(string[] prefs, params string[] more)

@@ -155,6 +155,22 @@ public class RunTests
     }
 
     [Fact]
+    public void PauseAndResumeKeepTheRunsMultiplierAndCountTheGameTimeOnce()
+    {
+        Play.Boot("games_count=1", "active_multipliers=3");
+        Play.Run("tap", "wait 0.3");
+        Assert.Equal(2, Play.Stats.ActiveMultipliers);
+        System.Threading.Thread.Sleep(500);
+        TimeSpan played = Play.Stats.GameTime;
+
+        Play.Run("pause", "resume", "click unpauseBackground");
+
+        Assert.Equal(GameState.Game, Play.State);
+        Assert.Equal(2, Play.Stats.ActiveMultipliers);
+        Assert.InRange(Play.Stats.TotalGameTime, played, played + TimeSpan.FromSeconds(0.3));
+    }
+
+    [Fact]
     public void BackKeyOnEachScreenOfTheRun()
     {
         Play.Boot("games_count=1", "highscore=1000");

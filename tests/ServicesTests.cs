@@ -15,7 +15,7 @@ public class ServicesTests
     #region Helpers
 
     /// <summary>Boots with the settings server serving the given JellySettings.json.</summary>
-    private static void BootServing(string json, params string[] prefs)
+    internal static void BootServing(string json, params string[] prefs)
     {
         string folder = Path.Combine(Path.GetTempPath(), "jellycopter-settings-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);

@@ -203,7 +203,7 @@ public class DailyChallangePopUp : PanelPopup
 		{
 			particleSystem.gameObject.SetActive(false);
 		}
-		SkinComponent skinComponent = shopItem.SkinComponent;
+		SkinComponent skinComponent = clone.SkinComponent;
 		if (skinComponent != null)
 		{
 			skinComponent.SwitchEffectsGUI(true);

@@ -50,6 +50,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
         RegisterRewards();
 
         if (SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount > 1
+            && SingletonMonoBehaviour<DailyChallengeManager>.Instance.SavedMission != null
             && SingletonMonoBehaviour<DailyChallengeManager>.Instance.SavedMission.IsActive)
         {
             SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this,
@@ -140,7 +141,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
     {
         bool available = false;
 
-        if (OnlineSettingsManager.Settings.DailyMissions[mission].Objectives.Count > 1)
+        if (OnlineSettingsManager.Settings.DailyMissions[mission].Objectives.Count > 0)
         {
             foreach (Condition condition in OnlineSettingsManager.Settings.DailyMissions[mission].Objectives)
             {

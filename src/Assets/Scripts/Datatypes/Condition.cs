@@ -98,13 +98,13 @@ public class Condition {
                 }
                 else
                 {
-                    if (Convert.ToSingle(SingletonMonoBehaviour<MissionManager>.Instance.GetProperty(Property)) > SingletonMonoBehaviour<StatisticsManager>.Instance.CurrentMaxValue)
+                    if (Convert.ToSingle(SingletonMonoBehaviour<MissionManager>.Instance.GetProperty(Property)) > registeredValue)
                     {
                         return Convert.ToSingle(SingletonMonoBehaviour<MissionManager>.Instance.GetProperty(Property));
                     }
                     else
                     {
-                        return SingletonMonoBehaviour<StatisticsManager>.Instance.CurrentMaxValue;
+                        return registeredValue;
                     }
                 }
             }
@@ -137,13 +137,13 @@ public class Condition {
         {
             if (Operator != OperatorType.Equal)
             {
-                if(propertyValue > SingletonMonoBehaviour<StatisticsManager>.Instance.CurrentMaxValue)
+                if(propertyValue > registeredValue)
                 {
-                    SingletonMonoBehaviour<StatisticsManager>.Instance.CurrentMaxValue = propertyValue;
+                    registeredValue = propertyValue;
                 }
                 else
                 {
-                    propertyValue = SingletonMonoBehaviour<StatisticsManager>.Instance.CurrentMaxValue;
+                    propertyValue = registeredValue;
                 }
             }            
         }

@@ -58,7 +58,7 @@ public class Mission {
 
     public float GetObjectiveCurrentValue()
     {
-        if(Objectives.Count > 0 || !HasBeenShowed)
+        if(Objectives.Count > 0)
         {
             return Objectives[Objectives.Count - 1].GetCurrentValue(false);
         }

@@ -136,12 +136,11 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
     {
         if (SingletonMonoBehaviour<StatisticsManager>.Instance.OnBoardingMissionsSaved != 1)
         {
-            if (SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount < OnlineSettingsManager.Settings.OnBoardingMissions.Length - 1)
+            if (SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount <= OnlineSettingsManager.Settings.OnBoardingMissions.Length - 1)
             {
-                if (CheckMissionAvailable(mission))
+                mission = SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount;
+                if (CheckMissionAvailable(OnlineSettingsManager.Settings.OnBoardingMissions, mission))
                 {
-                    mission = SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount;
-
                     CurrentMission = OnlineSettingsManager.Settings.OnBoardingMissions[mission];
 
                     CurrentMission.HasBeenShowed = false;
@@ -164,7 +163,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
             // Select the mission.
             mission = UnityEngine.Random.Range(0, OnlineSettingsManager.Settings.Missions.Length);
 
-            if (CheckMissionAvailable(mission))
+            if (CheckMissionAvailable(OnlineSettingsManager.Settings.Missions, mission))
             {
                 CurrentMission = OnlineSettingsManager.Settings.Missions[mission];
 
@@ -212,7 +211,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
                 }
 
                 mission = SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount;
-                if (CheckMissionAvailable(mission))
+                if (CheckMissionAvailable(OnlineSettingsManager.Settings.OnBoardingMissions, mission))
                 {
                     if (SingletonMonoBehaviour<StatisticsManager>.Instance.OnboardingCount == OnlineSettingsManager.Settings.OnBoardingMissions.Length)
                     {
@@ -243,7 +242,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
 
             // Select the mission.
             mission = mission + 1 >= OnlineSettingsManager.Settings.Missions.Length ? 0 : mission + 1;
-            if (CheckMissionAvailable(mission))
+            if (CheckMissionAvailable(OnlineSettingsManager.Settings.Missions, mission))
             {
                 CurrentMission = OnlineSettingsManager.Settings.Missions[mission];
 
@@ -273,7 +272,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
         }
         mission = UnityEngine.Random.Range(0, OnlineSettingsManager.Settings.Missions.Length);
 
-        if (CheckMissionAvailable(mission))
+        if (CheckMissionAvailable(OnlineSettingsManager.Settings.Missions, mission))
         {
             CurrentMission = OnlineSettingsManager.Settings.Missions[mission];
 
@@ -305,12 +304,12 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
         }
     }
 
-    private bool CheckMissionAvailable(int mission)
+    private bool CheckMissionAvailable(Mission[] missions, int mission)
     {
         bool charAvailable = false;
-        if (OnlineSettingsManager.Settings.Missions[mission].Objectives.Count > 1)
+        if (missions[mission].Objectives.Count > 0)
         {
-            foreach (Condition cond in OnlineSettingsManager.Settings.Missions[mission].Objectives)
+            foreach (Condition cond in missions[mission].Objectives)
             {
                 if (cond.Property == Condition.PropertyType.SpecificCharacter)
                 {

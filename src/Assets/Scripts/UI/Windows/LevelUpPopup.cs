@@ -85,7 +85,7 @@ public class LevelUpPopup : PanelPopup
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            Hide();
+            MainButton_OnClick();
         }
     }
 
@@ -117,6 +117,12 @@ public class LevelUpPopup : PanelPopup
 
         type = OnlineSettingsManager.Settings.LevelRewards[level-2].Key;
         qtty = OnlineSettingsManager.Settings.LevelRewards[level-2].Value;
+        if (type == LevelReward.Token && ShopManager.Instance.UnlockedCharacters.Count == ShopManager.Instance.AvailableCharacters.Count)
+        {
+            // no locked character left for the token: 5 candies, as CandyRewardPopup gives
+            type = LevelReward.Candy;
+            qtty = 5;
+        }
         
         if(qtty > 1){
             tokenLabel.text = qtty.ToString() + " " + type.ToString().ToUpper()+"S";
@@ -197,7 +203,7 @@ public class LevelUpPopup : PanelPopup
     {
         AudioManager.PlayAudioWithKey("high_score");
 
-        ParticleSystem tempPs = fireWorks[Random.Range(0,1)];
+        ParticleSystem tempPs = fireWorks[Random.Range(0,fireWorks.Length)];
         float randomX = Random.Range(-3,3);
         float randomY = Random.Range(95,105);
 

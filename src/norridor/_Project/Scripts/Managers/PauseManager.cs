@@ -199,7 +199,7 @@ public class CandyRewardPopup : PanelPopup
                     LevelLabel.text = String.Format(
                         LocalisationManager.LocalizedStringOrSource("ui.popup.level"),
                         StatisticsManager.Instance.CurrentLevelFromTotalExperience);
-                    LevelLabel.transform.DOPunchScale(new Vector3(1.25f, 1.25f, 1.25f), 1, 10, 0.5f).Complete();
+                    LevelLabel.transform.DOPunchScale(new Vector3(1.25f, 1.25f, 1.25f), 1, 10, 0.5f);
                     beforeRewardTransform.DOScale(Vector3.zero, 0.5f);
                     if (currentLevel <= 25)
                     {
