@@ -273,6 +273,25 @@ public class MissionTests
     }
 
     [Fact]
+    public void MissionManager_MissionDrawnAgainInTheSessionStartsAnew()
+    {
+        Play.Boot(Play.PastOnboarding); // no game yet: each mission is active at once
+        MissionManager missions = SingletonMonoBehaviour<MissionManager>.Instance;
+        for (int i = 0; i <= OnlineSettingsManager.Settings.Missions.Length; i++) // one round after the boot's (drawn before the settings came)
+        {
+            missions.CurrentMission.HasBeenShowed = true;
+            Play.Stats.PointsPickupsSession = 1000;
+            Play.Stats.lastPickupTaken = new[] { 5, 5, 5, 5, 5, 5, 5, 5, 5 };
+            missions.Evaluate();
+            Assert.True(missions.CurrentMission.IsComplete);
+            missions.ClaimRewards();
+        }
+
+        Assert.False(missions.CurrentMission.IsComplete); // completed earlier in this session
+        Assert.Equal(0f, missions.CurrentMission.Objectives[0].registeredValue);
+    }
+
+    [Fact]
     public void MissionManager_SkippedMissionIsSavedActive()
     {
         Play.Boot(With(Play.PastOnboarding, "games_count=1", "coins=200"));

@@ -87,6 +87,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? SingletonMonoBehaviour<GameManager>.Instance.Date : SingletonMonoBehaviour<GameManager>.Instance.Date.AddSeconds(SecondsLeftToCompleteChallengeSavedMission);
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }
@@ -105,6 +106,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<GameManager>.Instance.Date;
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }
@@ -123,6 +125,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? SingletonMonoBehaviour<GameManager>.Instance.Date : SingletonMonoBehaviour<GameManager>.Instance.Date.AddSeconds(SecondsLeftToCompleteChallengeSavedMission);
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }

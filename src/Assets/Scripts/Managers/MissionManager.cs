@@ -172,6 +172,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
 
                 // Save mission.
                 SavedMission = CurrentMission;
+                CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
 
                 // Update statistics.
                 SingletonMonoBehaviour<StatisticsManager>.Instance.MissionsNum = 1;
@@ -252,6 +253,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
 
                 // Save mission.
                 SavedMission = CurrentMission;
+                CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
                 SingletonMonoBehaviour<StatisticsManager>.Instance.MissionsNum = 1;
                 SingletonMonoBehaviour<UIManager>.Instance.SetSkipButton();
                 InitializeNextMissionTimer();
@@ -295,6 +297,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
             SingletonMonoBehaviour<MissionManager>.Instance.CurrentMission.DateToActivate = SingletonMonoBehaviour<GameManager>.Instance.Date.AddDays(-10);
             // Save mission.
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             SingletonMonoBehaviour<StatisticsManager>.Instance.ResetStatisticsAfterMission();
             InitializeNextMissionTimer();
         }
