@@ -83,7 +83,7 @@ public class LevelUpPopup : PanelPopup
             timeCount = 0;
         }
 
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && !isHiding)
         {
             MainButton_OnClick();
         }
