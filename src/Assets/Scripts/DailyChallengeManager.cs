@@ -50,6 +50,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
         RegisterRewards();
 
         if (SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount > 1
+            && SingletonMonoBehaviour<DailyChallengeManager>.Instance.SavedMission != null
             && SingletonMonoBehaviour<DailyChallengeManager>.Instance.SavedMission.IsActive)
         {
             SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this,
@@ -86,6 +87,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? SingletonMonoBehaviour<GameManager>.Instance.Date : SingletonMonoBehaviour<GameManager>.Instance.Date.AddSeconds(SecondsLeftToCompleteChallengeSavedMission);
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }
@@ -104,6 +106,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<GameManager>.Instance.Date;
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }
@@ -122,6 +125,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
             CurrentMission.HasBeenShowed = true;
             CurrentMission.DateToActivate = SingletonMonoBehaviour<StatisticsManager>.Instance.GamesCount <= 0 ? SingletonMonoBehaviour<GameManager>.Instance.Date : SingletonMonoBehaviour<GameManager>.Instance.Date.AddSeconds(SecondsLeftToCompleteChallengeSavedMission);
             SavedMission = CurrentMission;
+            CurrentMission = SavedMission; // a copy, so that a later draw of this mission starts anew
             InitializeNextMissionTimer();
             SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted = false;
         }
@@ -140,7 +144,7 @@ public class DailyChallengeManager : SingletonMonoBehaviour<DailyChallengeManage
     {
         bool available = false;
 
-        if (OnlineSettingsManager.Settings.DailyMissions[mission].Objectives.Count > 1)
+        if (OnlineSettingsManager.Settings.DailyMissions[mission].Objectives.Count > 0)
         {
             foreach (Condition condition in OnlineSettingsManager.Settings.DailyMissions[mission].Objectives)
             {
