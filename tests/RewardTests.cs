@@ -182,7 +182,7 @@ public class RewardTests
         Boot("character_catacopter=3");
         RouletteManager roulette = SingletonMonoBehaviour<RouletteManager>.Instance;
 
-        // firstRouletteWeights 91, 78, 78: a draw in 1..246 picks tokens up to 91, revives up to 169, headstarts above
+        // firstRouletteWeights 91, 78, 78: a draw in 1..247 picks tokens up to 91, revives up to 169, headstarts above
         List<RouletteRewardInfo> rewards = Enumerable.Range(0, 2460).Select(i => roulette.GenerateReward()).ToList();
 
         Assert.InRange(rewards.Count(r => r.type == RouletteRewardType.CharacterToken), 790, 1030);
@@ -222,6 +222,7 @@ public class RewardTests
         List<RouletteRewardInfo> poor = Enumerable.Range(0, 30).Select(i => roulette.GenerateReward()).ToList();
 
         Assert.All(rich.Concat(poor), r => Assert.NotEqual(RouletteRewardType.CharacterToken, r.type));
+        Assert.Contains(rich.Concat(poor), r => r.type == RouletteRewardType.Headstart); // the last of weights 1 and 2
         Assert.All(rich, r => Assert.InRange(r.quantity, 42, 58));
         Assert.All(poor, r => Assert.InRange(r.quantity, 1, 2));
     }

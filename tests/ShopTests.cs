@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -129,6 +130,23 @@ public class ShopTests
         Assert.Contains("[share]", output);
         Play.Run("click Back", "wait 1");
         Assert.Equal(GameState.TapToStart, Play.State);
+    }
+
+    [Fact]
+    public void NewCharacterUnlockedPopUp_MainButtonTakesItsCharacterModelAway()
+    {
+        Play.Boot("onboarding_expired=1");
+        SingletonMonoBehaviour<ShopManager>.Instance.AvailableCharacters[3].isNewCharacter = true;
+        Play.Stats.AvailableCharacterAmount = 1;
+        SingletonMonoBehaviour<ShopManager>.Instance.CheckAvailableDiferences();
+        Play.Run("click SettingsButton", "wait 1", "click Back", "wait 1");
+        NewCharacterUnlockedPopUp popup = SingletonMonoBehaviour<UIManager>.Instance.GetModal<NewCharacterUnlockedPopUp>();
+        GameObject model = ((Component)typeof(NewCharacterUnlockedPopUp).GetField("item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup)).gameObject;
+
+        Play.Run("click NewCharacterUnlockedPopUp(Clone)/mainButton", "wait 1");
+
+        Assert.False(popup.IsActive);
+        Assert.True(model == null, "the character model stays in the scene");
     }
 
     [Fact]

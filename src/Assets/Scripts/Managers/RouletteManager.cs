@@ -142,7 +142,7 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
         currentRewardInfo = NewWeightsInfo[0];
 
         //Generates wheel index reward
-        int wheelIndex = UnityEngine.Random.Range(1, NewWeightsInfo[NewWeightsInfo.Count - 1].weight);
+        int wheelIndex = UnityEngine.Random.Range(1, NewWeightsInfo[NewWeightsInfo.Count - 1].weight + 1);
 
 
         for (int i = 0; i < NewWeightsInfo.Count; i++)
@@ -175,9 +175,9 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
     {
         var limit = GetTokensLimit(currentRewardInfo.character);
 
-        SingletonMonoBehaviour<StatisticsManager>.Instance.TokensLeft = SingletonMonoBehaviour<StatisticsManager>.Instance.TokensLeft + currentRewardInfo.quantity - limit;
+        SingletonMonoBehaviour<StatisticsManager>.Instance.TokensLeft = SingletonMonoBehaviour<StatisticsManager>.Instance.TokensLeft + Mathf.Max(0, currentRewardInfo.quantity - limit);
 
-        if (SingletonMonoBehaviour<StatisticsManager>.Instance.TokensLeft > 0)
+        if (currentRewardInfo.quantity > limit)
         {
             CurrentRewardInfo.quantity = limit;
         }

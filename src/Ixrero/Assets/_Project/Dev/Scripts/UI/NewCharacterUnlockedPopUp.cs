@@ -66,7 +66,7 @@ public class NewCharacterUnlockedPopUp : PanelPopup
     {
         fx.SetActive(false);
         Hide();
-        Destroy(item, 0.2f);
+        Destroy(item.gameObject, 0.2f);
         mainCallback?.Invoke();
     }
 
