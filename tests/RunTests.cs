@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -95,7 +96,7 @@ public class RunTests
     }
 
     [Fact]
-    public void SkipOnANewBestShowsTheHighscorePopupThenTheResult()
+    public void SkipOnANewBestShowsTheHighscorePopupThenTheResultThatSharesItsPicture()
     {
         Play.Boot("games_count=1");
         Die();
@@ -108,6 +109,10 @@ public class RunTests
         Assert.Equal(score, Play.Stats.HighScore);
         Assert.Contains("ScoreLabel: HIGH SCORE: " + score, Play.Run("click closeButton", "wait 1", "screen"));
         Assert.Equal(GameState.Result, Play.State);
+
+        Scene.Set(SingletonMonoBehaviour<UIManager>.Instance.GetMenu<ResultPanel>(), "newImageShare", new Texture2D(4, 4)); // other art than the stored picture
+        Assert.Contains("[share]", Play.Run("click shareLink", "wait 1"));
+        Assert.Equal(File.ReadAllBytes(ResultPanel.ScreenShotName()), File.ReadAllBytes(Path.Combine(Application.temporaryCachePath, "share", "share.png")));
     }
 
     [Fact]

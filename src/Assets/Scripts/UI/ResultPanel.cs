@@ -537,6 +537,7 @@ public class ResultPanel : PanelBase {
       GenericPanelPopup genericPopup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
       genericPopup.SetGenericPopup("ui.popup.noads.header", "ui.popup.noads.body", "ui.popup.noads.button", null);
       IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
+      AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
     }
   }
 
@@ -1190,6 +1191,6 @@ public class ResultPanel : PanelBase {
     var escapedlink = Uri.EscapeDataString("https://itunes.apple.com/us/app/smelly-copter/idYOUR_APP_ID?ls=1&mt=8");
     string shareString = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + score.ToString();
 
-    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, imageData);
+    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, Bytes);
   }
 }
