@@ -116,6 +116,24 @@ public class RunTests
     }
 
     [Fact]
+    public void AnInterstitialByTheFallbackVideoAlsoWaitsSomeGamesForTheNext()
+    {
+        Play.Boot(Play.PastOnboarding.Concat(new[] { "games_count=5", "highscore=1000" }).ToArray());
+        string output = "";
+        for (int game = 0; game < 4 && !output.Contains("[ads]"); game++)
+        {
+            Play.Run("click NoAdsPopup(Clone)/closeButton", "wait 1", "click PlayButton", "wait 0.5", "net off");
+            Die(); // Save Me loads no interstitial offline; back online the skip shows the mediation video instead
+            output = Play.Run("net on", "click closeButton", "wait 1.5");
+        }
+        Assert.Contains("[ads] mediation", output);
+
+        Play.Run("click NoAdsPopup(Clone)/closeButton", "wait 1", "click PlayButton", "wait 0.5");
+        Die();
+        Assert.DoesNotContain("[ads]", Play.Run("click closeButton", "wait 1.5"));
+    }
+
+    [Fact]
     public void PlayAgainAndBackToStart()
     {
         Play.Boot("games_count=1", "highscore=1000");

@@ -442,6 +442,7 @@ public class SaveMePanelPopup : PanelPopup
 
         isTimerEnable = false;
         reviveTimerEnable = false;
+        isFreeLife = false;
 
         Dictionary<string, object> parameters = new Dictionary<string, object> { { "Revives", StatisticsManager.Instance.ReviveTokens } };
         AnalyticsManager.Instance.LogFlowEvent("UI_Screen_GameoverUI", parameters);
@@ -635,6 +636,7 @@ public class SaveMePanelPopup : PanelPopup
                 MediationWrapper.ShowVideo();
 
                 StatisticsManager.Instance.VideosWatched++;
+                randomInterstitial = RandomInterstitial() + StatisticsManager.Instance.SessionGamesCount;
                 interstitialShown = true;
             }
             else
