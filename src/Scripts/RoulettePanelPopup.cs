@@ -698,8 +698,8 @@ public class RoulettePanelPopup : PanelPopup
 				string curOpponentName = RouletteManager.Instance.CurrentRewardInfo.character.
 													 LocalizedName;
 				descriptionLabel.text = rewardInfo.quantity == 1
-											? string.Format(prefixTokens)
-											: string.Format(prefixTokens);
+											? string.Format(prefixToken, rewardInfo.quantity)
+											: string.Format(prefixTokens, rewardInfo.quantity);
 				charAmountTokens.text = "x" + rewardInfo.quantity;
 				charAmountTokensNoSpin.text = charAmountTokens.text;
                 TokensLeft(curCharacterType, curOpponentName);

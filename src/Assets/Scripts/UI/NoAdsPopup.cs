@@ -31,7 +31,7 @@ public class NoAdsPopup : GenericPanelPopup
 
     protected override void Hide()
     {
-        bool wasOpen = IsActive;
+        bool wasOpen = gameObject.activeSelf && !isHiding;
         base.Hide();
         if (wasOpen)
         {

@@ -382,10 +382,12 @@ public class CharacterPanel : PanelBase
         int height = renderTotextureCamera.targetTexture.height;
 
         Texture2D screenShot = new Texture2D(width, height, TextureFormat.ARGB32, false);
+        Destroy(screenShot);
         screenShot = GetRTPixels(renderTotextureCamera.targetTexture);
         RenderTexture.active = renderTotextureCamera.targetTexture;
 
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         string fileName = ScreenShotName(width, height, item);
         File.WriteAllBytes(fileName, bytes);
         var name = fileName;

@@ -180,6 +180,8 @@ public class CoinShopPanel : PanelBase
 
     private void AdCoins_OnClick()
     {
+        Ads.OnRewardGranted -= OnAdCoinsVideoEndedHandler;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourcehandler;
         Ads.OnRewardGranted += OnAdCoinsVideoEndedHandler;
         IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourcehandler;
         

@@ -147,6 +147,7 @@ public class NewCharacterPopUp : PanelPopup
         StatisticsManager.Instance.SessionCharactersCount++;
         
         ClosePopup();
+        mainCallback?.Invoke();
     }
 
     private void ClosePopup()

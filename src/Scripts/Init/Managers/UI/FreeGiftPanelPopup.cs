@@ -116,6 +116,7 @@ public class FreeGiftPanelPopup : PanelPopup
 
 	private void IronSourceHandler(IronSourcePlacement ssp)
 	{
+		Ads.OnRewardGranted -= OnVideoEndedHandler;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
 		DoubleReward();
 	}
@@ -178,7 +179,7 @@ public class FreeGiftPanelPopup : PanelPopup
 		}
 		if (!MediationWrapper.IsVideoAvailable())
 		{
-			int num = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - OnlineSettingsManager.Settings.FreeGiftReward;
+			int num = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - shopItemCharacter.CharacterTokens;
 			amountLeft.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.characterleft"), num) + " " + shopItemCharacter.LocalizedName;
 		}
 	}
