@@ -461,6 +461,8 @@ public class RoulettePanelPopup : PanelPopup
 
 	public void VideoWatchOnClick()
 	{
+		AdColony.Ads.OnRewardGranted -= OnVideoEndedEventHandler;
+		IronSourceEvents.onRewardedVideoAdRewardedEvent -= OnIronSourceHandler;
 		AdColony.Ads.OnRewardGranted += OnVideoEndedEventHandler;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent += OnIronSourceHandler;
 

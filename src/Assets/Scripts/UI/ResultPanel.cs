@@ -512,6 +512,8 @@ public class ResultPanel : PanelBase {
   }
 
   private void ShowFreeRouletteVideo() {
+    AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
+    IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
     AdColony.Ads.OnRewardGranted += OnVideoEndedEventhandler;
     IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceVideoHandler;
 
@@ -656,6 +658,8 @@ public class ResultPanel : PanelBase {
   }
 
   private void TryFree_OnClick() {
+    AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
+    IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
     AdColony.Ads.OnRewardGranted += OnVideoEndedEventhandler;
     IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceVideoHandler;
 

@@ -76,6 +76,8 @@ public class FreeGiftPanelPopup : PanelPopup
 
 	public void VideoButton_OnClick()
 	{
+		Ads.OnRewardGranted -= OnVideoEndedHandler;
+		IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
 		Ads.OnRewardGranted += OnVideoEndedHandler;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceHandler;
 		if (Application.internetReachability == NetworkReachability.NotReachable)
