@@ -700,8 +700,8 @@ public class RoulettePanelPopup : PanelPopup
 				string curOpponentName = RouletteManager.Instance.CurrentRewardInfo.character.
 													 LocalizedName;
 				descriptionLabel.text = rewardInfo.quantity == 1
-											? string.Format(prefixToken, rewardInfo.quantity)
-											: string.Format(prefixTokens, rewardInfo.quantity);
+											? string.Format(prefixTokens)
+											: string.Format(prefixTokens);
 				charAmountTokens.text = "x" + rewardInfo.quantity;
 				charAmountTokensNoSpin.text = charAmountTokens.text;
                 TokensLeft(curCharacterType, curOpponentName);
