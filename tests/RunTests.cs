@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -95,7 +96,7 @@ public class RunTests
     }
 
     [Fact]
-    public void SkipOnANewBestShowsTheHighscorePopupThenTheResult()
+    public void SkipOnANewBestShowsTheHighscorePopupThenTheResultThatSharesItsPicture()
     {
         Play.Boot("games_count=1");
         Die();
@@ -108,6 +109,28 @@ public class RunTests
         Assert.Equal(score, Play.Stats.HighScore);
         Assert.Contains("ScoreLabel: HIGH SCORE: " + score, Play.Run("click closeButton", "wait 1", "screen"));
         Assert.Equal(GameState.Result, Play.State);
+
+        Scene.Set(SingletonMonoBehaviour<UIManager>.Instance.GetMenu<ResultPanel>(), "newImageShare", new Texture2D(4, 4)); // other art than the stored picture
+        Assert.Contains("[share]", Play.Run("click shareLink", "wait 1"));
+        Assert.Equal(File.ReadAllBytes(ResultPanel.ScreenShotName()), File.ReadAllBytes(Path.Combine(Application.temporaryCachePath, "share", "share.png")));
+    }
+
+    [Fact]
+    public void AnInterstitialByTheFallbackVideoAlsoWaitsSomeGamesForTheNext()
+    {
+        Play.Boot(Play.PastOnboarding.Concat(new[] { "games_count=5", "highscore=1000" }).ToArray());
+        string output = "";
+        for (int game = 0; game < 4 && !output.Contains("[ads]"); game++)
+        {
+            Play.Run("click NoAdsPopup(Clone)/closeButton", "wait 1", "click PlayButton", "wait 0.5", "net off");
+            Die(); // Save Me loads no interstitial offline; back online the skip shows the mediation video instead
+            output = Play.Run("net on", "click closeButton", "wait 1.5");
+        }
+        Assert.Contains("[ads] mediation", output);
+
+        Play.Run("click NoAdsPopup(Clone)/closeButton", "wait 1", "click PlayButton", "wait 0.5");
+        Die();
+        Assert.DoesNotContain("[ads]", Play.Run("click closeButton", "wait 1.5"));
     }
 
     [Fact]

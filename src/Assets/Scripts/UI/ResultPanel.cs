@@ -512,6 +512,8 @@ public class ResultPanel : PanelBase {
   }
 
   private void ShowFreeRouletteVideo() {
+    AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
+    IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
     AdColony.Ads.OnRewardGranted += OnVideoEndedEventhandler;
     IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceVideoHandler;
 
@@ -537,6 +539,7 @@ public class ResultPanel : PanelBase {
       GenericPanelPopup genericPopup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
       genericPopup.SetGenericPopup("ui.popup.noads.header", "ui.popup.noads.body", "ui.popup.noads.button", null);
       IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
+      AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
     }
   }
 
@@ -655,6 +658,8 @@ public class ResultPanel : PanelBase {
   }
 
   private void TryFree_OnClick() {
+    AdColony.Ads.OnRewardGranted -= OnVideoEndedEventhandler;
+    IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceVideoHandler;
     AdColony.Ads.OnRewardGranted += OnVideoEndedEventhandler;
     IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceVideoHandler;
 
@@ -1190,6 +1195,6 @@ public class ResultPanel : PanelBase {
     var escapedlink = Uri.EscapeDataString("https://itunes.apple.com/us/app/smelly-copter/idYOUR_APP_ID?ls=1&mt=8");
     string shareString = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + score.ToString();
 
-    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, imageData);
+    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, Bytes);
   }
 }

@@ -76,6 +76,8 @@ public class FreeGiftPanelPopup : PanelPopup
 
 	public void VideoButton_OnClick()
 	{
+		Ads.OnRewardGranted -= OnVideoEndedHandler;
+		IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
 		Ads.OnRewardGranted += OnVideoEndedHandler;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceHandler;
 		if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -116,6 +118,7 @@ public class FreeGiftPanelPopup : PanelPopup
 
 	private void IronSourceHandler(IronSourcePlacement ssp)
 	{
+		Ads.OnRewardGranted -= OnVideoEndedHandler;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
 		DoubleReward();
 	}
@@ -178,7 +181,7 @@ public class FreeGiftPanelPopup : PanelPopup
 		}
 		if (!MediationWrapper.IsVideoAvailable())
 		{
-			int num = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - OnlineSettingsManager.Settings.FreeGiftReward;
+			int num = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - shopItemCharacter.CharacterTokens;
 			amountLeft.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.characterleft"), num) + " " + shopItemCharacter.LocalizedName;
 		}
 	}
