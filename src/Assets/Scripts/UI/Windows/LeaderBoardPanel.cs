@@ -154,7 +154,6 @@ public class LeaderBoardPanel : PanelPopup
             allUsers = allUsers.OrderByDescending(i=>i.score).ToList();
             allUsers.Add(FBManager.Instance.FBUser);
             myIndex = indexOfMyCharacter;
-            DestroyPlayerObjects();
             SetupPlayerobjects();
         }
     }
