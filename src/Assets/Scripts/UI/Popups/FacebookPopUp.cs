@@ -54,9 +54,9 @@ public class FacebookPopUp : PanelPopup
 
 	private void Awake()
 	{
-		titleText.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.facebook.title");
-		subTitle.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.facebook.subtitle");
-		buttonText.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.facebook.connect");
+		titleText.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey(TITLE);
+		subTitle.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey(SUB_TITLE);
+		buttonText.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey(CONNECT_NOW);
 		candyReward.text = "X" + OnlineSettingsManager.Settings.fbRewardCandies;
 		headStarReward.text = "X" + OnlineSettingsManager.Settings.fbRewardHeadStart;
 		reviveReward.text = "X" + OnlineSettingsManager.Settings.fbRewardRevives;
