@@ -96,18 +96,18 @@ public class AnalyticsManager : SingletonMonoBehaviour<AnalyticsManager>
         }
     }
 
-    public void LogFBEvent(string eventName, string productD)
+    public void LogFBEvent(string eventName, string product)
     {
         if (isReady)
         {
             Dictionary<string, object> parameters = GetFacebookParameters();
-            parameters.Add("Product", productD);
+            parameters.Add("Product", product);
 
             Facebook.Unity.FB.LogAppEvent(eventName, 1, parameters);
         }
         else
         {
-            stackedLogs.Enqueue(() => { LogFBEvent(eventName, productD); });
+            stackedLogs.Enqueue(() => { LogFBEvent(eventName, product); });
         }
     }
 
