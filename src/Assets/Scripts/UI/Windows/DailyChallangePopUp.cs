@@ -54,7 +54,7 @@ public class DailyChallangePopUp : PanelPopup
 
 	private Dictionary<Condition.PropertyType, Sprite> disabledDictionary;
 
-	private Mission dailyMsission;
+	private Mission dailyMission;
 
 	private int characterID;
 
@@ -115,29 +115,29 @@ public class DailyChallangePopUp : PanelPopup
 				default:
 					amount = (int)objective.Value;
 					pickuptype = objective.Property;
-					int num = (int)objective.GetCurrentValue(false);
-					num = ((num <= amount) ? num : amount);
-					for (int i = 0; i < num; i++)
+					int collected = (int)objective.GetCurrentValue(false);
+					collected = ((collected <= amount) ? collected : amount);
+					for (int i = 0; i < collected; i++)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(prefabPickupElement);
-						gameObject.transform.SetParent(content);
+						GameObject pickupImage = UnityEngine.Object.Instantiate(prefabPickupElement);
+						pickupImage.transform.SetParent(content);
 						if (SingletonMonoBehaviour<StatisticsManager>.Instance.IsDailyCompleted)
 						{
-							gameObject.transform.SetAsFirstSibling();
+							pickupImage.transform.SetAsFirstSibling();
 						}
-						gameObject.transform.localPosition = Vector3.zero;
-						gameObject.transform.localScale = Vector3.one;
-						gameObject.GetComponent<Image>().sprite = enabledDictionary[pickuptype];
-						pickupImages.Add(gameObject);
+						pickupImage.transform.localPosition = Vector3.zero;
+						pickupImage.transform.localScale = Vector3.one;
+						pickupImage.GetComponent<Image>().sprite = enabledDictionary[pickuptype];
+						pickupImages.Add(pickupImage);
 					}
-					for (int j = num; j < amount; j++)
+					for (int j = collected; j < amount; j++)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(prefabPickupElement);
-						gameObject.transform.SetParent(content);
-						gameObject.transform.localPosition = Vector3.zero;
-						gameObject.transform.localScale = Vector3.one;
-						gameObject.GetComponent<Image>().sprite = disabledDictionary[pickuptype];
-						pickupImages.Add(gameObject);
+						GameObject pickupImage = UnityEngine.Object.Instantiate(prefabPickupElement);
+						pickupImage.transform.SetParent(content);
+						pickupImage.transform.localPosition = Vector3.zero;
+						pickupImage.transform.localScale = Vector3.one;
+						pickupImage.GetComponent<Image>().sprite = disabledDictionary[pickuptype];
+						pickupImages.Add(pickupImage);
 					}
 					break;
 				}
@@ -260,12 +260,11 @@ public class DailyChallangePopUp : PanelPopup
 
 	private void TimeSetter()
 	{
-		int num = 0;
-		num = (SingletonMonoBehaviour<DailyChallengeManager>.Instance.IsChallengeActive ? ((int)SingletonMonoBehaviour<DailyChallengeManager>.Instance.SecondsLeftToCompleteChallenge) : ((int)SingletonMonoBehaviour<DailyChallengeManager>.Instance.SecondsLeftToActivate));
-		int num2 = num / 60 / 60;
-		int num3 = (num - num2 * 60) / 60;
-		int num4 = num - num2 * 60 * 60 - num3 * 60;
-		TimeSpan timeSpan = new TimeSpan(num2, num3, num4);
+		int secondsLeft = (SingletonMonoBehaviour<DailyChallengeManager>.Instance.IsChallengeActive ? ((int)SingletonMonoBehaviour<DailyChallengeManager>.Instance.SecondsLeftToCompleteChallenge) : ((int)SingletonMonoBehaviour<DailyChallengeManager>.Instance.SecondsLeftToActivate));
+		int hours = secondsLeft / 60 / 60;
+		int minutes = (secondsLeft - hours * 60) / 60;
+		int seconds = secondsLeft - hours * 60 * 60 - minutes * 60;
+		TimeSpan timeSpan = new TimeSpan(hours, minutes, seconds);
 		if (SingletonMonoBehaviour<DailyChallengeManager>.Instance.SavedMission.IsActive)
 		{
 			timerLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.daily") + string.Format("{0:hh\\:mm\\:ss}", timeSpan);
