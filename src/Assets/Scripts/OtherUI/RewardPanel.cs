@@ -50,7 +50,7 @@ public class RewardPanel : PanelBase
         StatisticsManager.OnHeadstartsChanged += StatisticsManager_OnHeadstartsChanged;
         StatisticsManager.OnReviveTokensChanged += StatisticsManager_OnReviveTokensChanged;
 
-        ShopItemCharacter.OnTokenChange += StatisticsManager_OnCharacterTokensChanged;
+        ShopItemCharacter.OnTokenChange += ShopItemCharacter_OnTokenChange;
     }
 
     private void StatisticsManager_OnCoinsChanged(int newCoins)
@@ -83,7 +83,7 @@ public class RewardPanel : PanelBase
         }
     }
 
-    private void StatisticsManager_OnCharacterTokensChanged(ShopItemCharacter item, int tokens)
+    private void ShopItemCharacter_OnTokenChange(ShopItemCharacter item, int tokens)
     {
         if (tokens > 0)
         {
