@@ -154,7 +154,7 @@ public class StartPanel : PanelBase {
             if (isOpen) {
                 isOpen = false;
             } else {
-                var popup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<ClosePopUp>();
+                SingletonMonoBehaviour<UIManager>.Instance.OpenModal<ClosePopUp>();
             }
         }
     }
