@@ -210,8 +210,8 @@ public class StartPanel : PanelBase {
             if (canWatchForFree) {
 
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    var popuppp = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
-                    popuppp.SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
+                    var popup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
+                    popup.SetGenericPopup("ui.popup.nointernet.header", "ui.popup.nointernet.body", "ui.popup.nointernet.button");
                     AdColony.Ads.OnRewardGranted -= OnvideoEndedhandler;
                     IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
                     return;
@@ -227,8 +227,8 @@ public class StartPanel : PanelBase {
 
                 } else {
 
-                    var popuppp = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
-                    popuppp.SetGenericPopup("ui.popup.noads.header", "ui.popup.noads.body", "ui.popup.noads.button");
+                    var popup = SingletonMonoBehaviour<UIManager>.Instance.OpenModal<GenericPanelPopup>();
+                    popup.SetGenericPopup("ui.popup.noads.header", "ui.popup.noads.body", "ui.popup.noads.button");
 
                     AdColony.Ads.OnRewardGranted -= OnvideoEndedhandler;
                     IronSourceEvents.onRewardedVideoAdRewardedEvent -= IronSourceHandler;
