@@ -111,9 +111,6 @@ public class PausePanel : PanelBase
 
     void GameManager_OnGameStateChanged(GameState prevState, GameState state)
     {
-        int gamesCountBefore = StatisticsManager.Instance.GamesCount;
-        int coinsBefore = StatisticsManager.Instance.Coins;
-
         switch (state)
         {
             case GameState.Game:
