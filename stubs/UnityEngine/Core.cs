@@ -383,8 +383,8 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = new Quaternion { w = 1f };
-        public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 position
         {
