@@ -249,7 +249,7 @@ public class Level : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        skyCopy = Instantiate(skyPrefab) as GameObject;
+        skyCopy = Instantiate(skyPrefab);
         previousNearTreeIndex = previousFarTreeIndex = 0;
     }
 
@@ -507,7 +507,7 @@ public class Level : MonoBehaviour
 
         int ticksForMove = (int)startTickTime;
 
-        int highScore = (int)SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
+        int highScore = SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
         int currentScore = (int)(score + ticksForMove *
             (OnlineSettingsManager.Settings.PointsPerUnitFlown * SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier));
 
@@ -557,7 +557,7 @@ public class Level : MonoBehaviour
 
         int ticksForMove = (int)startTickTime;
 
-        int lastScore = (int)SingletonMonoBehaviour<StatisticsManager>.Instance.LastScore;
+        int lastScore = SingletonMonoBehaviour<StatisticsManager>.Instance.LastScore;
         int currentScore = (int)(score + ticksForMove *
             (OnlineSettingsManager.Settings.PointsPerUnitFlown * SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier));
 

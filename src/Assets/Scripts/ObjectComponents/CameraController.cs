@@ -32,7 +32,7 @@ public class CameraController : MonoBehaviour
         trueEffectZ = SystemInfo.deviceModel.Contains("iPad") ? iPadEffectZ : iPhoneEffectZ;
         
         transform.position = defaultPosition;
-        fullScreenEffectCopy = Instantiate(fullScreenEffectPrefab) as GameObject;
+        fullScreenEffectCopy = Instantiate(fullScreenEffectPrefab);
         fullScreenEffectCopy.transform.parent = transform;
         Vector3 effectPosition = fullScreenEffectCopy.transform.position;
         effectPosition.z = trueEffectZ;

@@ -57,7 +57,7 @@ public class DistancePanel : PanelBase
 	private int levelExperience;
 	private int currentExperience;
 
-	private Color blueColor = new Color32((byte)0, (byte)171, (byte)255, byte.MaxValue);
+	private Color blueColor = new Color32(0, 171, 255, byte.MaxValue);
 
 	private bool previousMultiplier;
 
