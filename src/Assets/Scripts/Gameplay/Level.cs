@@ -321,11 +321,9 @@ public class Level : MonoBehaviour
             if (nearTreeSpawnTimer > OnlineSettingsManager.Settings.NearTreeSpawnDelay)
             {
 
-                var startPosition = nearTreeStartPosition;
-                var endPosition = nearTreeEndPosition;
                 GameObject cell = nearTreePools[(int)SingletonMonoBehaviour<EnvironmentSkinManager>.Instance.GetCurrentSkin()].Pop(null);
                 ShowNextTree(cell, ref previousNearTreeIndex);
-                cell.GetComponent<BackgroundTree>().Initialize(startPosition, endPosition, OnlineSettingsManager.Settings.NearTreeMoveDelay, transform);
+                cell.GetComponent<BackgroundTree>().Initialize(nearTreeStartPosition, nearTreeEndPosition, OnlineSettingsManager.Settings.NearTreeMoveDelay, transform);
 
                 nearTreeSpawnTimer = 0.0f;
             }

@@ -255,9 +255,6 @@ public class DistancePanel : PanelBase
 		{
 			return;
 		}
-		string text = distance.ToString();
-		int num = text.Length;
-		num *= 2;
 		if (SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier != 1f)
 		{
 			multiplierLabel.text = "x" + SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier.ToString();
