@@ -60,7 +60,8 @@ public class Character : MonoBehaviour
 
     private const int explosionRadius = 5;
     private const float invencibleExtraTimeAfterShieldExplosion = 0.5f;
-    private const float d = 0.1f;
+    private const float cheeseFatness = 0.1f;
+    private const float shieldBlinkPeriod = 0.1f;
     #endregion
 
 
@@ -103,7 +104,7 @@ public class Character : MonoBehaviour
 
     private const float FIXED_TIME_STEP = 0.02f;
     private const float easeTime = 0.3f;
-    private const float lowestTime = 0.8f;
+    private const float chilliEffectZ = 0.8f;
 
     [SerializeField]
     private float speedFactorMultiplier;
@@ -119,8 +120,8 @@ public class Character : MonoBehaviour
     private float originalMoveDownVelocityLimit;
 
 
-    private readonly Color32 color_1 = new Color32(0, 255, 255, 100);
-    private readonly Color32 color_2 = new Color32(0, 255, 255, 0);
+    private readonly Color32 shieldColor = new Color32(0, 255, 255, 100);
+    private readonly Color32 shieldTransparentColor = new Color32(0, 255, 255, 0);
 
     private int reservedTouchId = -1;
     private List<GameObject> touchList = new List<GameObject>();
@@ -739,7 +740,7 @@ public class Character : MonoBehaviour
                 else
                 {
                     item.materials[0].SetColor("_VertexColor", cheeseTintColor);
-                    item.materials[0].SetFloat("_fatness", d);
+                    item.materials[0].SetFloat("_fatness", cheeseFatness);
                 }
             }
             if (SingletonMonoBehaviour<StatisticsManager>.Instance.IsChilliActive)
@@ -815,7 +816,7 @@ public class Character : MonoBehaviour
             return;
         }
         chilli.transform.SetParent(this.SkinComponent.FX.transform.parent);
-        chilli.transform.localPosition = new Vector3(0.0f, -0.3f, lowestTime);
+        chilli.transform.localPosition = new Vector3(0.0f, -0.3f, chilliEffectZ);
         chilli.transform.rotation = Quaternion.identity;
     }
 
@@ -1105,12 +1106,12 @@ public class Character : MonoBehaviour
         {
             timeLeftLocal -= Time.deltaTime;
             Renderer effectRenderer = this.SkinComponent.ShieldEffect.GetComponentInChildren<Renderer>();
-            effectRenderer.sharedMaterial.color = color_1;
-            float timeChange = Mathf.PingPong(Time.time, d) / d;
+            effectRenderer.sharedMaterial.color = shieldColor;
+            float timeChange = Mathf.PingPong(Time.time, shieldBlinkPeriod) / shieldBlinkPeriod;
 
             if (timeLeftLocal < 2f)
             {
-                effectRenderer.sharedMaterial.color = Color32.Lerp(color_1, color_2, timeChange);
+                effectRenderer.sharedMaterial.color = Color32.Lerp(shieldColor, shieldTransparentColor, timeChange);
 
                 if (timeLeftLocal < 0f)
                 {
