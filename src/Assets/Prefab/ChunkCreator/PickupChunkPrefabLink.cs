@@ -26,17 +26,17 @@ public class PickupChunkPrefabLink : ChunkPrefabLink
     private static int pickupCount = 3;
     private static PickableType lastFruitType;
     private PickableType currentPickup;
-    private static int _maxHeight;
-    private int MaxHeight
+    private static int _totalWeight;
+    private int TotalWeight
     {
         get
         {
-            if (_maxHeight == 0)
+            if (_totalWeight == 0)
                 for (int i = 0; i < OnlineSettingsManager.Settings.PickableWeights.Length; i++)
                 {
-                    _maxHeight += OnlineSettingsManager.Settings.PickableWeights[i];
+                    _totalWeight += OnlineSettingsManager.Settings.PickableWeights[i];
                 }
-            return _maxHeight;
+            return _totalWeight;
         }
     }
     private PickableType fruiType;
@@ -196,7 +196,7 @@ public class PickupChunkPrefabLink : ChunkPrefabLink
 
     private PickableType GetRandomType()
     {
-        int weight = UnityEngine.Random.Range(0, MaxHeight);
+        int weight = UnityEngine.Random.Range(0, TotalWeight);
         int tempTypeIndex = 0;
         int basePower = 0;
         for (int i = 0; i < OnlineSettingsManager.Settings.PickableWeights.Length; i++)
