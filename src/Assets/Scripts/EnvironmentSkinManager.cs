@@ -176,9 +176,9 @@ public class EnvironmentSkinManager : SingletonMonoBehaviour<EnvironmentSkinMana
     #region Private Methods
     private Skin GetNextSkin(Skin currentSkin)
     {
-        int currentSkinSkin = (int)currentSkin;
-        int nextSkinSkin = (currentSkinSkin + 1) % 13;
-        return (Skin)nextSkinSkin;
+        int currentSkinIndex = (int)currentSkin;
+        int nextSkinIndex = (currentSkinIndex + 1) % 13;
+        return (Skin)nextSkinIndex;
     }
 
     private BlockType NextBlockType(BlockType currentBlockType)
