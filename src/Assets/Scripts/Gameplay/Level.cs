@@ -249,7 +249,7 @@ public class Level : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        skyCopy = Instantiate(skyPrefab) as GameObject;
+        skyCopy = Instantiate(skyPrefab);
         previousNearTreeIndex = previousFarTreeIndex = 0;
     }
 
@@ -321,11 +321,9 @@ public class Level : MonoBehaviour
             if (nearTreeSpawnTimer > OnlineSettingsManager.Settings.NearTreeSpawnDelay)
             {
 
-                var startPosition = nearTreeStartPosition;
-                var endPosition = nearTreeEndPosition;
                 GameObject cell = nearTreePools[(int)SingletonMonoBehaviour<EnvironmentSkinManager>.Instance.GetCurrentSkin()].Pop(null);
                 ShowNextTree(cell, ref previousNearTreeIndex);
-                cell.GetComponent<BackgroundTree>().Initialize(startPosition, endPosition, OnlineSettingsManager.Settings.NearTreeMoveDelay, transform);
+                cell.GetComponent<BackgroundTree>().Initialize(nearTreeStartPosition, nearTreeEndPosition, OnlineSettingsManager.Settings.NearTreeMoveDelay, transform);
 
                 nearTreeSpawnTimer = 0.0f;
             }
@@ -507,7 +505,7 @@ public class Level : MonoBehaviour
 
         int ticksForMove = (int)startTickTime;
 
-        int highScore = (int)SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
+        int highScore = SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
         int currentScore = (int)(score + ticksForMove *
             (OnlineSettingsManager.Settings.PointsPerUnitFlown * SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier));
 
@@ -557,7 +555,7 @@ public class Level : MonoBehaviour
 
         int ticksForMove = (int)startTickTime;
 
-        int lastScore = (int)SingletonMonoBehaviour<StatisticsManager>.Instance.LastScore;
+        int lastScore = SingletonMonoBehaviour<StatisticsManager>.Instance.LastScore;
         int currentScore = (int)(score + ticksForMove *
             (OnlineSettingsManager.Settings.PointsPerUnitFlown * SingletonMonoBehaviour<StatisticsManager>.Instance.LevelMultiplier));
 
