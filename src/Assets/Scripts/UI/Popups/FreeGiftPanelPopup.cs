@@ -149,18 +149,18 @@ public class FreeGiftPanelPopup : PanelPopup
 
 	private void SetFreeGiftPopUp()
 	{
-		Transform transform = shopItemCharacter.transform;
-		transform.parent = parentCell;
-		transform.localScale = new Vector3(nonSelectedCharacterScale, nonSelectedCharacterScale, nonSelectedCharacterScale);
-		transform.localPosition = new Vector3(0f, 0f, 0f);
-		transform.localEulerAngles = (shopItemCharacter.NeedsSpecialRotation() ? new Vector3(0f, -30f, 35f) : new Vector3(5f, 35f, 10f));
+		Transform characterTransform = shopItemCharacter.transform;
+		characterTransform.parent = parentCell;
+		characterTransform.localScale = new Vector3(nonSelectedCharacterScale, nonSelectedCharacterScale, nonSelectedCharacterScale);
+		characterTransform.localPosition = new Vector3(0f, 0f, 0f);
+		characterTransform.localEulerAngles = (shopItemCharacter.NeedsSpecialRotation() ? new Vector3(0f, -30f, 35f) : new Vector3(5f, 35f, 10f));
 		ParticleSystem[] componentsInChildren = shopItemCharacter.GetComponentsInChildren<ParticleSystem>();
 		foreach (ParticleSystem particleSystem in componentsInChildren)
 		{
 			particleSystem.gameObject.SetActive(false);
 		}
 		SkinComponent skinComponent = shopItemCharacter.SkinComponent;
-		if ((bool)skinComponent)
+		if (skinComponent)
 		{
 			skinComponent.SwitchEffectsGUI(true);
 			skinComponent.SkullSwitchEffectsGUI(true);
@@ -181,24 +181,24 @@ public class FreeGiftPanelPopup : PanelPopup
 		}
 		if (!MediationWrapper.IsVideoAvailable())
 		{
-			int num = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - shopItemCharacter.CharacterTokens;
-			amountLeft.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey("ui.popup.characterleft"), num) + " " + shopItemCharacter.LocalizedName;
+			int tokensLeft = OnlineSettingsManager.Settings.GetCharacterCost(shopItemCharacter.ID) - shopItemCharacter.CharacterTokens;
+			amountLeft.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetTextByKey(TOKENS_LEFT), tokensLeft) + " " + shopItemCharacter.LocalizedName;
 		}
 	}
 
 	private ShopItemCharacter GetRandomCharacterLocked()
 	{
 		List<ShopItemCharacter> noBoughtCharacters = SingletonMonoBehaviour<ShopManager>.Instance.NoBoughtCharacters;
-		List<ShopItemCharacter> list = new List<ShopItemCharacter>();
+		List<ShopItemCharacter> lockedCharacters = new List<ShopItemCharacter>();
 		for (int i = 0; i < noBoughtCharacters.Count; i++)
 		{
-			ShopItemCharacter shopItemCharacter = noBoughtCharacters[i];
-			if (!shopItemCharacter.Availible)
+			ShopItemCharacter character = noBoughtCharacters[i];
+			if (!character.Availible)
 			{
-				list.Add(shopItemCharacter);
+				lockedCharacters.Add(character);
 			}
 		}
-		return list[UnityEngine.Random.Range(0, list.Count)];
+		return lockedCharacters[UnityEngine.Random.Range(0, lockedCharacters.Count)];
 	}
 
 	private void GoToResult()
