@@ -159,15 +159,15 @@ public class HighscorePanelPopup : PanelPopup
 	{
 		CancelInvoke("RandomExplosion");
 		byte[] bytes = newImageShare.EncodeToPNG();
-		string text = ScreenShotName();
+		string imagePath = ScreenShotName();
 		string subject = "High Score";
-		File.WriteAllBytes(text, bytes);
+		File.WriteAllBytes(imagePath, bytes);
 		int highScore = SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
-		string text2 = LocalisationManager.LocalizedStringOrSource("ui.popup.highscore.share.postfix") + " " + highScore + "?";
-		string text3 = Uri.EscapeDataString("https://apps.example/app/id0000000000");
-		string text4 = LocalisationManager.LocalizedStringOrSource("ui.popup.highscore.share.postfix") + " " + highScore;
-		byte[] bytes2 = imageShared.EncodeToPNG();
-		AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, new object[2] { text4, bytes2 });
+		string shareQuestion = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + highScore + "?";
+		string escapedLink = Uri.EscapeDataString("https://apps.example/app/id0000000000");
+		string shareText = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + highScore;
+		byte[] sharedImageBytes = imageShared.EncodeToPNG();
+		AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, new object[2] { shareText, sharedImageBytes });
 	}
 
 	private void Update()
@@ -185,9 +185,9 @@ public class HighscorePanelPopup : PanelPopup
 			int indexCopy = i;
 			SchedulerTask item = SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, delegate
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(explosionFX, fullScreenEffectableTransform);
-				gameObject.transform.localPosition = boomPositions[indexCopy];
-				UnityEngine.Object.Destroy(gameObject, boomDurations[indexCopy]);
+				GameObject explosion = UnityEngine.Object.Instantiate(explosionFX, fullScreenEffectableTransform);
+				explosion.transform.localPosition = boomPositions[indexCopy];
+				UnityEngine.Object.Destroy(explosion, boomDurations[indexCopy]);
 				SingletonMonoBehaviour<SoundManager>.Instance.Play((UnityEngine.Random.Range(0f, 1f) > 0.5f) ? "new_fireworks_1" : "new_fireworks_2", false);
 				RescheduleExplosion(indexCopy);
 			}, boomDelays[i]);
@@ -215,9 +215,9 @@ public class HighscorePanelPopup : PanelPopup
 		int indexCopy = index;
 		SchedulerTask item = SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, delegate
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(explosionFX, fullScreenEffectableTransform);
-			gameObject.transform.localPosition = boomPositions[indexCopy];
-			UnityEngine.Object.Destroy(gameObject, boomDurations[indexCopy]);
+			GameObject explosion = UnityEngine.Object.Instantiate(explosionFX, fullScreenEffectableTransform);
+			explosion.transform.localPosition = boomPositions[indexCopy];
+			UnityEngine.Object.Destroy(explosion, boomDurations[indexCopy]);
 			SingletonMonoBehaviour<SoundManager>.Instance.Play((UnityEngine.Random.Range(0f, 1f) > 0.5f) ? "new_fireworks_1" : "new_fireworks_2", false);
 			RescheduleExplosion(indexCopy);
 		}, boomDurations[index]);
