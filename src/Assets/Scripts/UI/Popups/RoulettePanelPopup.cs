@@ -538,13 +538,12 @@ public class RoulettePanelPopup : PanelPopup
 		spinAgainButton.SetActive(true);
 		watchandSpinButton.SetActive(false);
 		closeButton.gameObject.SetActive(false);
-		var curTokens = rewardInfo.quantity; 
-		rewardInfo.character.AddTokens(curTokens);
+		rewardInfo.character.AddTokens(rewardInfo.quantity);
         charAmountTokens.text = "x" + rewardInfo.quantity * 2;
-        ShopItemCharacter data = ShopManager.Instance.GetCharacter(rewardInfo.character.CharacterType);
+        ShopItemCharacter character = ShopManager.Instance.GetCharacter(rewardInfo.character.CharacterType);
 		tokensLeft = OnlineSettingsManager.Settings.
 									   GetCharacterCost(rewardInfo.character.CharacterType)
-					 - data.CharacterTokens;
+					 - character.CharacterTokens;
 		if (tokensLeft <= 0)
 		{
 			tokensLeftLabel.text = string.Format(
@@ -697,14 +696,14 @@ public class RoulettePanelPopup : PanelPopup
 			case RouletteRewardType.CharacterToken:
 				CharacterType curCharacterType = RouletteManager.Instance.CurrentRewardInfo.
 													 character.CharacterType;
-				string curOpponentName = RouletteManager.Instance.CurrentRewardInfo.character.
+				string characterName = RouletteManager.Instance.CurrentRewardInfo.character.
 													 LocalizedName;
 				descriptionLabel.text = rewardInfo.quantity == 1
 											? string.Format(prefixTokens)
 											: string.Format(prefixTokens);
 				charAmountTokens.text = "x" + rewardInfo.quantity;
 				charAmountTokensNoSpin.text = charAmountTokens.text;
-                TokensLeft(curCharacterType, curOpponentName);
+                TokensLeft(curCharacterType, characterName);
 				break;
 		}
     }
@@ -734,11 +733,11 @@ public class RoulettePanelPopup : PanelPopup
     {
         if (rewardInfo.type == RouletteRewardType.CharacterToken)
         {
-            var temp = RouletteManager.Instance.CurrentRewardInfo.character.CharacterTokens
+            var tokensAfterReward = RouletteManager.Instance.CurrentRewardInfo.character.CharacterTokens
                        + rewardInfo.quantity;
 
             tokensLeft = OnlineSettingsManager.Settings
-                                              .GetCharacterCost(type) - temp;
+                                              .GetCharacterCost(type) - tokensAfterReward;
             if (tokensLeft <= 0)
 			{
 				tokensLeftLabel.text = string.Format(
