@@ -203,21 +203,21 @@ public class ResultPanel : PanelBase {
       HeadstartButton.enabled = true;
     }, 1.0f);
 
-    StartPanelButton.onClick.AddListener(new UnityEngine.Events.UnityAction(StartPanel_OnClick));
-    PlayButton.onClick.AddListener(new UnityEngine.Events.UnityAction(Play_OnClick));
-    HeadstartButton.onClick.AddListener(new UnityEngine.Events.UnityAction(Headstart_OnClick));
-    SkipMissionButton.onClick.AddListener(new UnityEngine.Events.UnityAction(SingletonMonoBehaviour<MissionManager>.Instance.SkipMission));
+    StartPanelButton.onClick.AddListener(StartPanel_OnClick);
+    PlayButton.onClick.AddListener(Play_OnClick);
+    HeadstartButton.onClick.AddListener(Headstart_OnClick);
+    SkipMissionButton.onClick.AddListener(SingletonMonoBehaviour<MissionManager>.Instance.SkipMission);
 
-    shareLink.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ShareButton_OnClick));
+    shareLink.GetComponent<Button>().onClick.AddListener(ShareButton_OnClick);
 
 
     SetLevelMultiplier();
 
-    GetProposal(ProposalMenuType.TryForFree).Button.onClick.AddListener(new UnityEngine.Events.UnityAction(TryFree_OnClick));
-    GetProposal(ProposalMenuType.BuyTriedCharacter).Button.onClick.AddListener(new UnityEngine.Events.UnityAction(BuyCharacter_OnClick));
-    GetProposal(ProposalMenuType.TryForFree).CloseButton.onClick.AddListener(new UnityEngine.Events.UnityAction(StartPanel_OnClick));
-    GetProposal(ProposalMenuType.BuyTriedCharacter).CloseButton.onClick.AddListener(new UnityEngine.Events.UnityAction(StartPanel_OnClick));
-    GetProposal(ProposalMenuType.FaceBook).Button.onClick.AddListener(new UnityEngine.Events.UnityAction(FacebookLeaderBoard));
+    GetProposal(ProposalMenuType.TryForFree).Button.onClick.AddListener(TryFree_OnClick);
+    GetProposal(ProposalMenuType.BuyTriedCharacter).Button.onClick.AddListener(BuyCharacter_OnClick);
+    GetProposal(ProposalMenuType.TryForFree).CloseButton.onClick.AddListener(StartPanel_OnClick);
+    GetProposal(ProposalMenuType.BuyTriedCharacter).CloseButton.onClick.AddListener(StartPanel_OnClick);
+    GetProposal(ProposalMenuType.FaceBook).Button.onClick.AddListener(FacebookLeaderBoard);
 
 
     FreeGiftTimerLabel = GetProposal(ProposalMenuType.FreeGiftTimer).Label;
@@ -297,7 +297,7 @@ public class ResultPanel : PanelBase {
   protected override void Show() {
     base.Show();
     Buttons.DOAnchorPosY(ButtonsHiddenPosition, 0f, false);
-    Buttons.DOAnchorPosY(0f, 0.4f, true).SetEase<Tweener>(Ease.OutExpo);
+    Buttons.DOAnchorPosY(0f, 0.4f, true).SetEase(Ease.OutExpo);
 
     var giftTextIndex = UnityEngine.Random.Range(0, giftTextures.Length);
     giftMaterial.mainTexture = giftTextures[giftTextIndex];
@@ -442,8 +442,8 @@ public class ResultPanel : PanelBase {
           presentAnimator.SetBool(IS_OPEN_PRESENT_KEY, true);
           SingletonMonoBehaviour<SoundManager>.Instance.Play("gift", false);
         }, giftAnimationDelay);
-        SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, new Action(openPresentEffect.Play), giftAnimationDelay + giftFXDelay);
-        SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, new Action(OpenFreeGiftPopup), giftAnimationDelay + giftFXDelay + giftPopupDelay);
+        SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, openPresentEffect.Play, giftAnimationDelay + giftFXDelay);
+        SingletonMonoBehaviour<Scheduler>.Instance.CallMethodWithDelay(this, OpenFreeGiftPopup, giftAnimationDelay + giftFXDelay + giftPopupDelay);
       });
     });
   }
