@@ -1186,15 +1186,15 @@ public class ResultPanel : PanelBase {
   }
 
   public void ShareButton_OnClick() {
-    byte[] Bytes = newImageShare.EncodeToPNG();
-    string Image = ScreenShotName();
+    byte[] imageBytes = newImageShare.EncodeToPNG();
+    string imagePath = ScreenShotName();
     string highScoreString = "High Score";
-    System.IO.File.WriteAllBytes(Image, Bytes);
+    System.IO.File.WriteAllBytes(imagePath, imageBytes);
     var score = SingletonMonoBehaviour<StatisticsManager>.Instance.HighScore;
     var ems = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + score.ToString() + "?";
     var escapedlink = Uri.EscapeDataString("https://itunes.apple.com/us/app/smelly-copter/idYOUR_APP_ID?ls=1&mt=8");
     string shareString = LocalisationManager.LocalizedStringOrSource(SHARE_POSTFIX_KEY) + " " + score.ToString();
 
-    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, Bytes);
+    AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, shareString, imageBytes);
   }
 }
