@@ -60,7 +60,7 @@ public class CharacterPanel : PanelBase
     }
 
     public GameObject FacebookObject { get => faceBook; }
-    public GameObject UnloCkedView { get => unlockedView; }
+    public GameObject UnlockedView { get => unlockedView; }
     public ShopItemCharacter CopChar { get => shopItems[10]; }
 
     Texture2D GetRTPixels(RenderTexture rt)
@@ -390,9 +390,8 @@ public class CharacterPanel : PanelBase
         Destroy(screenShot);
         string fileName = ScreenShotName(width, height, item);
         File.WriteAllBytes(fileName, bytes);
-        var name = fileName;
-        Debug.Log(string.Format("Took screenshot to: {0}", name));
-        StartCoroutine(WaitForPicture(bytes, name));
+        Debug.Log(string.Format("Took screenshot to: {0}", fileName));
+        StartCoroutine(WaitForPicture(bytes, fileName));
     }
 
     public void ShareOnClick()
@@ -404,12 +403,9 @@ public class CharacterPanel : PanelBase
         }
     }
 
-    IEnumerator WaitForPicture(byte[] b, string f)
+    IEnumerator WaitForPicture(byte[] bytes, string fileName)
     {
         yield return new WaitForSeconds(2);
-
-        byte[] bytes = b;
-        string fileName = f;
 
         string shareTextAndroid = " ";
         AndroidPlugin.Instance.CallStatic(SHARING_MANAGER, SHARING_IMAGE, new object[] { shareTextAndroid, bytes });
