@@ -67,7 +67,7 @@ public class CoinsPanel : PanelBase
 
 	protected override void Hide()
 	{
-		this.Rect.DOAnchorPosX(400f, 0.3f).SetEase(Ease.InOutExpo).OnComplete(new TweenCallback(base.Hide));
+		this.Rect.DOAnchorPosX(400f, 0.3f).SetEase(Ease.InOutExpo).OnComplete(base.Hide);
 		this.coinButton.image.rectTransform.DOScale(1f, 0.5f);
 	}
 
@@ -77,19 +77,19 @@ public class CoinsPanel : PanelBase
 		{
 			this.coinsParticles.Play();
 			this.coinsToShow = newCoins - this.saveMe.CurrentCoins;
-			int num = newCoins - this.coinsToShow;
-			float counter = 0.05f;
+			int shownCoins = newCoins - this.coinsToShow;
+			float delay = 0.05f;
 			while (this.coinsToShow > 0)
 			{
 				this.coinsToShow--;
-				num++;
-				counter -= 0.001f;
+				shownCoins++;
+				delay -= 0.001f;
 				if (this.coinButton.image.rectTransform.localScale.x < this.maxScale)
 				{
 					this.coinButton.image.rectTransform.localScale += new Vector3(0.005f, 0.005f, 0.005f);
 				}
-				this.amountLabel.text = num.ToString();
-				yield return new WaitForSeconds(counter);
+				this.amountLabel.text = shownCoins.ToString();
+				yield return new WaitForSeconds(delay);
 			}
 			this.coinButton.image.rectTransform.DOScale(1f, 0.5f);
 			this.coinsParticles.Stop();
