@@ -210,7 +210,7 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
         get
         {
             float charWheelIndex = UnityEngine.Random.Range(0f, 100f);
-            float indexChar = 0f;
+            int indexChar = 0;
             float charIndexComparation = 0f;
 
             for (int i = 0; i < SingletonMonoBehaviour<ShopManager>.Instance.CharacterLocked.Count; i++)
@@ -226,7 +226,7 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
                 }
             }
 
-            charRewarded = SingletonMonoBehaviour<ShopManager>.Instance.CharacterLocked[(int)indexChar];
+            charRewarded = SingletonMonoBehaviour<ShopManager>.Instance.CharacterLocked[indexChar];
 
 
             return charRewarded;
@@ -312,11 +312,11 @@ public class RouletteManager : SingletonMonoBehaviour<RouletteManager>
             info = CurrentRewardInfo;
         }
         AddReward(info, addCoinsDelay);
-        var s = string.Format("{0} x{1}", info.type, info.quantity);
-        SingletonMonoBehaviour<StatisticsManager>.Instance.LastReward = s;
+        var rewardText = string.Format("{0} x{1}", info.type, info.quantity);
+        SingletonMonoBehaviour<StatisticsManager>.Instance.LastReward = rewardText;
         var rouletteAdobeData = new Dictionary<string, object>
         {
-            {"Result", s},
+            {"Result", rewardText},
             {"CoinsBeforeSpins", SingletonMonoBehaviour<StatisticsManager>.Instance.Coins + SingletonMonoBehaviour<StatisticsManager>.Instance.RouletteCost},
             {"RewardsGained_" + info.type, info.quantity}
         };
