@@ -129,18 +129,18 @@ public class SaveMePanelPopup : PanelPopup
         {
             revivedtimePassed += Time.deltaTime * 2;
             timePassed = 0;
-            int s = revivetimerOut - (int)revivedtimePassed;
+            int secondsLeft = revivetimerOut - (int)revivedtimePassed;
 
-            if (s < 1)
+            if (secondsLeft < 1)
             {
                 isTimerEnable = false;
                 ReviveLogic();
             }
-            else if (reviveCountDownlabel.text != s.ToString())
+            else if (reviveCountDownlabel.text != secondsLeft.ToString())
             {
                 reviveCountDownlabel.transform.DOPunchScale(new Vector3(1.05f, 1.05f, 1.05f), fadeDuration, 10, 1f);
                 AudioManager.PlayAudioWithKey("Countdown");
-                reviveCountDownlabel.text = s.ToString();
+                reviveCountDownlabel.text = secondsLeft.ToString();
             }
         }
     }
@@ -202,13 +202,13 @@ public class SaveMePanelPopup : PanelPopup
     {
         StatisticsManager sm = StatisticsManager.Instance;
 
-        string s = Enum.GetName(typeof(CharacterType), sm.LastCharacterID);
+        string characterName = Enum.GetName(typeof(CharacterType), sm.LastCharacterID);
         double doubleMinute = sm.TotalGameTime.TotalMinutes;
 
         Dictionary<string, object> customParameters = new Dictionary<string, object>
         {
             { "SumMinutesInGame", doubleMinute },
-            { "CharName", s }
+            { "CharName", characterName }
         };
 
         UnityEngine.Analytics.Analytics.CustomEvent(analyticsKey, customParameters);
@@ -359,20 +359,20 @@ public class SaveMePanelPopup : PanelPopup
             StatisticsManager.Instance.ReviveTokens -= savePrice;
         }
 
-        int s;
+        int tokensShown;
 
         if (StatisticsManager.Instance.ReviveTokens < 0)
         {
-            s = 0;
+            tokensShown = 0;
         }
         else
         {
-            s = StatisticsManager.Instance.ReviveTokens;
+            tokensShown = StatisticsManager.Instance.ReviveTokens;
         }
 
         reviveButton.enabled = false;
         closeButton.enabled = false;
-        reviveTokenLabel.text = s.ToString();
+        reviveTokenLabel.text = tokensShown.ToString();
         reviveTokensTransform.DOPunchScale(new Vector3(1.2f, 1.2f, 1f), fadeDuration, 10, 1f);
         isTimerEnable = false;
         reviveTimerEnable = false;
