@@ -80,8 +80,8 @@ public class SaveMePanelPopup : PanelPopup
 
             if (StatisticsManager.Instance.ReviveTokens < 0)
             {
-                int s = 0;
-                reviveTokenLabel.text = s.ToString();
+                int tokensShown = 0;
+                reviveTokenLabel.text = tokensShown.ToString();
             }
             else
             {
