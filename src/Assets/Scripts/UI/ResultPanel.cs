@@ -1049,9 +1049,9 @@ public class ResultPanel : PanelBase {
     characterTransform.localPosition = new Vector3(0, 0, 0);
     characterTransform.localEulerAngles = shopItemCharacter.NeedsSpecialRotation() ? new Vector3(0f, -30f, 35f) : new Vector3(5f, 35f, 10f);
 
-    ParticleSystem[] system = shopItemCharacter.GetComponentsInChildren<ParticleSystem>();
-    foreach (var x in system) {
-      x.gameObject.SetActive(false);
+    ParticleSystem[] effects = shopItemCharacter.GetComponentsInChildren<ParticleSystem>();
+    foreach (var effect in effects) {
+      effect.gameObject.SetActive(false);
     }
 
     SkinComponent sc = shopItemCharacter.SkinComponent;
